@@ -1,0 +1,10 @@
+namespace FullInspector.Internal
+{
+    public interface fiIGraphMetadataStorage
+    {
+        /// <summary>
+        /// Restores stored metadata onto the given target reference.
+        /// </summary>
+        void RestoreData(fiUnityObjectReference target);
+    }
+}

@@ -1,0 +1,11 @@
+public static class RemoteSettingsWrapper
+{
+	public static string GetPlatformDependantKey(string key)
+	{
+		MageAppStore store = MageAppStore.std;
+		string text = MgUnityExtension.AutoDetect(store);
+		// Builds a per-platform key by suffixing the detected store name, e.g. "foo" becomes
+		// "foo_" plus that name.
+		return key + "_" + text;
+	}
+}
