@@ -22,10 +22,10 @@ public class AdaptUIContainer_stable:MonoBehaviour {
 			workCamera = Camera.main;
 		}
 
-		baseUICamSize = MgCommonUtils_stable.CalcCamSizeToUIView(workCamera);
+		baseUICamSize = MgCommonUtils.CalcCamSizeToUIView(workCamera);
 
 		if (shiftAtDeltaCamSize) {
-			_shiftY = adaptiveCamSize ? ((baseUICamSize) - MgCommonUtils_stable.baseOrtographicSizeToUI) : (workCamera.orthographicSize - MgCommonUtils_stable.baseOrtographicSizeToUI);
+			_shiftY = adaptiveCamSize ? ((baseUICamSize) - MgCommonUtils.baseOrtographicSizeToUI) : (workCamera.orthographicSize - MgCommonUtils.baseOrtographicSizeToUI);
 			if (adaptiveShiftCamSize) {
 				_shiftY += workCamera.transform.position.y - workCamera.transform.localPosition.y;
 			}

@@ -940,13 +940,13 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer> {
                     // In multi-language mode, a new default must be a supported language other
                     // than unknown. If it is not, an error is logged and the previous default
                     // stays.
-                    if(value != MageAppUILang.unknown && supportedLang[value] ){
+                    if(value != MageAppUILang.none && supportedLang[value] ){
                         _defaultLang = value;
                         return ;
                     }else{
                         Debug.LogError("AppSettings:DefaultLang: '".AddTime() + value + "' is not suppoerted lang!");
                     }
-                }else if( value != MageAppUILang.unknown){
+                }else if( value != MageAppUILang.none){
                     _defaultLang = value;
                     return ;
                 }

@@ -230,7 +230,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 		screenshotter = SceneObjects.FirstComponent<Screenshotter>(includeInactive: true, mustBeActive: true);
 		scene_fader = SceneObjects.FirstComponent<SceneFader>(includeInactive: true, mustBeActive: true);
         // 19:9 screens use alternate end and number animations, chosen through scenario variables.
-        if (MgCommonUtils_stable.GetAspectRatio(Camera.main) == MageAppAspectRatio.Aspect19by9)
+        if (MgCommonUtils.GetAspectRatio(Camera.main) == MageAppAspectRatio.Aspect19by9)
         {
             SetValue("[iphxanim]", "EndDrawX"); SetValue("[numberok]", "NumberOkX"); SetValue("[isx]", 1);
         }
@@ -307,7 +307,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         StartCoroutine(MgCoroutineHelper.WaitThenCallback(1f, delegate
         {
             Debug.Log("VALUE: " + GetValue(VarNumPersDraw));
-            GlobalSingletonBehaviour<AppState>.instance.uiViewMode = MageAppUIViewMode.NoUIView;
+            GlobalSingletonBehaviour<AppState>.instance.uiViewMode = MageAppUIViewMode.Normal;
             SceneManager.LoadScene(2);
         }));
     }

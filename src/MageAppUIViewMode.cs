@@ -9,6 +9,7 @@ using UnityEngine.UI;
 [Serializable]
 public enum MageAppUIViewMode
 {
+    Normal = 0,
     InfoView = 1,
     HelpView = 2,
     SettingsView = 4,

@@ -402,7 +402,7 @@ public class Start123Beldero : BaseBehavior<FullInspector.FullSerializerSerializ
 		}
 
 		_appState = GlobalSingletonBehaviour<AppState>.instance;
-		_appState.uiViewMode = MageAppUIViewMode.Base;
+		_appState.uiViewMode = MageAppUIViewMode.Normal;
 		_appState.lockWidgets = false;
 
 		ButtonWidget.ResetTouchInProcess();
@@ -648,7 +648,7 @@ public class Start123Beldero : BaseBehavior<FullInspector.FullSerializerSerializ
 				}));
 			}
 
-			_appState.uiViewMode = MageAppUIViewMode.Base;
+			_appState.uiViewMode = MageAppUIViewMode.Normal;
 
 		} else if (SCENARIO_UP.transform.childCount > 0) {
 			// The UI returns only when no scenario is playing and ifNext is below 1 or above

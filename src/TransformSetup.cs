@@ -72,7 +72,7 @@ public class TransformSetup : BaseBehavior<FullSerializerSerializer> {
 
 	public void SetTransform(){
 		// Aspects that are absent from a dictionary leave that part of the transform unchanged.
-		var aspect = MgCommonUtils_stable.GetAspectRatio(Camera.main);
+		var aspect = MgCommonUtils.GetAspectRatio(Camera.main);
 		if (dictionaryPosition.ContainsKey(aspect)){
 			var vec = dictionaryPosition[aspect];
 			gameObject.transform.localPosition = new Vector3(vec.x, vec.y, vec.z);

@@ -400,7 +400,7 @@ namespace RENNOVIA.Services.CrossPromotion {
             // On pause the elapsed time is saved, and on resume the start time is reset, so
             // background time is not counted.
             if (pause) {
-                _savedTime = Time.realtimeSinceStartup - _startTime;
+                _savedTime += Time.realtimeSinceStartup - _startTime;
             } else {
                 _startTime = Time.realtimeSinceStartup;
             }

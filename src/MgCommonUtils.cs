@@ -6,7 +6,7 @@ using Screen = UnityEngine.Screen;
 /// <summary>
 /// Функции общего назначения
 /// </summary>
-public static class MgCommonUtils_stable
+public static class MgCommonUtils
 {
 	/// <summary>
 	/// Кол-во коэффициентов масштабирования в приложении

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// One live instance of T per process: instance finds it in the scene or creates a GameObject holding
+/// it, kept across scene loads. A second copy destroys itself on Awake.
+/// </summary>
+public class GlobalSingletonBehaviour<T> : MonoBehaviour where T : GlobalSingletonBehaviour<T>
+{
+    public static T _instance;
+
+    public static T instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<T>();
+                if (_instance == null)
+                {
+                    new GameObject(typeof(T).Name).AddComponent<T>();
+                }
+            }
+            return _instance;
+        }
+    }
+
+    void Awake()
+    {
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = (T)this;
+        DontDestroyOnLoad(gameObject);
+        DoAwake();
+    }
+
+    void OnDestroy()
+    {
+        if (_instance == this)
+        {
+            DoDestroy();
+            _instance = null;
+        }
+    }
+
+    protected virtual void DoAwake() { }
+
+    protected virtual void DoDestroy() { }
+}

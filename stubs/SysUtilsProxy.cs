@@ -1,0 +1,22 @@
+// Stand-in for the native system-utilities plug-in (device queries): answers as an editor device that is
+// not a TV, has no Android API level and has no other app installed; each query is logged.
+using UnityEngine;
+
+public static class SysUtilsProxy
+{
+    public static bool isTV { get { return false; } }
+
+    public static int apiLevel { get { return 0; } }
+
+    public static bool AppIsInstalled(string appUri)
+    {
+        Debug.Log("SysUtilsProxy.AppIsInstalled " + appUri + ": no");
+        return false;
+    }
+
+    /// <summary>No other app is installed, so there is none to open; the request is logged.</summary>
+    public static void OpenApp(string appUri, bool finishCurrent = true)
+    {
+        Debug.Log("SysUtilsProxy.OpenApp " + appUri + " (finishCurrent " + finishCurrent + "): not installed, nothing opened");
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for the Unity engine's legacy Animation: clips "play" for their length on the frame clock.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; } = true;
+    }
+
+    public class AnimationState
+    {
+        internal bool playing;
+        public AnimationClip clip { get; internal set; }
+        public string name { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float time { get; set; }
+        public float length { get { return clip.length; } }
+        public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
+        public float normalizedSpeed { get { return length > 0 ? speed / length : 0; } set { speed = value * length; } }
+        public WrapMode wrapMode { get; set; }
+        public bool enabled { get { return playing; } set { playing = value; } }
+        public float weight { get; set; } = 1f;
+        public int layer { get; set; }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        readonly List<AnimationState> _states = new List<AnimationState>();
+        AnimationClip _clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+        public bool animatePhysics;
+        public AnimationCullingType cullingType;
+
+        public AnimationClip clip { get { return _clip; } set { _clip = value; if (value != null && GetState(value.name) == null) AddClip(value, value.name); } }
+        public bool isPlaying { get { return _states.Any(s => s.playing); } }
+        public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.playing; }
+        public AnimationState this[string name] { get { return GetState(name); } }
+        public int GetClipCount() { return _states.Count; }
+        public AnimationClip GetClip(string name) { return GetState(name)?.clip; }
+        public IEnumerator GetEnumerator() { return _states.ToList().GetEnumerator(); }
+        AnimationState GetState(string name) { return _states.FirstOrDefault(s => s.name == name); }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            _states.RemoveAll(s => s.name == newName);
+            _states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
+        }
+        public void RemoveClip(string clipName) { _states.RemoveAll(s => s.name == clipName); }
+
+        public bool Play() { return _clip != null && Play(_clip.name); }
+        public bool Play(PlayMode mode) { return Play(); }
+        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
+        public bool Play(string animation, PlayMode mode)
+        {
+            AnimationState s = GetState(animation);
+            if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
+            foreach (AnimationState other in _states) if (other != s) { other.playing = false; }
+            if (!s.playing) s.time = s.speed < 0 && s.time <= 0 ? s.length : s.time;
+            s.playing = true;
+            return true;
+        }
+        public void CrossFade(string animation) { Play(animation); }
+        public void CrossFade(string animation, float fadeLength) { Play(animation); }
+        public void Stop() { foreach (AnimationState s in _states) { s.playing = false; s.time = 0; } }
+        public void Stop(string name) { AnimationState s = GetState(name); if (s != null) { s.playing = false; s.time = 0; } }
+        public void Rewind() { foreach (AnimationState s in _states) s.time = 0; }
+        public void Rewind(string name) { AnimationState s = GetState(name); if (s != null) s.time = 0; }
+        public void Sample() { }
+
+        void OnEnable() { if (playAutomatically && _clip != null && !isPlaying) Play(); }
+
+        void Update()
+        {
+            foreach (AnimationState s in _states.Where(s => s.playing).ToList())
+            {
+                s.time += Time.deltaTime * s.speed;
+                WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+                float len = s.length;
+                bool past = s.speed >= 0 ? s.time >= len : s.time <= 0;
+                if (!past) continue;
+                if (mode == WrapMode.Loop && len > 0) s.time = ((s.time % len) + len) % len;
+                else if (mode == WrapMode.PingPong && len > 0) { s.speed = -s.speed; s.time = s.time >= len ? 2 * len - s.time : -s.time; }
+                else if (mode == WrapMode.ClampForever) s.time = Mathf.Clamp(s.time, 0, len);
+                else { s.playing = false; s.time = 0; }
+            }
+        }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        [SerializeField] Material m_Material;
+        bool _ownMaterial;
+        /// <summary>The renderer's own copy of its material, made on first use (a default material if it has none).</summary>
+        public Material material
+        {
+            get { if (!_ownMaterial) { m_Material = m_Material == null ? new Material() : new Material(m_Material); _ownMaterial = true; } return m_Material; }
+            set { m_Material = value; _ownMaterial = true; }
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+    }
+}
