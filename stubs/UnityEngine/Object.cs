@@ -18,7 +18,17 @@ namespace UnityEngine
         internal bool _destroyed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public HideFlags hideFlags { get; set; }
+        HideFlags _hideFlags;
+        /// <summary>Prefab assets (loaded, not instantiated) read as NotEditable, so scene searches skip them.</summary>
+        public HideFlags hideFlags
+        {
+            get
+            {
+                GameObject go = this as GameObject ?? (this as Component)?.gameObject;
+                return go != null && go._isAsset ? _hideFlags | HideFlags.NotEditable : _hideFlags;
+            }
+            set { _hideFlags = value; }
+        }
         public int GetInstanceID() { return _id; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && _destroyed); }
@@ -134,7 +144,7 @@ namespace UnityEngine
             map[source.transform] = go.transform;
             go.tag = source.tag;
             go.layer = source.layer;
-            go.hideFlags = source.hideFlags;
+            go.hideFlags = source._hideFlags;
             go.SetActive(source.activeSelf);
             foreach (Component c in source.components)
             {
