@@ -17,7 +17,7 @@ public class GlobalSingletonBehaviour<T> : MonoBehaviour where T : GlobalSinglet
                 _instance = FindObjectOfType<T>();
                 if (_instance == null)
                 {
-                    new GameObject(typeof(T).Name).AddComponent<T>();
+                    _instance = new GameObject(typeof(T).Name).AddComponent<T>();
                 }
             }
             return _instance;
