@@ -58,8 +58,8 @@ public static partial class ScenarioStages
 			}
 			
 			this.anim_name = ArgAt(args, 0);
-			// "L=n" sets the number of passes, 1 by default; negative values become 0, and then
-			// the loop countdown never reaches 0 in Update.
+			// "L=n" sets the number of passes, 1 by default; 0 and negative values give one pass,
+			// as the countdown in Update only decrements while positive.
 			this.loops = Mathf.Max(FindIntArg(args, "L", 1), 0);
 			this.speed_arg = FindArg(args, "S");
 			this.time_arg = FindArg(args, "T");
@@ -208,7 +208,7 @@ public static partial class ScenarioStages
 			
 			float sound_volume = ParseFloatDefault(this.sound_volume_arg, 1f);
 			if (align_sound)
-				Audio.PlaySound(this.anim_name, sound_volume, max_length, true, false, null, this.sound_group);
+				Audio.PlaySound(this.anim_name, sound_volume, 1f / max_length, true, false, null, this.sound_group);
 			else
 				Audio.PlaySound(this.anim_name, sound_volume, 1f, false, false, null, this.sound_group);
 		}

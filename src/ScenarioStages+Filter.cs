@@ -35,7 +35,7 @@ public static partial class ScenarioStages
 					if (layers == null)
 						layers = new LayerMask();
 					for (int i = 0; i < layers_arr.Length; i++)
-						layers |= LayerMask.NameToLayer(layers_arr[i]);
+						layers |= LayerMask.GetMask(layers_arr[i]);
 				}
 				else if (arg.StartsWith("children="))
 				{

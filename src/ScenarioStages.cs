@@ -51,14 +51,14 @@ public static partial class ScenarioStages
 	}
 
 	/// <summary>
-	/// Returns null when the type has no non-public static method of that name or its signature
+	/// Returns null when the type has no static method of that name or its signature
 	/// does not fit the delegate; the false argument makes binding failure return null instead of
 	/// throwing.
 	/// </summary>
 	static dlgT _GetStaticDelegate<dlgT>(Type t, string name) where dlgT : class
 	{
 		const System.Reflection.BindingFlags
-			nonPublic_static = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			nonPublic_static = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
 		MethodInfo mi = t.GetMethod(name, nonPublic_static);
 		if (mi == null)
 			return null;
@@ -88,7 +88,7 @@ public static partial class ScenarioStages
 
 			// выделяем информацию о совместимости команды со сценариями
 			StageInfo.StageCreator fac_fun = _GetStaticDelegate<StageInfo.StageCreator>(type, "Create");
-			// A Stage subclass without a non-public static Create(Stage, ScenarioEntry) is never
+			// A Stage subclass without a static Create(Stage, ScenarioEntry) is never
 			// registered, even if it carries Stage attributes.
 			if (fac_fun == null)
 				continue; // Если команда не предназначена для сценариев, то пропускаем ее

@@ -188,8 +188,7 @@ public class AudioController : MonoBehaviourSingleton<AudioController>
 			// An inactive fade leaves the volume untouched and reports the owner as still alive.
 			if( !active ) return true;
 
-			// A zero (or near-zero) duration skips interpolation and finishes at once, without
-			// ever writing volume_end into the volume.
+			// A zero (or near-zero) duration skips interpolation and sets volume_end at once.
 			if( duration > float.Epsilon ){
 				// Example: time_start 2, duration 4, now 3 gives t = 0.25, so volume = start +
 				// 0.25*(end-start).
@@ -198,6 +197,8 @@ public class AudioController : MonoBehaviourSingleton<AudioController>
 				volume = Mathf.Lerp( volume_start, volume_end, time ); 
 
 				if( time < 1f ) return true;
+			}else{
+				volume = volume_end;
 			}
 
 			active = false;
@@ -502,8 +503,8 @@ public class AudioController : MonoBehaviourSingleton<AudioController>
 			_sounds.Clear();
 		}
 
-		// fade master volume of all sounds in the group
-		public void FadeAll( float duration, float volume )
+		// fade master volume of all sounds in the group (by default out, then they are destroyed)
+		public void FadeAll( float duration, float volume = -1f )
 		{
 			for( int i = 0; i < _sounds.Count; i++ ) _sounds[i].Fade( duration, volume );
 		}

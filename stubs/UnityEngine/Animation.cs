@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's legacy Animation: clips "play" for their length on the frame clock.
+// Stand-in for the Unity engine's legacy Animation: clips "play" for their length on the frame clock; the Animator's
+// settings only (nothing is animated through it).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,6 +96,24 @@ namespace UnityEngine
                 else { s.playing = false; s.time = 0; }
             }
         }
+    }
+
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public class Avatar : Object { }
+
+    public class Animator : Behaviour
+    {
+        public AnimatorUpdateMode updateMode { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public bool applyRootMotion { get; set; }
+        public bool fireEvents { get; set; } = true;
+        public Avatar avatar { get; set; }
+        public Vector3 bodyPosition { get; set; }
+        public Quaternion bodyRotation { get; set; } = Quaternion.identity;
+        public Vector3 rootPosition { get; set; }
+        public Quaternion rootRotation { get; set; } = Quaternion.identity;
+        public float speed { get; set; } = 1f;
     }
 
     public class Renderer : Component
