@@ -1,3 +1,4 @@
+using Beldero.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -176,5 +177,133 @@ setactive 0 @Group
         Assert.False(inUI.activeSelf);
         Assert.True(inDefault.activeSelf);
         Assert.True(group.gameObject.activeSelf);
+    }
+
+    static GameObject Dog()
+    {
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        var root = new GameObject("DogRoot");
+        var dog = new GameObject("Dog");
+        dog.transform.parent = root.transform;
+        dog.transform.localPosition = new Vector3(1, 0, 0);
+        dog.AddComponent<Animation>().AddClip(new AnimationClip { name = "Jump", length = 2f }, "Jump");
+        return dog;
+    }
+
+    [Fact]
+    public void AnimationBlocksForItsPassesAndSoundsAlongAtTheSameRate()
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        GameObject dog = Dog();
+        Scenario.Play(@"
+anim0p Jump @Dog
+[a] := 1
+animspeed 2
+anim Jump L=2 @Dog
+[b] := 1
+anim Jump T=4 async @Dog
+", dog);
+        EngineLoop.Frame();
+        Assert.Equal(new Vector3(1, 0, 0), dog.transform.parent.position);
+        Assert.Equal(Vector3.zero, dog.transform.localPosition);
+        // The 0.5 s sound is stretched over the 2 s pass.
+        Assert.Equal(0.25f, Audio.FindSound("Jump").pitch, 3);
+
+        EngineLoop.RunSeconds(1.9f);
+        Assert.Null(Scenario.Var("[a]"));
+        EngineLoop.RunSeconds(0.2f);
+        Assert.Equal("1", Scenario.Var("[a]"));
+        EngineLoop.RunSeconds(1.8f);
+        Assert.Null(Scenario.Var("[b]"));
+        EngineLoop.RunSeconds(0.2f);
+        Assert.Equal("1", Scenario.Var("[b]"));
+        Assert.Equal(0.5f, dog.GetComponent<Animation>()["Jump"].speed, 3);
+    }
+
+    [Fact]
+    public void SoundsVoicesFadesAndVolumes()
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        Dog();
+        var beep = new AudioClip { name = "Beep", length = 1f };
+        Scenario.Play(@"
+sound V=0.5 @Beep
+soundvolume 0.4
+voice HELLO
+wait 0.1
+voice HELLO
+soundfade Beep 0
+sound sync=1 @Beep
+[synced] := 1
+mastervolume 0.8
+", beep);
+        EngineLoop.Frame();
+        Assert.Equal(0.2f, Audio.FindSound("Beep").source.volume, 3);
+        Assert.Equal(1.5f, Audio.FindSound("HELLO").length);
+
+        // The second voice fades the first one out; a fade of no duration sets its volume at once.
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(1, AudioController.GetGroup(Audio.GroupName_Voice).SoundsCount);
+        Assert.Equal(0f, Audio.FindSound("Beep").volume);
+        Assert.Null(Scenario.Var("[synced]"));
+        EngineLoop.RunSeconds(0.8f);
+        Assert.Equal("1", Scenario.Var("[synced]"));
+        Assert.Equal(0.8f, AudioListener.volume);
+    }
+
+    [Fact]
+    public void SystemCommandsMessagesAndErrors()
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        var dog = new GameObject("Dog");
+        Material made = RuntimeAssets.MarkGC(new Material());
+        string heard = null;
+        Object poked = null;
+        int ended = 0;
+        Callback<string, string> ping = (a, b) => heard = a + b;
+        Callback<string, Object> poke = (a, o) => poked = o;
+        Callback end = () => ended++;
+        Messenger.AddListener("Ping", ping);
+        Messenger.AddListener("Poke", poke);
+        Messenger.AddListener("Scenario_End", end);
+        ScenarioPlayer player = Scenario.Play(@"
+timescale 0.5
+fixedstep 0.01
+gccollect
+print hello world
+broadcast Ping a b
+!! Poke x @Dog
+getscenario sc
+throw_error boom
+syncto realtime
+end
+", dog);
+        string log = Engine.Output(() => EngineLoop.Frame());
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.Equal(0.01f, Time.fixedDeltaTime);
+        Assert.True(made == null);
+        Assert.Contains("hello world", log);
+        Assert.Equal("ab", heard);
+        Assert.Same(dog, poked);
+        Assert.Same(player.gameObject, ScenarioPlayer.GetObjVar("sc", null, true));
+        Assert.Contains("boom", log);
+        Assert.Equal(0, ended);
+
+        // The line after the error runs in the next frame.
+        EngineLoop.Frame();
+        Assert.Equal(1, ended);
+        Assert.Equal(Time.realtimeSinceStartup.ToString(), Scenario.Var("[Time.time]"));
+        ScenarioPlayer.SyncTimeRealtime = false;
+        Messenger.RemoveListener("Ping", ping);
+        Messenger.RemoveListener("Poke", poke);
+        Messenger.RemoveListener("Scenario_End", end);
+
+        EngineLoop.RegisterScene(1, "Next", () => { });
+        EngineLoop.LoadSceneNow(1);
+        Assert.Equal(1f, Time.timeScale);
     }
 }
