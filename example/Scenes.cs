@@ -38,5 +38,35 @@ static class Scenes
         MainCamera();
         AppState appState = AppState.instance;
         Debug.Log("Main scene: language " + appState.currentLangStr + ", view mode " + appState.uiViewMode);
+        BuildScenario();
+    }
+
+    /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
+    static void BuildScenario()
+    {
+        var sun = new GameObject("Sun");
+        sun.AddComponent<Animation>().AddClip(new AnimationClip { name = "Jump", length = 0.6f }, "Jump");
+        var player = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        player.PrintTrace = true;
+        player.scenario = Line("",
+            Line("[name] := Sun"),
+            Line("[jumps] := 1 + 1"),
+            Line("anim Jump L=[jumps]", sun),
+            Line("voice HELLO"),
+            Line("wait 0.5"),
+            Line("print [name] jumped [jumps] times"),
+            Line("broadcast ClickPers 1"));
+    }
+
+    static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
+    {
+        var entry = new ScenarioEntry { val_data = text };
+        entry.subentries.AddRange(lines);
+        return entry;
+    }
+
+    static ScenarioEntry Line(string text, Object obj)
+    {
+        return new ScenarioEntry { val_data = text, obj_data = obj };
     }
 }
