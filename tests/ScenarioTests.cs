@@ -10,6 +10,8 @@ public class ScenarioTests
         Engine.Fresh();
         ScenarioPlayer.global_vars.Clear();
         Scenario.Play(@"
+[q] := ""quoted""
+[bc] := 1 (a comment)
 [n] := 0
 nested 3
   [n] := [n] + 1
@@ -31,7 +33,7 @@ nested
     ^
   [stopped] := no
 [stopped] := no
-");
+").UseBracketComments = true;
         // A label is looked for forward, then (loop) from the top again, entering nested blocks on the way.
         Scenario.Play(@"
 [t] := 0
@@ -44,6 +46,8 @@ goto skip
 skip [g] := good
 ");
         EngineLoop.RunSeconds(0.2f);
+        Assert.Null(Scenario.Var("[q]"));
+        Assert.Equal("1", Scenario.Var("[bc]"));
         Assert.Equal("6", Scenario.Var("[n]"));
         Assert.Equal("yes", Scenario.Var("[eq]"));
         Assert.Null(Scenario.Var("[texteq]"));
@@ -187,7 +191,9 @@ setactive 0 @Group
         var dog = new GameObject("Dog");
         dog.transform.parent = root.transform;
         dog.transform.localPosition = new Vector3(1, 0, 0);
-        dog.AddComponent<Animation>().AddClip(new AnimationClip { name = "Jump", length = 2f }, "Jump");
+        var animation = dog.AddComponent<Animation>();
+        animation.AddClip(new AnimationClip { name = "Jump", length = 2f }, "Jump");
+        animation.AddClip(new AnimationClip { name = "Jump_ipad", length = 2f }, "Jump_ipad");
         return dog;
     }
 
@@ -204,6 +210,7 @@ animspeed 2
 anim Jump L=2 @Dog
 [b] := 1
 anim Jump T=4 async @Dog
+animdev Jump async @Dog
 ", dog);
         EngineLoop.Frame();
         Assert.Equal(new Vector3(1, 0, 0), dog.transform.parent.position);
@@ -220,6 +227,8 @@ anim Jump T=4 async @Dog
         EngineLoop.RunSeconds(0.2f);
         Assert.Equal("1", Scenario.Var("[b]"));
         Assert.Equal(0.5f, dog.GetComponent<Animation>()["Jump"].speed, 3);
+        // The screen is 4:3, so animdev plays the _ipad clip.
+        Assert.True(dog.GetComponent<Animation>().IsPlaying("Jump_ipad"));
     }
 
     [Fact]
@@ -238,6 +247,7 @@ voice HELLO
 soundfade Beep 0
 sound sync=1 @Beep
 [synced] := 1
+soundstop HELLO
 mastervolume 0.8
 ", beep);
         EngineLoop.Frame();
@@ -251,6 +261,7 @@ mastervolume 0.8
         Assert.Null(Scenario.Var("[synced]"));
         EngineLoop.RunSeconds(0.8f);
         Assert.Equal("1", Scenario.Var("[synced]"));
+        Assert.Null(Audio.FindSound("HELLO"));
         Assert.Equal(0.8f, AudioListener.volume);
     }
 
