@@ -6,11 +6,13 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
-/// An optional input file gives what the device would, one line each: `wait SECONDS`.
+/// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
+/// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left).
 /// </summary>
 static class Program
 {
     const float FrameTime = 1f / 60f;
+    const int DragFrames = 10;
 
     static int Main(string[] args)
     {
@@ -23,10 +25,26 @@ static class Program
         {
             string[] words = raw.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            float[] n = new float[words.Length - 1];
+            for (int i = 1; i < words.Length && words[0] != "key"; i++) n[i - 1] = float.Parse(words[i], CultureInfo.InvariantCulture);
+            if (words[0] != "wait") Console.WriteLine("[{0:0.00}s] input: {1}", Time.time, raw.Trim());
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture), FrameTime);
+                    EngineLoop.RunSeconds(n[0], FrameTime);
+                    break;
+                case "tap":
+                    Touch(new Vector2(n[0], n[1]), new Vector2(n[0], n[1]), 0);
+                    break;
+                case "drag":
+                    Touch(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), DragFrames);
+                    break;
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
+                    Input.SetKey(key, true);
+                    EngineLoop.Frame(FrameTime);
+                    Input.SetKey(key, false);
+                    EngineLoop.Frame(FrameTime);
                     break;
                 default:
                     Console.Error.WriteLine("unknown input line: " + raw);
@@ -35,5 +53,19 @@ static class Program
         }
         EngineLoop.Quit();
         return 0;
+    }
+
+    /// <summary>A finger down at from, moved to to over the given frames, then lifted.</summary>
+    static void Touch(Vector2 from, Vector2 to, int moves)
+    {
+        Input.SetTouch(0, from);
+        EngineLoop.Frame(FrameTime);
+        for (int i = 1; i <= moves; i++)
+        {
+            Input.SetTouch(0, Vector2.Lerp(from, to, (float)i / moves));
+            EngineLoop.Frame(FrameTime);
+        }
+        Input.ReleaseTouch(0);
+        EngineLoop.Frame(FrameTime);
     }
 }

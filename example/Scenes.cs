@@ -33,10 +33,19 @@ static class Scenes
         logo.AddComponent<LoadScene>();
     }
 
+    /// <summary>Where the main scene's button is: screen point (742, 230) on the 1024x768 screen.</summary>
+    public static readonly Vector3 ButtonPosition = new Vector3(3f, -2f, 0f);
+
     static void BuildMain()
     {
         MainCamera();
         AppState appState = AppState.instance;
         Debug.Log("Main scene: language " + appState.currentLangStr + ", view mode " + appState.uiViewMode);
+        new GameObject("InputMT").AddComponent<InputMT>();
+
+        var button = new GameObject("Button");
+        button.transform.position = ButtonPosition;
+        button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
     }
 }

@@ -30,6 +30,16 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     public bool isShowDummyView { get { return (uiViewMode & MageAppUIViewMode.DummyView) != 0; } }
 
     /// <summary>
+    /// Set to stop the carousel (HScrollProxyWidget) from scrolling; closing a view clears it.
+    /// </summary>
+    public bool breakScroll { get; set; }
+
+    /// <summary>
+    /// The screen's aspect class, as the main camera shows it.
+    /// </summary>
+    public MageAppAspectRatio aspect { get { return MgCommonUtils.GetAspectRatio(Camera.main); } }
+
+    /// <summary>
     /// The scene the logo scene hands over to: the main scene from the settings.
     /// </summary>
     public int loadingSceneIndex { get { return AppSettings.instance.scene.mainIndex; } }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy Animation: clips "play" for their length on the frame clock.
+// Stand-in for the Unity engine's legacy Animation (clips "play" for their length on the frame clock) and Renderer.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,11 +111,7 @@ namespace UnityEngine
             get { if (!_ownMaterial) { m_Material = m_Material == null ? new Material() : new Material(m_Material); _ownMaterial = true; } return m_Material; }
             set { m_Material = value; _ownMaterial = true; }
         }
-    }
-
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        /// <summary>The world-space box the renderer draws in: a point at the object for a renderer of no geometry.</summary>
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 }

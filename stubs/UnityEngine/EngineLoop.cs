@@ -59,6 +59,7 @@ namespace UnityEngine
             _objects.Clear(); _routines.Clear(); _invokes.Clear(); _destroyQueue.Clear(); _deferred.Clear();
             _pendingScene = null; _deferDepth = 0; _fixedAccumulator = 0; activeSceneHandle = 0; activeSceneName = "";
             Time.Reset();
+            Input.Reset();
             BeforeFrame = null;
             SceneManager.ClearEvents();
         }
@@ -109,6 +110,7 @@ namespace UnityEngine
         {
             Time.Advance(seconds);
             BeforeFrame?.Invoke();
+            Input.BeginFrame();
             RunStarts();
             _fixedAccumulator += Time.deltaTime;
             while (_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
