@@ -102,6 +102,34 @@ public class TouchTests
         Assert.Equal(1, b[0]);
     }
 
+    class Answer : BaseSelectedButtonWidget
+    {
+        public int actions;
+        protected override void DoAction() { actions++; }
+    }
+
+    [Fact]
+    public void SelectedButtonIsTintedWhilePressedAndActsOnlyWhenReleasedOverIt()
+    {
+        Scene();
+        GameObject go = Box("Answer", 0, 0);
+        go.AddComponent<Renderer>();
+        var answer = go.AddComponent<Answer>();
+        Material tint = go.GetComponent<Renderer>().material;
+        EngineLoop.RunSeconds(0.1f);
+
+        Input.SetTouch(0, At(0, 0));
+        EngineLoop.Frame();
+        Assert.Equal(answer.selectingColor, tint.color);
+        Touch(At(0, 0), At(3, 0), 5);
+        Assert.Equal(Color.white, tint.color);
+        Assert.Equal(0, answer.actions);
+
+        Touch(At(0, 0), At(0, 0));
+        Assert.Equal(1, answer.actions);
+        Assert.Equal(Color.white, tint.color);
+    }
+
     [Fact]
     public void ArrowKeysMoveTheMenuSelectionAndSubmitPressesTheSelectedButton()
     {

@@ -20,9 +20,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
         public float pressure { get; set; }
@@ -57,8 +54,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         /// <summary>When on (Unity's default), the first touch also shows as the mouse: its position and button 0.</summary>
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return true; } }
 
         // The host's side: the state of the device from the next frame on.
         public static void SetMousePosition(Vector3 position) { _fedMouse = position; }
@@ -83,19 +78,18 @@ namespace UnityEngine
                 Vector2 last;
                 bool held = _lastTouches.TryGetValue(fed.Key, out last);
                 TouchPhase phase = !held ? TouchPhase.Began : last != fed.Value ? TouchPhase.Moved : TouchPhase.Stationary;
-                touches.Add(NewTouch(fed.Key, fed.Value, held ? fed.Value - last : Vector2.zero, phase));
+                touches.Add(NewTouch(fed.Key, fed.Value, phase));
             }
             foreach (KeyValuePair<int, Vector2> gone in _lastTouches.Where(t => !_fedTouches.ContainsKey(t.Key)).OrderBy(t => t.Key))
-                touches.Add(NewTouch(gone.Key, gone.Value, Vector2.zero, TouchPhase.Ended));
+                touches.Add(NewTouch(gone.Key, gone.Value, TouchPhase.Ended));
             _lastTouches.Clear();
             foreach (KeyValuePair<int, Vector2> fed in _fedTouches) _lastTouches[fed.Key] = fed.Value;
             _touches = touches.OrderBy(t => t.fingerId).ToArray();
         }
 
-        static Touch NewTouch(int id, Vector2 position, Vector2 delta, TouchPhase phase)
+        static Touch NewTouch(int id, Vector2 position, TouchPhase phase)
         {
-            return new Touch { fingerId = id, position = position, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = phase,
-                type = TouchType.Direct, pressure = 1f, altitudeAngle = Mathf.PI / 2, azimuthAngle = 0f };
+            return new Touch { fingerId = id, position = position, phase = phase, type = TouchType.Direct, pressure = 1f, altitudeAngle = Mathf.PI / 2 };
         }
 
         /// <summary>Forgets all input, fed and current (a fresh engine).</summary>
@@ -146,7 +140,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return !_keys.Contains(key) && _lastKeys.Contains(key); }
 
         public static bool anyKey { get { return _keys.Count > 0 || Enumerable.Range(0, 3).Any(GetMouseButton); } }
-        public static bool anyKeyDown { get { return _keys.Any(k => !_lastKeys.Contains(k)) || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
 
         /// <summary>-1, 0 or 1 from the axis keys held (keys move an axis without smoothing here).</summary>
         public static float GetAxisRaw(string axisName)
@@ -159,9 +152,9 @@ namespace UnityEngine
         }
         public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
-        public static bool GetButton(string buttonName) { return GetAxisRaw(buttonName) != 0f; }
         public static bool GetButtonDown(string buttonName) { return Keys(buttonName).Any(GetKeyDown); }
-        public static bool GetButtonUp(string buttonName) { return Keys(buttonName).Any(GetKeyUp) && !GetButton(buttonName); }
+        /// <summary>A key of the button let go, none held.</summary>
+        public static bool GetButtonUp(string buttonName) { return Keys(buttonName).Any(GetKeyUp) && !Keys(buttonName).Any(GetKey); }
 
         static IEnumerable<KeyCode> Keys(string name)
         {
