@@ -25,22 +25,21 @@ static class Program
         {
             string[] words = raw.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
-            float[] n = new float[words.Length - 1];
-            for (int i = 1; i < words.Length && words[0] != "key"; i++) n[i - 1] = float.Parse(words[i], CultureInfo.InvariantCulture);
+            Func<int, float> n = i => float.Parse(words[i + 1], CultureInfo.InvariantCulture);
+            KeyCode key;
             if (words[0] != "wait") Console.WriteLine("[{0:0.00}s] input: {1}", Time.time, raw.Trim());
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.RunSeconds(n[0], FrameTime);
+                    EngineLoop.RunSeconds(n(0), FrameTime);
                     break;
                 case "tap":
-                    Touch(new Vector2(n[0], n[1]), new Vector2(n[0], n[1]), 0);
+                    Touch(new Vector2(n(0), n(1)), new Vector2(n(0), n(1)), 0);
                     break;
                 case "drag":
-                    Touch(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), DragFrames);
+                    Touch(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)), DragFrames);
                     break;
-                case "key":
-                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
+                case "key" when Enum.TryParse(words[1], out key):
                     Input.SetKey(key, true);
                     EngineLoop.Frame(FrameTime);
                     Input.SetKey(key, false);

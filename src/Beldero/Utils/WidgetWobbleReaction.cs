@@ -4,7 +4,7 @@ namespace Beldero.Utils
 {
     /// <summary>
     /// A sprite GUI widget's wobble when triggered (TouchEffectParameters.WobbleReaction), around its rest
-    /// scale: its starting scale times ExtraScale. A Locked widget does not wobble.
+    /// scale: its scale at Start times ExtraScale. A Locked widget does not wobble.
     /// </summary>
     public class WidgetWobbleReaction : MonoBehaviour
     {
@@ -17,7 +17,7 @@ namespace Beldero.Utils
         public Vector2 ExtraScale { get; set; } = Vector2.one;
         public bool Locked { get; set; }
 
-        void Awake()
+        void Start()
         {
             _scale = transform.localScale;
         }
