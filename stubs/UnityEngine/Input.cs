@@ -135,6 +135,13 @@ namespace UnityEngine
             return !_buttons[button] && _lastButtons[button] || button == 0 && SimulatedFrom(_touches, out t) && t.phase == TouchPhase.Ended;
         }
 
+        /// <summary>This frame's key and button presses and releases are spent: nothing else sees them.</summary>
+        public static void ResetInputAxes()
+        {
+            _lastKeys = new HashSet<KeyCode>(_keys);
+            for (int i = 0; i < 3; i++) _lastButtons[i] = _buttons[i];
+        }
+
         public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key) && !_lastKeys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !_keys.Contains(key) && _lastKeys.Contains(key); }
