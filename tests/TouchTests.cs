@@ -288,4 +288,57 @@ public class TouchTests
         Input.ReleaseTouch(0);
         EngineLoop.RunSeconds(1f);
     }
+
+    static GameObject SpriteAt(string name, float x, float y, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent;
+        go.transform.position = new Vector3(x, y, 0);
+        go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+        return go;
+    }
+
+    [Fact]
+    public void TouchSetsItsVariableOnlyOnTheFrameTheObjectIsPressed()
+    {
+        Scene();
+        GameObject sun = SpriteAt("Sun", 2, 0);
+        Scenario.Play("nested -1\n  touch var=hit @Sun", sun);
+        EngineLoop.RunSeconds(0.1f);
+
+        var seen = new List<bool>();
+        Input.SetTouch(0, At(2, 0));
+        for (int i = 0; i < 3; i++) { EngineLoop.Frame(); seen.Add(ScenarioPlayer.GetBoolVar("hit", false, true)); }
+        Input.ReleaseTouch(0);
+        EngineLoop.Frame();
+        Input.SetTouch(0, At(0, 0));
+        EngineLoop.Frame();
+        seen.Add(ScenarioPlayer.GetBoolVar("hit", false, true));
+
+        Assert.Equal(new[] { true, false, false, false }, seen);
+    }
+
+    [Fact]
+    public void PressbtnPressesASpriteWidgetAndSetmousebtnReleasesTheEmulatedButton()
+    {
+        Scene();
+        var gui = new GameObject("GUI").AddComponent<SpriteGUIController>();
+        GameObject pencil = SpriteAt("pencil", 3, 3, gui.transform);
+        pencil.AddComponent<SpriteGUIWidget>();
+        pencil.AddComponent<WidgetWobbleReaction>();
+        MouseEmulator mouse = MonoBehaviourSingleton<MouseEmulator>.Instance;
+        Scenario.Play("wait 0.1\npressbtn @pencil", pencil);
+        EngineLoop.RunSeconds(0.2f);
+        Assert.NotEqual(pencil.transform.localScale.x, pencil.transform.localScale.y);
+        Assert.True(mouse.UserInput);
+
+        Input.SetTouch(0, At(-3, -3));
+        EngineLoop.Frame();
+        Assert.True(mouse.GetButtonDown(MouseButton.Left));
+        Scenario.Play("setmousebtn 0 0");
+        EngineLoop.Frame();
+        Assert.False(mouse.GetButtonDown(MouseButton.Left));
+        EngineLoop.Frame();
+        Assert.True(mouse.GetButtonDown(MouseButton.Left));
+    }
 }
