@@ -459,7 +459,6 @@ public class HScrollProxyWidget : MonoBehaviour
                     _appState.isShowDummyView ||
                     _appState.breakScroll ||
                     ButtonWidget.countTouchInProcess > 0 ||
-                    ButtonWidget.countTouchInProcess > 0 ||
                     !gameObject.activeSelf;
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Beldero.Utils;
 using UnityEngine;
 
 public static class MgUnityExtension
@@ -101,8 +102,7 @@ public static class MgUnityExtension
     /// </summary>
     public static string GetFullName(this GameObject go)
     {
-        Transform parent = go.transform.parent;
-        return parent == null ? go.name : GetFullName(parent.gameObject) + "/" + go.name;
+        return go.transform.HierarchyPath();
     }
 
     /// <summary>

@@ -174,12 +174,18 @@ namespace UnityEngine
             _routines.RemoveAll(r => r.owner == (object)c);
         }
 
-        internal static void ActiveChanged(GameObject go, bool wasActive)
+        /// <summary>
+        /// Makes a change that may activate or deactivate part of go's hierarchy (SetActive, SetParent):
+        /// components active before and not after get OnDisable, those active after and not before get
+        /// Awake/OnEnable.
+        /// </summary>
+        internal static void ChangeActive(GameObject go, Action change)
         {
-            bool now = go.activeInHierarchy;
-            if (now == wasActive || go._isAsset) return;
+            var before = new HashSet<Component>(Behaviours(go, true).Where(c => c.gameObject.activeInHierarchy));
+            change();
+            foreach (Component c in before) if (!c.gameObject.activeInHierarchy) Deactivated(c);
             foreach (Component c in Behaviours(go, true).ToList())
-                if (c.gameObject.activeInHierarchy == now) { if (now) Activated(c); else Deactivated(c); }
+                if (c.gameObject.activeInHierarchy && !before.Contains(c)) Activated(c);
         }
 
         static MethodInfo FindMethod(Type type, string name, int args)
@@ -339,7 +345,6 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
-            if (delay <= 0 && obj is Component c && c.gameObject != null && !(obj is Transform)) { _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time)); return; }
             _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 

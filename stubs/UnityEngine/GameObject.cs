@@ -54,14 +54,7 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (value == _activeSelf) return;
-            bool wasActive = activeInHierarchy;
-            var before = wasActive ? null : EngineLoop.Behaviours(this, true).ToList();
-            var goingOff = wasActive && !value ? EngineLoop.Behaviours(this, true).Where(c => c.gameObject.activeInHierarchy).ToList() : null;
-            _activeSelf = value;
-            if (goingOff != null)
-                foreach (Component c in goingOff) EngineLoop.Deactivated(c);
-            if (before != null && activeInHierarchy)
-                foreach (Component c in before) if (c.gameObject.activeInHierarchy) EngineLoop.Activated(c);
+            EngineLoop.ChangeActive(this, () => _activeSelf = value);
         }
 
         public bool CompareTag(string tag) { return this.tag == tag; }

@@ -29,18 +29,19 @@ namespace UnityEngine
         {
             if (p == _parent) return;
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
-            bool wasActive = gameObject.activeInHierarchy;
-            _parent?._children.Remove(this);
-            _parent = p;
-            p?._children.Add(this);
-            if (p != null) gameObject._sceneHandle = p.gameObject._sceneHandle;
-            if (worldPositionStays)
+            EngineLoop.ChangeActive(gameObject, () =>
             {
-                position = pos; rotation = rot;
-                Vector3 ps = _parent == null ? Vector3.one : _parent.lossyScale;
-                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
-            EngineLoop.ActiveChanged(gameObject, wasActive);
+                _parent?._children.Remove(this);
+                _parent = p;
+                p?._children.Add(this);
+                if (p != null) gameObject._sceneHandle = p.gameObject._sceneHandle;
+                if (worldPositionStays)
+                {
+                    position = pos; rotation = rot;
+                    Vector3 ps = _parent == null ? Vector3.one : _parent.lossyScale;
+                    localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                }
+            });
         }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
