@@ -1,7 +1,7 @@
 using System;
 using RESTClient;
 using UnityEngine;
-using UnityEngine.Networking;
+using OVH.StorageServices;
 
 namespace RENNOVIA.FileStorage
 {
@@ -17,9 +17,6 @@ namespace RENNOVIA.FileStorage
             SHELL,
             CROSS_PROMO
         }
-
-        private static string _ovhAccountKey;
-        private static string _ovhUrlKey;
 
         /// <summary>
         /// The service chosen in AppSettings.FileStorage for the set (the settings' defaults when
@@ -37,42 +34,18 @@ namespace RENNOVIA.FileStorage
         }
 
         /// <summary>
-        /// The base URL of the app's objects on the OVH storage: the remote settings' ovhUrl (else
-        /// the public OVH endpoint), then AUTH_&lt;account&gt;/U3D/, the account being the remote
-        /// settings' ovhAcc or else the brand's account. The same endpoint as
-        /// OVH.StorageServices.StorageServiceClient.PrimaryEndpoint, read again on each call.
-        /// </summary>
-        public static string GetOvhEndpoint()
-        {
-            if (string.IsNullOrEmpty(_ovhAccountKey)) { _ovhAccountKey = new RennoviaAnalyticsKey("ss", "ovhAcc").SetStore().ToString(); }
-            if (string.IsNullOrEmpty(_ovhUrlKey)) { _ovhUrlKey = new RennoviaAnalyticsKey("ss", "ovhUrl").SetStore().ToString(); }
-
-            string account = RemoteSettings.GetString(_ovhAccountKey, string.Empty);
-            if (string.IsNullOrEmpty(account))
-            {
-                account = PrjSettings.instance.brand == MageAppBrand.BELDERO ? "<OVH_BRAND_ACCOUNT_ID>" : "<OVH_ACCOUNT_ID>";
-            }
-
-            string url = RemoteSettings.GetString(_ovhUrlKey, string.Empty);
-            if (string.IsNullOrEmpty(url)) { url = "https://storage.de1.cloud.ovh.net/v1/"; }
-
-            return url + "AUTH_" + account + "/U3D/";
-        }
-
-        /// <summary>
         /// The file at resourcePath as text (RestResponse.Content).
         /// </summary>
         public static void GetTextBlob(LoadSet loadSet, Action<RestResponse> callback, string resourcePath)
         {
-            string url;
-            if (!TryGetUrl(loadSet, resourcePath, out url))
+            string error;
+            StorageServiceBase service = GetService(loadSet, out error);
+            if (service == null)
             {
-                callback(new RestResponse(true, 0, url, resourcePath, null));
+                callback(new RestResponse(true, 0, error, resourcePath, null));
                 return;
             }
-
-            RestRequest request = new RestRequest(url, Method.GET);
-            request.Send().completed += x => request.GetText(callback);
+            service.GetTextBlob(callback, resourcePath);
         }
 
         /// <summary>
@@ -82,32 +55,42 @@ namespace RENNOVIA.FileStorage
         /// </summary>
         public static void GetAssetBundle(LoadSet loadSet, Action<IRestResponse<AssetBundle>> callback, string resourcePath, Hash128 hash, uint crc)
         {
-            string url;
-            if (!TryGetUrl(loadSet, resourcePath, out url))
+            string error;
+            StorageServiceBase service = GetService(loadSet, out error);
+            if (service == null)
             {
-                callback(new RestResponse<AssetBundle>(true, 0, url, resourcePath, null, null, 0));
+                callback(new RestResponse<AssetBundle>(true, 0, error, resourcePath, null, null, 0));
                 return;
             }
-
-            RestRequest request = new RestRequest(UnityWebRequestAssetBundle.GetAssetBundle(url, hash, crc));
-            request.Send().completed += x => request.GetAssetBundle(callback);
+            service.GetAssetBundle(callback, resourcePath, hash, crc);
         }
 
         /// <summary>
-        /// The object's URL on the set's service; false, with the error in url, when the app has no
-        /// client for that service (only OVH is part of the app).
+        /// The request for the asset bundle at resourcePath, not sent yet (cached as GetAssetBundle
+        /// does); null when the app has no client for the set's service.
         /// </summary>
-        private static bool TryGetUrl(LoadSet loadSet, string resourcePath, out string url)
+        public static RestRequest GetAssetBundleRequest(LoadSet loadSet, string resourcePath, Hash128 hash, uint crc)
+        {
+            string error;
+            StorageServiceBase service = GetService(loadSet, out error);
+            return service != null ? service.GetAssetBundleRequest(resourcePath, hash, crc) : null;
+        }
+
+        /// <summary>
+        /// The set's storage service; null, with the error in error, when the app has no client
+        /// for that service (only OVH is part of the app).
+        /// </summary>
+        private static StorageServiceBase GetService(LoadSet loadSet, out string error)
         {
             MageAppStorageServices storage = GetStorageType(loadSet);
             if (storage != MageAppStorageServices.OVH)
             {
-                url = "FileLoader: no client for storage service " + storage.ConvertToString();
-                Debug.LogError(url);
-                return false;
+                error = "FileLoader: no client for storage service " + storage.ConvertToString();
+                Debug.LogError(error);
+                return null;
             }
-            url = UrlHelper.BuildQuery(GetOvhEndpoint(), (System.Collections.Generic.Dictionary<string, string>)null, resourcePath);
-            return true;
+            error = null;
+            return StorageServiceClient.Create().GetBlobService();
         }
     }
 }

@@ -56,6 +56,12 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
+        /// <summary>The body sent with the request (PUT); its contentType is sent as Content-Type.</summary>
+        public UploadHandler uploadHandler { get; set; }
+
+        readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public void SetRequestHeader(string name, string value) { _headers[name] = value; }
 
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
@@ -71,7 +77,7 @@ namespace UnityEngine.Networking
             _operation = new UnityWebRequestAsyncOperation(this);
             _exchange = downloadHandler != null && downloadHandler.CanCompleteFromCache(this)
                 ? Task.FromResult(new Outcome { fromCache = true })
-                : Exchange(url, method, _cancel.Token);
+                : Exchange(url, method, new Dictionary<string, string>(_headers), uploadHandler, _cancel.Token);
             _pending.Add(this);
             EngineLoop.BeforeFrame -= TakeInFinished;
             EngineLoop.BeforeFrame += TakeInFinished;
@@ -87,12 +93,23 @@ namespace UnityEngine.Networking
             if (downloadHandler != null) downloadHandler.Dispose();
         }
 
-        static async Task<Outcome> Exchange(string url, string method, CancellationToken cancel)
+        static async Task<Outcome> Exchange(string url, string method, Dictionary<string, string> headers, UploadHandler upload, CancellationToken cancel)
         {
             try
             {
                 using (var message = new HttpRequestMessage(new HttpMethod(method), url))
                 {
+                    if (upload != null)
+                    {
+                        message.Content = new ByteArrayContent(upload.data ?? new byte[0]);
+                        if (!string.IsNullOrEmpty(upload.contentType)) headers["Content-Type"] = upload.contentType;
+                    }
+                    foreach (KeyValuePair<string, string> header in headers)
+                    {
+                        // Body headers (Content-*) go with the body; without one they are not sent.
+                        if (!header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase)) message.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                        else if (message.Content != null) { message.Content.Headers.Remove(header.Key); message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value); }
+                    }
                     using (HttpResponseMessage response = await _http.SendAsync(message, cancel).ConfigureAwait(false))
                     {
                         byte[] body = await response.Content.ReadAsByteArrayAsync(cancel).ConfigureAwait(false);
@@ -175,6 +192,7 @@ namespace UnityEngine.Networking
         byte[] _data;
 
         public string text { get { return GetText(); } }
+        public byte[] data { get { return _data; } }
 
         protected virtual string GetText()
         {
@@ -209,9 +227,21 @@ namespace UnityEngine.Networking
         AssetBundle _assetBundle;
 
         public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc)
+            : this(new CachedAssetBundle(Caching.BundleName(url), hash), crc)
         {
-            _bundleName = Caching.BundleName(url);
-            _hash = hash;
+        }
+
+        /// <summary>Not cached.</summary>
+        public DownloadHandlerAssetBundle(string url, uint crc) : this(url, new Hash128(), crc) { }
+
+        /// <summary>Cached under the version number (as the hash 0-0-0-version).</summary>
+        public DownloadHandlerAssetBundle(string url, uint version, uint crc) : this(url, new Hash128(0, 0, 0, version), crc) { }
+
+        /// <summary>Cached under the given name and hash instead of the URL's file name.</summary>
+        public DownloadHandlerAssetBundle(CachedAssetBundle cachedBundle, uint crc)
+        {
+            _bundleName = cachedBundle.name;
+            _hash = cachedBundle.hash;
             _crc = crc;
         }
 
@@ -287,6 +317,15 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
         {
             return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET) { downloadHandler = new DownloadHandlerAssetBundle(uri, hash, crc) };
+        }
+
+        public static UnityWebRequest GetAssetBundle(string uri, uint crc) { return GetAssetBundle(uri, new Hash128(), crc); }
+
+        public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return GetAssetBundle(uri, new Hash128(0, 0, 0, version), crc); }
+
+        public static UnityWebRequest GetAssetBundle(string uri, CachedAssetBundle cachedBundle, uint crc)
+        {
+            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET) { downloadHandler = new DownloadHandlerAssetBundle(cachedBundle, crc) };
         }
     }
 }

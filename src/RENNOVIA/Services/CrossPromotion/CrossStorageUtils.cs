@@ -26,7 +26,7 @@ namespace RENNOVIA.Services.CrossPromotion
         {
             if (string.IsNullOrEmpty(url)) { return _unknownStorage; }
 
-            if (url.StartsWith(FileLoader.GetOvhEndpoint(), StringComparison.OrdinalIgnoreCase)) { return MageAppStorageServices.OVH.ConvertToString(); }
+            if (url.StartsWith(OVH.StorageServices.StorageServiceClient.Create().PrimaryEndpoint(), StringComparison.OrdinalIgnoreCase)) { return MageAppStorageServices.OVH.ConvertToString(); }
 
             return _unknownStorage;
         }
