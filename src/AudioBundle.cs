@@ -127,7 +127,8 @@ public class AudioBundle : MonoBehaviourSingleton<AudioBundle>
 	}
 
 	/// <summary>
-	/// Promotes staged bundles into the current slots only where the current slot is empty.
+	/// Promotes staged bundles into the current slots where the current slot is empty or holds a
+	/// bundle of another name.
 	/// </summary>
 	public void UpdateBundle()
 	{
@@ -139,11 +140,11 @@ public class AudioBundle : MonoBehaviourSingleton<AudioBundle>
 		{
 			_currentExternalAssetBundleAudio = _newExternalAssetBundleAudio;
 		}
-		if (_currentIntegralAssetBundleAudio == null && _newIntegralAssetBundleAudio != null && _currentIntegralAssetBundleAudio.name != _newIntegralAssetBundleAudio.name)
+		if (_currentIntegralAssetBundleAudio != null && _newIntegralAssetBundleAudio != null && _currentIntegralAssetBundleAudio.name != _newIntegralAssetBundleAudio.name)
 		{
 			_currentIntegralAssetBundleAudio = _newIntegralAssetBundleAudio;
 		}
-		if (_currentExternalAssetBundleAudio == null && _newExternalAssetBundleAudio != null && _currentExternalAssetBundleAudio.name != _newExternalAssetBundleAudio.name)
+		if (_currentExternalAssetBundleAudio != null && _newExternalAssetBundleAudio != null && _currentExternalAssetBundleAudio.name != _newExternalAssetBundleAudio.name)
 		{
 			_currentExternalAssetBundleAudio = _newExternalAssetBundleAudio;
 		}

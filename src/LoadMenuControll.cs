@@ -43,6 +43,12 @@ public class LoadMenuControll : MonoBehaviour
 
         var beginning = Time.timeSinceLevelLoad;
         var pencilAnimation = pencil.GetComponent<Animation>();
+        // The menu stays while the voices download, then the downloaded bundle is taken into use.
+        while (downloadingProgress != null && !downloadingProgress.isDone)
+        {
+            yield return null;
+        }
+        MonoBehaviourSingleton<AudioBundle>.Instance.UpdateBundle();
         plug.GetComponent<Animation>().Stop();
         pencilAnimation.Stop();
         timePast = Time.timeSinceLevelLoad - beginning;

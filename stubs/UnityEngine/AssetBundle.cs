@@ -82,6 +82,16 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>Whether the bundle holds an asset of that name (its path in the bundle or its file name, without extension, any case).</summary>
+        public bool Contains(string name)
+        {
+            if (_folder == null || string.IsNullOrEmpty(name)) return false;
+            string wanted = Path.ChangeExtension(name, null).Replace('\\', '/');
+            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
+                .Select(f => Path.ChangeExtension(Path.GetRelativePath(_folder, f), null).Replace('\\', '/'))
+                .Any(a => string.Equals(a, wanted, StringComparison.OrdinalIgnoreCase) || string.Equals(Path.GetFileName(a), wanted, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>Loaded at once; the request is done when the caller next looks (a coroutine yielding it resumes next frame).</summary>
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
 

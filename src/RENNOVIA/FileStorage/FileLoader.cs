@@ -15,7 +15,8 @@ namespace RENNOVIA.FileStorage
         public enum LoadSet
         {
             SHELL,
-            CROSS_PROMO
+            CROSS_PROMO,
+            AUDIO
         }
 
         /// <summary>
@@ -29,6 +30,7 @@ namespace RENNOVIA.FileStorage
             {
                 case LoadSet.SHELL:       return settings.StorageForShell;
                 case LoadSet.CROSS_PROMO: return settings.StorageForCrossPromo;
+                case LoadSet.AUDIO:       return settings.StorageForAudioLoader;
                 default:                  return settings.defaultStorage;
             }
         }
