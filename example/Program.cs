@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -8,6 +11,8 @@ using UnityEngine.SceneManagement;
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
 /// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left).
+/// The storage server stand-in serves StorageServer/data and the remote settings point the game at it;
+/// GAME_SYSTEM_LANGUAGE (a SystemLanguage name, e.g. Russian) is the device's language.
 /// </summary>
 static class Program
 {
@@ -17,6 +22,10 @@ static class Program
     static int Main(string[] args)
     {
         string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 4" };
+        SystemLanguage language;
+        if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_SYSTEM_LANGUAGE"), out language)) Application.systemLanguage = language;
+        using var storage = new StorageServer(StorageServer.DataFolder);
+        PointRemoteSettingsAt(storage.Url);
         Scenes.Register();
         SceneManager.sceneLoaded += (scene, mode) =>
             Console.WriteLine("[{0:0.00}s] scene {1} '{2}' loaded", Time.time, scene.buildIndex, scene.name);
@@ -31,7 +40,7 @@ static class Program
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.RunSeconds(n(0), FrameTime);
+                    Run(n(0));
                     break;
                 case "tap":
                     Touch(new Vector2(n(0), n(1)), new Vector2(n(0), n(1)), 0);
@@ -52,6 +61,31 @@ static class Program
         }
         EngineLoop.Quit();
         return 0;
+    }
+
+    static readonly Stopwatch Clock = Stopwatch.StartNew();
+
+    /// <summary>Runs frames for that many seconds, no faster than real time (downloads take real time).</summary>
+    static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-5f; t += FrameTime)
+        {
+            EngineLoop.Frame(FrameTime);
+            double ahead = Time.time - Clock.Elapsed.TotalSeconds;
+            if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
+    }
+
+    /// <summary>The remote settings of this run: those of the settings file, with ovhUrl and ovhAcc naming the storage stand-in.</summary>
+    static void PointRemoteSettingsAt(string url)
+    {
+        string file = RemoteSettings.filePath;
+        JObject values = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+        values[new RennoviaAnalyticsKey("ss", "ovhUrl").SetStore().ToString()] = url;
+        values[new RennoviaAnalyticsKey("ss", "ovhAcc").SetStore().ToString()] = "game";
+        string run = Path.Combine(Application.persistentDataPath, "remote-settings-run.json");
+        File.WriteAllText(run, values.ToString());
+        RemoteSettings.filePath = run;
     }
 
     /// <summary>A finger down at from, moved to to over the given frames, then lifted.</summary>

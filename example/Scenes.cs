@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -47,7 +48,41 @@ static class Scenes
         button.transform.position = ButtonPosition;
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
+        BuildVoices();
         BuildScenario();
+    }
+
+    /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
+    public static readonly Vector3 MusicSliderPosition = new Vector3(-5f, 2.5f, 0f);
+    public static readonly Vector3 VoiceSliderPosition = new Vector3(-5f, 1.25f, 0f);
+
+    /// <summary>
+    /// The voices of the device's language (AudioBundle), the load menu shown at the start until their
+    /// download is over, the music switch and the music and voice sliders.
+    /// </summary>
+    static void BuildVoices()
+    {
+        new GameObject("AudioBundle").AddComponent<AudioBundle>();
+        var container = new GameObject("UIContainer_New");
+        GameObject menu = Object.Instantiate(Resources.Load<GameObject>("UI/LoadMenu"), container.transform);
+        var init = new GameObject("LoadMenuInitialize").AddComponent<LoadMenuInitialize>();
+        typeof(LoadMenuInitialize).GetField("LoadMenu", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(init, menu);
+        new GameObject("buttonMusic").AddComponent<CustomAudioModeBtn>().uriAudioObject = "Audio/Music";
+        Slider("MusicSlider", MusicSliderPosition, SoundBtnReaction.SoundMode.music);
+        Slider("VoiceSlider", VoiceSliderPosition, SoundBtnReaction.SoundMode.voice);
+        Debug.Log("Main scene: music " + (PlayerPrefs.GetInt("MusicTheme", 1) == 1 ? "on" : "off") + ", voice " + (PlayerPrefs.GetInt("IsVoice", 1) == 1 ? "on" : "off"));
+    }
+
+    static void Slider(string name, Vector3 position, SoundBtnReaction.SoundMode mode)
+    {
+        var slider = new GameObject(name);
+        slider.transform.position = position;
+        slider.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        var knob = new GameObject("Knob");
+        knob.transform.parent = slider.transform;
+        var reaction = slider.AddComponent<SoundBtnReaction>();
+        reaction.mode = mode;
+        reaction.button = knob;
     }
 
     /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
@@ -62,6 +97,8 @@ static class Scenes
             Line("[jumps] := 1 + 1"),
             Line("anim Jump L=[jumps]", sun),
             Line("voice HELLO"),
+            Line("LoadMenu N=1"),
+            Line("voiceB SUN_01"),
             Line("wait 0.5"),
             Line("print [name] jumped [jumps] times"),
             Line("broadcast ClickPers 1"));

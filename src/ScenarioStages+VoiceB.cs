@@ -93,7 +93,7 @@ public static partial class ScenarioStages
 			loop_time = loop_counter + cur_time;
 			scenario_thread.root_stage.SetFloatVar("[SoundSyncTime]", loop_time * sound.clip.length);
 
-			if (loop_time > sync_time)
+			if (sync_time >= 0 && loop_time > sync_time)
 				this.is_finished = true;
 		}
 	}

@@ -10,7 +10,7 @@ namespace UnityEngine
             this.hash = hash;
         }
 
-        public string name { get; set; }
-        public Hash128 hash { get; set; }
+        public string name { get; private set; }
+        public Hash128 hash { get; private set; }
     }
 }

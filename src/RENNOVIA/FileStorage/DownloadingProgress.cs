@@ -54,13 +54,13 @@ namespace RENNOVIA.FileStorage
             Attempts--;
             responseCode = response.StatusCode;
             result = response.Data;
-            if (result == null)
-            {
-                Debug.Log("DownloadingProgress: " + name + ": " + (response.ErrorMessage ?? "no asset bundle") + "; attempts left: " + Math.Max(Attempts, 0));
-            }
             if (result == null && responseCode == 404)
             {
                 Attempts = 0;
+            }
+            if (result == null)
+            {
+                Debug.Log("DownloadingProgress: " + name + ": " + (response.ErrorMessage ?? "no asset bundle") + "; attempts left: " + Math.Max(Attempts, 0));
             }
             isDone = result != null || Attempts <= 0;
             if (!isDone)
