@@ -5,8 +5,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Voice bundles per language, the load menu that waits for them, and the music and voice switches.</summary>
-public class VoiceTests
+public class VoiceTests : System.IDisposable
 {
+    /// <summary>The device language a test set is put back after it.</summary>
+    public void Dispose() { Application.systemLanguage = SystemLanguage.English; }
+
     /// <summary>The main scene's part for voices: a camera, the UI container and the voice bundles.</summary>
     static void Scene(SystemLanguage device)
     {
@@ -37,7 +40,6 @@ public class VoiceTests
             Assert.NotNull(Audio.FindSound("SUN_01"));
             Assert.True(AudioBundle.Instance.IsIntegralAssetBundles("SUN_01"));
         }
-        Application.systemLanguage = SystemLanguage.English;
     }
 
     [Fact]
@@ -62,7 +64,6 @@ public class VoiceTests
             Assert.True(AudioBundle.Instance.DownloadingProgress.isDone);
             Assert.False(AudioBundle.Instance.IsIntegralAssetBundles("SUN_01"));
         }
-        Application.systemLanguage = SystemLanguage.English;
     }
 
     [Fact]
@@ -80,7 +81,6 @@ public class VoiceTests
             Assert.Null(Menu());
             Assert.Null(Audio.FindSound("SUN_01"));
         }
-        Application.systemLanguage = SystemLanguage.English;
     }
 
     [Fact]
