@@ -105,9 +105,8 @@ public class ActiveUIView : ButtonWidget
             OnAction();
         }, delegate
         {
-            // Only an opening touch is rolled back on cancel, and only when something listens for
-            // the cancel event.
-            if (makeActive && Messenger.eventTable.ContainsKey("MageAppUIViewEvent.CancelCreateUIView"))
+            // Only an opening touch is rolled back on cancel.
+            if (makeActive)
             {
                 _appState.uiViewMode &= ~modeUIView;
                 Messenger.Broadcast("MageAppUIViewEvent.CancelCreateUIView", modeUIView);

@@ -76,6 +76,32 @@ public class AppState : GlobalSingletonBehaviour<AppState>
 
     public string currentLangStr { get { return currentLang.ConvertToString(); } }
 
+    /// <summary>
+    /// Shows the parental gate in front of the grown-up-only buttons.
+    /// </summary>
+    public IParentalGateService parentalGateSvc = new ParentalGateService();
+
+    GameObject _uiContainer;
+
+    /// <summary>
+    /// The scene's "UIContainer", under which views open; throws if the scene has none.
+    /// </summary>
+    public GameObject uiContainer
+    {
+        get
+        {
+            if (_uiContainer == null)
+            {
+                _uiContainer = GameObject.Find("UIContainer");
+            }
+            if (_uiContainer == null)
+            {
+                throw new System.InvalidOperationException("AppState.uiContainer: the scene has no \"UIContainer\"");
+            }
+            return _uiContainer;
+        }
+    }
+
     public void LoadScene(int index)
     {
         SceneManager.LoadScene(index);

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Taps, drags and keys fed to the engine's Input as the device would, on a 1024x768 screen (76.8 px a unit).</summary>
 public class TouchTests
 {
-    static void Scene()
+    internal static void Scene()
     {
         Engine.Fresh();
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -15,7 +15,7 @@ public class TouchTests
         new GameObject("InputMT").AddComponent<InputMT>();
     }
 
-    static Vector2 At(float x, float y) { return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)); }
+    internal static Vector2 At(float x, float y) { return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)); }
 
     /// <summary>A finger down at from, moved to to over the given frames, held some frames, lifted.</summary>
     static void Touch(Vector2 from, Vector2 to, int moves = 0, int held = 0)

@@ -67,7 +67,7 @@ namespace UnityEngine
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                    if (t != null && typeof(Component).IsAssignableFrom(t) && GetComponent(t) == null) AddComponent(t);
             if (activeInHierarchy) EngineLoop.Activated(c);
             return c;
         }
