@@ -96,14 +96,14 @@ public class CustomAnchorWidget:BaseBehavior<FullSerializerSerializer> {
         // lacking a resized neighbour, only the per-aspect offset is applied.
         var positionTarget = transform.position;
         var posRelWidget = Vector3.zero;
-        var anchorWidget = default(AnchorWidget);
+        var anchorWidget = default(CustomAnchorWidget);
         // This throws if rendererWidget is still unset, which is why Start fills it in before
         // scheduling this call.
         var renderer = rendererWidget.GetComponent<Renderer>();
         var rendererRelative = default(Renderer);
         Vector3 screenPoint;
         if (relativeWidget) {
-            anchorWidget = relativeWidget.GetComponent<AnchorWidget>();
+            anchorWidget = relativeWidget.GetComponent<CustomAnchorWidget>();
             
             
             if (anchorWidget) {

@@ -1,4 +1,4 @@
-using Mage.Windows;
+using Mage.Effects;
 using UnityEngine;
 
 /// <summary>

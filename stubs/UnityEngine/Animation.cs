@@ -130,6 +130,12 @@ namespace UnityEngine
             get { if (!_ownMaterial) { m_Material = m_Material == null ? new Material() : new Material(m_Material); _ownMaterial = true; } return m_Material; }
             set { m_Material = value; _ownMaterial = true; }
         }
+        /// <summary>The material as assigned, shared with other renderers (a default material if it has none).</summary>
+        public Material sharedMaterial
+        {
+            get { if (m_Material == null) m_Material = new Material(); return m_Material; }
+            set { m_Material = value; _ownMaterial = false; }
+        }
         /// <summary>The world-space box the renderer draws in: a point at the object for a renderer of no geometry.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }

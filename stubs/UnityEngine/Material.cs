@@ -52,6 +52,12 @@ namespace UnityEngine
 
         public bool HasProperty(string name) { return name != null && _colors.ContainsKey(name); }
 
+        /// <summary>Float properties are not kept: nothing reads them back.</summary>
+        public void SetFloat(string name, float value) { }
+
+        /// <summary>Readies the pass for GL drawing; nothing is drawn.</summary>
+        public bool SetPass(int pass) { return true; }
+
         public Color GetColor(string name)
         {
             Color value;

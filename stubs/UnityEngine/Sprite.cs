@@ -23,6 +23,17 @@ namespace UnityEngine
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
+
+        static Texture2D _white;
+        /// <summary>Unity's built-in 4x4 white texture.</summary>
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (_white == null) { _white = new Texture2D(4, 4) { name = "UnityWhite" }; for (int i = 0; i < 16; i++) _white._pixels[i] = Color.white; }
+                return _white;
+            }
+        }
     }
 
     public class Sprite : Object

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Mage.Windows
+namespace Mage.Effects
 {
     /// <summary>
     /// The full-screen fade in front of every view: one overlay kept across scenes whose opacity moves
