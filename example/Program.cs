@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
@@ -7,12 +8,14 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
-/// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left).
+/// `drag2 X1 Y1 X2 Y2` (two fingers side by side), `key NAME`, `wait SECONDS` (screen points in pixels from the
+/// bottom left).
 /// </summary>
 static class Program
 {
     const float FrameTime = 1f / 60f;
     const int DragFrames = 10;
+    const float FingerGap = 60f;
 
     static int Main(string[] args)
     {
@@ -27,6 +30,8 @@ static class Program
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
             Func<int, float> n = i => float.Parse(words[i + 1], CultureInfo.InvariantCulture);
             KeyCode key;
+            int needed;
+            if (Numbers.TryGetValue(words[0], out needed) && words.Length <= needed) words = new[] { "" };
             if (words[0] != "wait") Console.WriteLine("[{0:0.00}s] input: {1}", Time.time, raw.Trim());
             switch (words[0])
             {
@@ -38,6 +43,9 @@ static class Program
                     break;
                 case "drag":
                     Touch(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)), DragFrames);
+                    break;
+                case "drag2":
+                    Touch(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)), DragFrames, 2);
                     break;
                 case "key" when Enum.TryParse(words[1], out key):
                     Input.SetKey(key, true);
@@ -54,17 +62,27 @@ static class Program
         return 0;
     }
 
-    /// <summary>A finger down at from, moved to to over the given frames, then lifted.</summary>
-    static void Touch(Vector2 from, Vector2 to, int moves)
+    /// <summary>How many words each known input line needs after its name.</summary>
+    static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "drag2", 4 }, { "key", 1 } };
+
+    /// <summary>Fingers down at from, moved to to over the given frames, then lifted.</summary>
+    static void Touch(Vector2 from, Vector2 to, int moves, int fingers = 1)
     {
-        Input.SetTouch(0, from);
+        Fingers(from, fingers);
         EngineLoop.Frame(FrameTime);
         for (int i = 1; i <= moves; i++)
         {
-            Input.SetTouch(0, Vector2.Lerp(from, to, (float)i / moves));
+            Fingers(Vector2.Lerp(from, to, (float)i / moves), fingers);
             EngineLoop.Frame(FrameTime);
         }
-        Input.ReleaseTouch(0);
+        for (int f = 0; f < fingers; f++) Input.ReleaseTouch(f);
         EngineLoop.Frame(FrameTime);
+    }
+
+    /// <summary>The fingers side by side from the point; the mouse position follows the first, as a touch device reports it.</summary>
+    static void Fingers(Vector2 at, int fingers)
+    {
+        for (int f = 0; f < fingers; f++) Input.SetTouch(f, at + new Vector2(f * FingerGap, 0));
+        Input.SetMousePosition(at);
     }
 }

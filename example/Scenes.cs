@@ -48,6 +48,29 @@ static class Scenes
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildScenario();
+        BuildUI();
+    }
+
+    /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
+    public static readonly Vector3 InfoButtonPosition = new Vector3(-5.5f, 4f, 0f), ClearButtonPosition = new Vector3(-3.5f, 4f, 0f);
+
+    /// <summary>UIContainer, where views open: the info and clear-menu buttons, behind the parental gate; the back key's UIViewRecognizer.</summary>
+    static void BuildUI()
+    {
+        var container = new GameObject("UIContainer");
+        var info = new GameObject("InfoButton");
+        info.transform.parent = container.transform;
+        info.transform.position = InfoButtonPosition;
+        info.AddComponent<BoxCollider>();
+        info.AddComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        var clear = new GameObject("ClearMenuButton");
+        clear.transform.parent = container.transform;
+        clear.transform.position = ClearButtonPosition;
+        clear.AddComponent<BoxCollider>();
+        OpenClearMenu clearMenu = clear.AddComponent<OpenClearMenu>();
+        clearMenu.uriUIView = "UI/ClearMenu";
+        clearMenu.modeUIView = MageAppUIViewMode.HelpView;
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
     }
 
     /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>

@@ -65,6 +65,9 @@ public class CloseUIView : ButtonWidget
   {
     if (UIView == null)
       return;
+    // The view's mode bit is cleared here, so a view that its opener does not watch (the info view)
+    // is not left marked as shown.
+    AppState.instance.uiViewMode &= ~UIViewMode;
     if (!fading)
     {
       if (beforePrefabCloseEvent != null)

@@ -18,14 +18,14 @@ public class MageReviewButton : BaseOpenUrlButton
     ReviewRequestProxy.OpenReview();
     // The one-second delay lets the review page open before the popup is torn down; the null check
     // keeps a second call from destroying twice.
-    MgCoroutineHelper.WaitThenCallback(1f, delegate
+    StartCoroutine(MgCoroutineHelper.WaitThenCallback(1f, delegate
     {
       if (uiView != null)
       {
         UnityEngine.Object.Destroy(uiView);
         uiView = null;
       }
-    });
+    }));
   }
 
   protected override void DoAwake()
@@ -37,7 +37,7 @@ public class MageReviewButton : BaseOpenUrlButton
   protected override void DoTouch()
   {
     // Once uiView has been cleared by a previous review, further touches do nothing.
-    if (uiView != null)
+    if (uiView == null)
       return;
     uaData["action"] = "touch";
       GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(_uaOpenUrlEvent, uaData);

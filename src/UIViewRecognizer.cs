@@ -31,12 +31,12 @@ public class UIViewRecognizer : MonoBehaviour
 		{
 			return;
 		}
-		string empty = string.Empty;
 		if ((_appState.UIViewMode & MageAppUIViewMode.ParentalGateView) == MageAppUIViewMode.ParentalGateView)
 		{
 			return;
 		}
-		_obj = GameObject.Find(empty);
+		// The open view lies under the container where views open; its close button closes it.
+		_obj = GameObject.Find("UIContainer");
 		if (_obj != null)
 		{
 			CloseUIView componentInChildren = _obj.GetComponentInChildren<CloseUIView>();
@@ -122,6 +122,10 @@ public class UIViewRecognizer : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		if (Messenger.eventTable.ContainsKey("MageAppUIViewEvent.CloseUIView"))
+		{
+			Messenger.RemoveListener<MageAppUIViewMode>("MageAppUIViewEvent.CloseUIView", OnCloseUIView);
+		}
 		_appState = null;
 		_exitView = null;
 		_obj = null;
