@@ -20,6 +20,8 @@ static class Program
     static int Main(string[] args)
     {
         string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 4" };
+        SystemLanguage language;
+        if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_DEVICE_LANGUAGE"), out language)) Application.systemLanguage = language;
         Scenes.Register();
         SceneManager.sceneLoaded += (scene, mode) =>
             Console.WriteLine("[{0:0.00}s] scene {1} '{2}' loaded", Time.time, scene.buildIndex, scene.name);

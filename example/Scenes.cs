@@ -71,6 +71,18 @@ static class Scenes
         clearMenu.uriUIView = "UI/ClearMenu";
         clearMenu.modeUIView = MageAppUIViewMode.HelpView;
         container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        BuildTitle();
+    }
+
+    /// <summary>The title in the UI's language: one object per language, Select_Lang_GObj shows the current one.</summary>
+    static void BuildTitle()
+    {
+        var title = new GameObject("Title");
+        var select = title.AddComponent<Select_Lang_GObj>();
+        select.ruGO = new GameObject("Title_ru");
+        select.enGO = new GameObject("Title_en");
+        select.chGO = new GameObject("Title_zh");
+        foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
     }
 
     /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>

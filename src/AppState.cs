@@ -45,7 +45,7 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     public int loadingSceneIndex { get { return AppSettings.instance.scene.mainIndex; } }
 
     /// <summary>
-    /// Starts at the settings' default language; a change broadcasts "MageAppUIViewEvent.LangUI" with
+    /// Starts at the device's language when the settings support it, else at their default; a change broadcasts "MageAppUIViewEvent.LangUI" with
     /// the new language and raises AppLanguageChanged with the previous one.
     /// </summary>
     public MageAppUILang currentLang
@@ -54,7 +54,9 @@ public class AppState : GlobalSingletonBehaviour<AppState>
         {
             if (_currentLang == MageAppUILang.none)
             {
-                _currentLang = AppSettings.instance.ui.defaultLang;
+                AppSettings.UISettings ui = AppSettings.instance.ui;
+                MageAppUILang device = DeviceLang(Application.systemLanguage);
+                _currentLang = ui.isMultiLang && device != MageAppUILang.none && ui.supportedLang[device] ? device : ui.defaultLang;
             }
             return _currentLang;
         }
@@ -71,6 +73,28 @@ public class AppState : GlobalSingletonBehaviour<AppState>
             {
                 AppLanguageChanged(new LanguageChangedEventArgs(previous));
             }
+        }
+    }
+
+    static MageAppUILang DeviceLang(SystemLanguage language)
+    {
+        switch (language)
+        {
+            case SystemLanguage.English: return MageAppUILang.en;
+            case SystemLanguage.Russian: return MageAppUILang.ru;
+            case SystemLanguage.Japanese: return MageAppUILang.ja;
+            case SystemLanguage.French: return MageAppUILang.fr;
+            case SystemLanguage.Spanish: return MageAppUILang.es;
+            case SystemLanguage.Italian: return MageAppUILang.it;
+            case SystemLanguage.Portuguese: return MageAppUILang.pt;
+            case SystemLanguage.German: return MageAppUILang.de;
+            case SystemLanguage.Chinese: case SystemLanguage.ChineseSimplified: return MageAppUILang.zh;
+            case SystemLanguage.ChineseTraditional: return MageAppUILang.zhTW;
+            case SystemLanguage.Korean: return MageAppUILang.ko;
+            case SystemLanguage.Turkish: return MageAppUILang.tr;
+            case SystemLanguage.Ukrainian: return MageAppUILang.uk;
+            case SystemLanguage.Indonesian: return MageAppUILang.id;
+            default: return MageAppUILang.none;
         }
     }
 
