@@ -1,3 +1,5 @@
+using System.IO;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +38,14 @@ public class ViewTests
         EngineLoop.RunSeconds(0.5f);
     }
 
+    static void Key(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.Frame();
+        Input.SetKey(key, false);
+        EngineLoop.RunSeconds(0.5f);
+    }
+
     static GameObject Button<T>(float x, float y) where T : Component
     {
         var go = new GameObject(typeof(T).Name);
@@ -71,5 +81,193 @@ public class ViewTests
         Assert.False(state.isShowParentalGate);
         Assert.True(panel.activeSelf);
         Assert.Equal(MageAppUIViewMode.SettingsView, state.uiViewMode);
+    }
+
+    [Fact]
+    public void InfoButtonOpensTheInfoViewBehindTheGateUnderUIContainerAndEscapeClosesIt()
+    {
+        Scene();
+        GameObject container = GameObject.Find("UIContainer");
+        container.AddComponent<UIViewRecognizer>();
+        GameObject info = Button<InfoButton>(-5, 4);
+        info.GetComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        EngineLoop.RunSeconds(0.1f);
+        AppState state = AppState.instance;
+
+        Tap(At(-5, 4));
+        Swipe2(At(-2, 2), At(-2, -2));
+        EngineLoop.RunSeconds(0.5f);
+        Transform view = container.transform.Find("InfoUIViewControl");
+        Assert.NotNull(view);
+        Assert.Equal(MageAppUIViewMode.InfoView, state.uiViewMode);
+
+        Key(KeyCode.Escape);
+        Assert.Null(GameObject.Find("InfoUIViewControl"));
+        Assert.Equal(MageAppUIViewMode.Normal, state.uiViewMode);
+        Assert.Null(GameObject.Find("exitForm(Clone)"));
+    }
+
+    [Fact]
+    public void EscapeWithNoViewOpensTheExitFormWhoseAnswersCloseItOrQuit()
+    {
+        Scene();
+        GameObject container = GameObject.Find("UIContainer");
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        EngineLoop.RunSeconds(0.1f);
+
+        Key(KeyCode.Escape);
+        GameObject form = GameObject.Find("exitForm(Clone)");
+        Assert.Same(container.transform, form.transform.parent);
+        Assert.Equal(MageAppUIViewMode.DummyView, AppState.instance.uiViewMode);
+        Tap(At(-1.5f, 0));
+        Assert.Null(GameObject.Find("exitForm(Clone)"));
+        Assert.Equal(MageAppUIViewMode.Normal, AppState.instance.uiViewMode);
+
+        Key(KeyCode.Escape);
+        Assert.Contains("YAdsController Exit", Engine.Output(() => Tap(At(1.5f, 0))));
+    }
+
+    [Fact]
+    public void ClearMenuBehindTheGateDeletesTheSavedPaintingsAndBroadcastsDoClearMenu()
+    {
+        Scene();
+        string saved = Path.Combine(Application.persistentDataPath, "SavedTextures");
+        Directory.CreateDirectory(saved);
+        File.WriteAllText(Path.Combine(saved, "1.png"), "");
+        var cleared = new int[1];
+        Callback listener = () => cleared[0]++;
+        Messenger.AddListener("DoClearMenu", listener);
+        var clear = Button<OpenClearMenu>(-3, 4).GetComponent<OpenClearMenu>();
+        clear.uriUIView = "UI/ClearMenu";
+        clear.modeUIView = MageAppUIViewMode.HelpView;
+        EngineLoop.RunSeconds(0.1f);
+        try
+        {
+            Tap(At(-3, 4));
+            Swipe2(At(-2, 2), At(-2, -2));
+            Assert.NotNull(GameObject.Find("UIContainer/ClearMenu(Clone)"));
+            Assert.Equal(MageAppUIViewMode.HelpView, AppState.instance.uiViewMode);
+
+            Tap(At(-1.5f, 0));
+            Assert.False(Directory.Exists(saved));
+            Assert.Equal(1, cleared[0]);
+            Assert.Null(GameObject.Find("ClearMenu(Clone)"));
+            Assert.Equal(MageAppUIViewMode.Normal, AppState.instance.uiViewMode);
+        }
+        finally { Messenger.RemoveListener("DoClearMenu", listener); }
+    }
+
+    [Fact]
+    public void UrlButtonOpensItsUrlOnlyPastTheGateAndCountsTheOpening()
+    {
+        Scene();
+        Button<DevPageButton>(3, -2);
+        EngineLoop.RunSeconds(0.1f);
+
+        Tap(At(3, -2));
+        Tap(At(-3, 0));
+        Assert.Equal(0, PlayerPrefs.GetInt("rennovia_DevPageButton", 0));
+
+        Tap(At(3, -2));
+        string log = Engine.Output(() => Swipe2(At(-2, 2), At(-2, -2)));
+        Assert.Contains("Application.OpenURL: " + MgCommonUtils.GetAppsDevUri(), log);
+        Assert.Equal(1, PlayerPrefs.GetInt("rennovia_DevPageButton", 0));
+    }
+
+    [Fact]
+    public void ReviewPopupAsksTheStoreThenClosesASecondLater()
+    {
+        Scene();
+        var popup = new GameObject("ReviewPopup");
+        GameObject go = Button<MageReviewButton>(3, -2);
+        go.transform.parent = popup.transform;
+        var review = go.GetComponent<MageReviewButton>();
+        review.uiView = popup;
+        review.widgetSettings.parentalGate = false;
+        EngineLoop.RunSeconds(0.1f);
+        Assert.Equal(MageAppUIViewMode.ReviewView, AppState.instance.uiViewMode);
+
+        Assert.Contains("ReviewRequestProxy", Engine.Output(() => Tap(At(3, -2))));
+        Assert.NotNull(GameObject.Find("ReviewPopup"));
+        EngineLoop.RunSeconds(1f);
+        Assert.Null(GameObject.Find("ReviewPopup"));
+        Assert.Equal(MageAppUIViewMode.Normal, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void DeviceLanguageChoosesTheLanguageObjectAndTheBannerFontSize()
+    {
+        Scene();
+        AppSettings.instance.ui.supportedLang[MageAppUILang.zh] = true;
+        Application.systemLanguage = SystemLanguage.ChineseSimplified;
+        try
+        {
+            var title = new GameObject("Title");
+            title.SetActive(false);
+            var select = title.AddComponent<Select_Lang_GObj>();
+            select.ruGO = new GameObject("ru");
+            select.enGO = new GameObject("en");
+            select.chGO = new GameObject("zh");
+            title.SetActive(true);
+            var banner = new GameObject("Banner");
+            TextMeshPro text = banner.AddComponent<TextMeshPro>();
+            text.enableAutoSizing = true;
+            banner.AddComponent<BannerTextMeshProLangAdaptator>();
+            EngineLoop.RunSeconds(0.1f);
+
+            Assert.Equal(MageAppUILang.zh, AppState.instance.currentLang);
+            Assert.True(select.chGO.activeSelf);
+            Assert.False(select.enGO.activeSelf || select.ruGO.activeSelf);
+            Assert.False(text.enableAutoSizing);
+            Assert.Equal(669f, text.fontSize);
+        }
+        finally
+        {
+            AppSettings.instance.ui.supportedLang[MageAppUILang.zh] = false;
+            Application.systemLanguage = SystemLanguage.English;
+        }
+    }
+
+    [Fact]
+    public void UnsupportedDeviceLanguageFallsBackToTheDefault()
+    {
+        Scene();
+        Application.systemLanguage = SystemLanguage.Japanese;
+        try { Assert.Equal(AppSettings.instance.ui.defaultLang, AppState.instance.currentLang); }
+        finally { Application.systemLanguage = SystemLanguage.English; }
+    }
+
+    [Fact]
+    public void AnchorsAndPerAspectSetupsPlaceObjectsByTheScreensAspect()
+    {
+        Scene();
+        var corner = new GameObject("Corner");
+        corner.AddComponent<Renderer>();
+        var anchor = corner.AddComponent<CustomAnchorWidget>();
+        anchor.anchor = CustomAnchorWidget.AnchorType.TopRight;
+        anchor.offset[MageAppAspectRatio.Aspect4by3] = new Vector3(-1, -1, 0);
+        var placed = new GameObject("Placed");
+        placed.AddComponent<TransformSetup>().dictionaryPosition[MageAppAspectRatio.Aspect4by3] = new Vector3(2, 1, 0);
+        EngineLoop.RunSeconds(0.1f);
+
+        Vector3 topRight = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
+        Assert.Equal(topRight.x - 1, corner.transform.position.x, 3);
+        Assert.Equal(topRight.y - 1, corner.transform.position.y, 3);
+        Assert.Equal(new Vector3(2, 1, 0), placed.transform.localPosition);
+    }
+
+    [Fact]
+    public void PerAspectSetupKeepsTheScaleOnAnAspectItDoesNotList()
+    {
+        Scene();
+        Screen.width = 880;
+        try
+        {
+            var placed = new GameObject("Placed");
+            placed.AddComponent<TransformSetup>();
+            EngineLoop.RunSeconds(0.1f);
+            Assert.Equal(Vector3.one, placed.transform.localScale);
+        }
+        finally { Screen.width = 1024; }
     }
 }
