@@ -270,4 +270,42 @@ public class ViewTests
         }
         finally { Screen.width = 1024; }
     }
+
+    [Fact]
+    public void ParticlesScaleWithTheCameraAndByAspectOnDenseScreens()
+    {
+        Scene();
+        Screen.dpi = 300;
+        try
+        {
+            var sparks = new GameObject("Sparks");
+            sparks.SetActive(false);
+            sparks.AddComponent<ParticelResize>().resizeParam[MageAppAspectRatio.Aspect4by3] = new ParticelResize.ResizeParams { scaleSize = 2 };
+            sparks.SetActive(true);
+            var stars = new GameObject("Stars");
+            new GameObject("Star").transform.parent = stars.transform;
+            ParticleSystem star = stars.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
+            stars.AddComponent<ScaleParticlesToCamera>();
+            EngineLoop.RunSeconds(0.1f);
+
+            Assert.Equal(0.2f, sparks.GetComponent<ParticleEmitter>().maxSize, 4);
+            Assert.Equal(Camera.main.orthographicSize / 768f, star.startSize, 4);
+        }
+        finally { Screen.dpi = 160; }
+    }
+
+    [Fact]
+    public void SceneFaderLoadsTheSceneAfterItsFade()
+    {
+        Engine.Fresh();
+        EngineLoop.RegisterScene(2, "Main", () => new GameObject("MainMarker"));
+        SceneFader fader = new GameObject("Fader").AddComponent<SceneFader>();
+        EngineLoop.RunSeconds(0.1f);
+
+        fader.LoadScene(2);
+        EngineLoop.RunSeconds(0.3f);
+        Assert.Null(GameObject.Find("MainMarker"));
+        EngineLoop.RunSeconds(0.4f);
+        Assert.NotNull(GameObject.Find("MainMarker"));
+    }
 }
