@@ -69,7 +69,8 @@ public class ViewTests
 
         Tap(At(3, -2));
         Assert.True(state.isShowParentalGate);
-        Assert.NotNull(GameObject.Find("ParentalGateUIView(Clone)"));
+        Assert.Equal(AppSettings.instance.effect.parentalGateBackScreen.color,
+            GameObject.Find("ParentalGateUIView(Clone)/BackScreen").GetComponent<Renderer>().material.color);
         Tap(At(-3, 0));
         Assert.False(state.isShowParentalGate);
         Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
