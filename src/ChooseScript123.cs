@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
+using Beldero.Utils;
 using UnityEngine;
 
 public class ChooseScript123 : MonoBehaviour
@@ -60,7 +61,7 @@ public class ChooseScript123 : MonoBehaviour
 	private IEnumerator Pause()
 	{
 		yield return new WaitForSeconds(0.5f);
-		this.Buttons.PlayWithSound("Choose", -1f, false, WrapMode.Default, 1f, false, null);
+		this.Buttons.PlayWithSound("Choose", -1f, false, WrapMode.Default, 1f, null, false);
 		this.ButtonOff = true;
 		yield return new WaitForSeconds(0.05f);
 		Fading.instance.BeginFade(-1);
@@ -91,7 +92,7 @@ public class ChooseScript123 : MonoBehaviour
 			}
 			if (this.ButtonOff)
 			{
-				this.Buttons.PlayWithSound("Choose", 1f, false, WrapMode.Default, 1f, false, null);
+				this.Buttons.PlayWithSound("Choose", 1f, false, WrapMode.Default, 1f, null, false);
 				this.ButtonOff = false;
 			}
 			// Drawing sets [toplay] to 0 and dancing to 1; the scenario reads it after resuming.
