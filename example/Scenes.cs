@@ -24,18 +24,21 @@ static class Scenes
         return go.AddComponent<Camera>();
     }
 
-    /// <summary>The splash: LoadScene waits for the intro animation, then opens the main scene.</summary>
+    /// <summary>
+    /// The splash: LoadScene waits for the four-second intro animation, then opens the main scene; LogoTap
+    /// hands over at a tap anywhere (accepted from two seconds on) through the SceneFader.
+    /// </summary>
     static void BuildLogo()
     {
         MainCamera();
         var logo = new GameObject("Logo");
         var anim = logo.AddComponent<Animation>();
-        anim.clip = new AnimationClip { name = "Intro", length = 2f };
+        anim.clip = new AnimationClip { name = "Intro", length = 4f };
         logo.AddComponent<LoadScene>();
+        logo.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+        logo.AddComponent<LogoTap>().levelToLoad = Main;
+        new GameObject("SceneFader").AddComponent<SceneFader>();
     }
-
-    /// <summary>Where the main scene's button is: screen point (742, 230) on the 1024x768 screen.</summary>
-    public static readonly Vector3 ButtonPosition = new Vector3(3f, -2f, 0f);
 
     static void BuildMain()
     {
@@ -43,14 +46,9 @@ static class Scenes
         AppState appState = AppState.instance;
         Debug.Log("Main scene: language " + appState.currentLangStr + ", view mode " + appState.uiViewMode);
         new GameObject("InputMT").AddComponent<InputMT>();
-
-        var button = new GameObject("Button");
-        button.transform.position = ButtonPosition;
-        button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
-        button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildVoices();
-        BuildScenario();
         BuildUI();
+        BuildGame();
     }
 
     /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
@@ -120,23 +118,108 @@ static class Scenes
         reaction.button = knob;
     }
 
-    /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
-    static void BuildScenario()
+    /// <summary>The characters: name, the voice they say first (a LoadMenu picture's clip), in a row at screen y 192.</summary>
+    public static readonly string[] Characters = { "Sun", "Frog", "Snail", "Butterfly", "Mouse" };
+    static readonly string[] Voices = { "SUN_01", "FROG_01", "SNAIL_01", "BUTERRFLY_01", "MOUSE_01" };
+    public static Vector3 CharacterPosition(int i) { return new Vector3(-4f + 2f * i, -2.5f, 0f); }
+
+    /// <summary>
+    /// The game: the fades (Fading, ScreenFader), ScenROOT where a character's scenario plays, the drawing-or-dancing
+    /// choice (ChooseScript123 and its AnimDrawGUI_New), the characters (a sprite, a collider and a figure each) and
+    /// their scenarios (Scenars, kept under an inactive holder), and SCENARIO_UP with the menu scenario that clones
+    /// the tapped character's scenario under ScenROOT.
+    /// </summary>
+    static void BuildGame()
     {
-        var sun = new GameObject("Sun");
-        sun.AddComponent<Animation>().AddClip(new AnimationClip { name = "Jump", length = 0.6f }, "Jump");
-        var player = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        new GameObject("Fading").AddComponent<Fading>();
+        new GameObject("ScreenFader").AddComponent<ScreenFader>();
+        var root = new GameObject("ScenROOT");
+        new GameObject("AnimDrawGUI_New").AddComponent<Animation>().AddClip(new AnimationClip { name = "Choose", length = 0.5f }, "Choose");
+        new GameObject("ChooseScript123").AddComponent<ChooseScript123>();
+        var holder = new GameObject("Scenars");
+        holder.SetActive(false);
+        var characters = new GameObject[Characters.Length];
+        var scenars = new GameObject[Characters.Length];
+        for (int i = 0; i < Characters.Length; i++)
+        {
+            characters[i] = Sprite(Characters[i], null, CharacterPosition(i), 1.5f);
+            characters[i].AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+            var anim = characters[i].AddComponent<Animation>();
+            anim.AddClip(new AnimationClip { name = "Hello", length = 0.5f }, "Hello");
+            anim.AddClip(new AnimationClip { name = "Dance", length = 1f }, "Dance");
+            Sprite("Figure", characters[i].transform, CharacterPosition(i) + new Vector3(0f, 1.25f, 0f), 0.5f);
+            scenars[i] = CharacterScenario(i, characters[i], holder.transform);
+        }
+        var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        menu.scenario = MenuScenario(characters, scenars, root);
+    }
+
+    /// <summary>A sprite of a blank square, size units wide.</summary>
+    static GameObject Sprite(string name, Transform parent, Vector3 position, float size)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent;
+        go.transform.position = position;
+        var texture = new Texture2D(16, 16);
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 16; x++)
+                texture.SetPixel(x, y, Color.white);
+        go.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f), 16f / size);
+        return go;
+    }
+
+    /// <summary>
+    /// The menu: with [ifnext] set (the scene reloaded by "[next]") the next character's scenario starts at once;
+    /// else each frame's tap on a character starts its scenario if it is within the cap ([max]) and no further than
+    /// the next one to draw ([endpers]), or else broadcasts ClickWrongPers.
+    /// </summary>
+    static ScenarioEntry MenuScenario(GameObject[] characters, GameObject[] scenars, GameObject root)
+    {
+        var start = Line("nested");
+        var touch = Line("touch");
+        var loop = Line("nested -1", touch);
+        for (int i = 0; i < characters.Length; i++)
+        {
+            ScenarioEntry play = Line("clone P children", scenars[i]);
+            play.subentries.Add(Line("", root));
+            if (i > 0)
+                start.subentries.Add(Line("if [ifnext] == " + i, Line("clone P children", scenars[i], Line("", root)), Line("broadcast ClickPers " + (i + 1) + " ^")));
+            touch.subentries.Add(Line("var=pers" + i, characters[i]));
+            loop.subentries.Add(Line("if [pers" + i + "] == 1",
+                Line("[wrong] := 1"),
+                Line("if [endpers] >= " + i,
+                    Line("if [max] > " + i,
+                        Line("[wrong] := 0"),
+                        play,
+                        Line("broadcast ClickPers " + (i + 1) + " ^"))),
+                Line("if [wrong] == 1",
+                    Line("print Menu: " + Characters[i] + " is not yet to be played"),
+                    Line("broadcast ClickWrongPers"))));
+        }
+        return Line("", Line("wait 0.2"), start, loop);
+    }
+
+    /// <summary>
+    /// A character's scenario: the voice (after the load menu, if the voice is still downloading), a hello, then the
+    /// choice: dancing plays the dance, drawing has the child colour it.
+    /// </summary>
+    static GameObject CharacterScenario(int i, GameObject character, Transform holder)
+    {
+        var player = new GameObject(Characters[i] + "_Scenario").AddComponent<ScenarioPlayer>();
+        player.transform.parent = holder;
         player.PrintTrace = true;
         player.scenario = Line("",
-            Line("[name] := Sun"),
-            Line("[jumps] := 1 + 1"),
-            Line("anim Jump L=[jumps]", sun),
-            Line("voice HELLO"),
-            Line("LoadMenu N=1"),
-            Line("voiceB SUN_01"),
-            Line("wait 0.5"),
-            Line("print [name] jumped [jumps] times"),
-            Line("broadcast ClickPers 1"));
+            Line("LoadMenu N=" + (i + 1)),
+            Line("voiceB " + Voices[i]),
+            Line("anim Hello", character),
+            Line("[choose] := 1"),
+            Line("wait 0.1"),
+            Line("if [toplay] == 1",
+                Line("anim Dance L=2", character),
+                Line("print " + Characters[i] + " danced")),
+            Line("if [toplay] == 0",
+                Line("print " + Characters[i] + " to be drawn")));
+        return player.gameObject;
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
@@ -146,8 +229,10 @@ static class Scenes
         return entry;
     }
 
-    static ScenarioEntry Line(string text, Object obj)
+    static ScenarioEntry Line(string text, Object obj, params ScenarioEntry[] lines)
     {
-        return new ScenarioEntry { val_data = text, obj_data = obj };
+        ScenarioEntry entry = Line(text, lines);
+        entry.obj_data = obj;
+        return entry;
     }
 }

@@ -9,6 +9,12 @@ public class TouchTests
     internal static void Scene()
     {
         Engine.Fresh();
+        CameraAndInput();
+    }
+
+    /// <summary>The main camera and InputMT.</summary>
+    internal static void CameraAndInput()
+    {
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.transform.position = new Vector3(0, 0, -10);
         cam.AddComponent<Camera>();
