@@ -24,7 +24,7 @@ static class Program
 
     static int Main(string[] args)
     {
-        string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 4" };
+        string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 7" };
         SystemLanguage language;
         if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_SYSTEM_LANGUAGE"), out language)) Application.systemLanguage = language;
         using var storage = new StorageServer(StorageServer.DataFolder);
