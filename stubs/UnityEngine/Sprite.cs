@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        readonly Color[] _pixels;
+        Color[] _pixels;
 
         /// <summary>A texture of the given size, every pixel transparent black.</summary>
         public Texture2D(int width, int height)
@@ -23,6 +23,15 @@ namespace UnityEngine
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
+
+        /// <summary>A new size, every pixel transparent black.</summary>
+        public bool Reinitialize(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            _pixels = new Color[width * height];
+            return true;
+        }
     }
 
     public class Sprite : Object

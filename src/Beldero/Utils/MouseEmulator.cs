@@ -79,6 +79,12 @@ namespace Beldero.Utils
             _delta[button] = delta;
         }
 
+        public bool GetButton(MouseButton button)
+        {
+            Refresh();
+            return _held[(int)button];
+        }
+
         public bool GetButtonDown(MouseButton button)
         {
             Refresh();

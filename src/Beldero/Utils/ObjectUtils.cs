@@ -108,6 +108,41 @@ namespace Beldero.Utils
             return path;
         }
 
+        /// <summary>
+        /// Calls the action for each T on the transform (with includeRoot) and its descendants, depth first;
+        /// inactive objects only with includeInactive.
+        /// </summary>
+        public static void WalkHierarchy<T>(Transform root, System.Action<T> action, bool includeRoot, bool includeInactive) where T : Component
+        {
+            if (!includeInactive && !root.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            if (includeRoot)
+            {
+                foreach (T component in root.GetComponents<T>())
+                {
+                    action(component);
+                }
+            }
+            for (int i = 0; i < root.childCount; i++)
+            {
+                WalkHierarchy(root.GetChild(i), action, true, includeInactive);
+            }
+        }
+
+        /// <summary>Every transform under the root (the root too), inactive ones included.</summary>
+        public static void WalkHierarchy(Transform root, System.Action<Transform> action)
+        {
+            WalkHierarchy<Transform>(root, action, true, true);
+        }
+
+        /// <summary>Destroys the transform's object.</summary>
+        public static void Dispose(Transform transform)
+        {
+            Object.Destroy(transform.gameObject);
+        }
+
         public static Color SetA(this Color color, float a)
         {
             color.a = a;
