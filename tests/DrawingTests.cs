@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Beldero.Utils;
@@ -12,9 +13,12 @@ public class DrawingTests
 {
     static ContourAnalyzisSettings settings;
 
-    static void Scene()
+    /// <summary>A new scene; with keepData, the next start of the game on the same device.</summary>
+    static void Scene(bool keepData = false)
     {
+        string data = Application.persistentDataPath;
         Engine.Fresh();
+        if (keepData) Application.persistentDataPath = data;
         ScenarioPlayer.global_vars.Clear();
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.transform.position = new Vector3(0, 0, -10);
@@ -118,5 +122,142 @@ enddraw 3
         Assert.Equal(0f, sec1.Completeness);
         Assert.True(painted > 0f);
         Assert.Equal(0, SavedPixel(sec1, true, 32, 32).a);
+    }
+
+    [Fact]
+    public void EndDrawRecordsTheCharacterAndKeepsThePaintingWhichLoadtexBringsBackOnTheNextStart()
+    {
+        ContourDrawable[] secs = Started();
+        ColourZone(-4);
+        EngineLoop.RunSeconds(2.5f);
+        ColourZone(4);
+        Assert.Equal(2, Directory.GetFiles(ContourDrawable.SaveFolder, "*.tmp.png").Length);
+        EngineLoop.RunSeconds(2.5f);
+        Assert.Equal("1", Scenario.Var("[done]"));
+        Assert.Equal("3", Scenario.Var("[endpers]"));
+        Assert.Equal(3, PlayerPrefs.GetInt("[endpers]"));
+        Assert.Empty(Directory.GetFiles(ContourDrawable.SaveFolder, "*.tmp.png"));
+        Assert.Equal(new Color32(255, 0, 0, 255), SavedPixel(secs[1], false, 32, 32));
+
+        Scene(keepData: true);
+        ContourDrawable sec1 = Zone("Sec1", -4), sec2 = Zone("Sec2", 4);
+        Scenario.Play(@"
+loadtex children=0 var=loaded @Sec1
+draw @Sec1
+[after] := 1
+", sec1.gameObject);
+        EngineLoop.RunSeconds(0.1f);
+        Assert.Equal("3", Scenario.Var("[endpers]"));
+        Assert.Equal("1", Scenario.Var("[loaded]"));
+        Assert.True(sec1.LoadedUserData);
+        Assert.Equal(new Color32(255, 0, 0, 255), (Color32)sec1.Canvas.GetPixel(32, 32));
+        Assert.Equal("1", Scenario.Var("[after]"));
+        Assert.False(sec1.DrawingEnabled);
+
+        // The gallery's clear menu deletes the folder: nothing is loaded after.
+        Directory.Delete(ContourDrawable.SaveFolder, true);
+        Scenario.Play("loadtex var=loaded @Sec2", sec2.gameObject);
+        EngineLoop.RunSeconds(0.1f);
+        Assert.Equal("0", Scenario.Var("[loaded]"));
+    }
+
+    [Fact]
+    public void AnUnfinishedPaintingIsDroppedByClearTmpSaves()
+    {
+        ContourDrawable sec1 = Started()[0];
+        Drag(At(-5.2f, 0), At(-2.8f, 0));
+        Scenario.Play("clear_tmp_saves");
+        EngineLoop.Frame();
+        Assert.Empty(Directory.GetFiles(ContourDrawable.SaveFolder));
+        Assert.False(sec1.DrawingEnabled);
+    }
+
+    [Fact]
+    public void PrevAndNextStepSectionsOnlyWhenAllowed()
+    {
+        Scene();
+        ContourDrawable sec1 = Zone("Sec1", -4, false), sec2 = Zone("Sec2", 4, false);
+        Scenario.Play(TwoSections, sec1.gameObject, sec2.gameObject);
+        EngineLoop.RunSeconds(1f);
+        Assert.False(ScenarioStages.Stage_Draw.NextIsPossible);
+        Assert.False(ScenarioStages.Stage_Draw.PrevIsPossible);
+        ColourZone(-4);
+        EngineLoop.RunSeconds(2.5f);
+        Assert.True(sec2.DrawingEnabled);
+        Assert.True(ScenarioStages.Stage_Draw.PrevIsPossible);
+        Assert.False(ScenarioStages.Stage_Draw.NextIsPossible);
+
+        ScenarioStages.Stage_Draw.PrevSequence();
+        EngineLoop.RunSeconds(1.5f);
+        Assert.True(sec1.DrawingEnabled);
+        Assert.False(sec2.DrawingEnabled);
+        Assert.Equal(-4f, Camera.main.transform.position.x, 1);
+        Assert.True(ScenarioStages.Stage_Draw.NextIsPossible);
+        Assert.False(ScenarioStages.Stage_Draw.PrevIsPossible);
+
+        ScenarioStages.Stage_Draw.NextSequence();
+        EngineLoop.RunSeconds(1.5f);
+        Assert.True(sec2.DrawingEnabled);
+        Assert.Equal(4f, Camera.main.transform.position.x, 1);
+    }
+}
+
+public class CameraAndMeshTests
+{
+    [Fact]
+    public void AbsolutelyFliesTheCameraAndFocusonOnlyRunsOnItsScreenSize()
+    {
+        Engine.Fresh();
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>();
+        var box = new GameObject("Box");
+        box.transform.position = new Vector3(6, 1, 0);
+        Scenario.Play(@"
+focuson_s time=0.2 @Box
+[small] := 1
+absolutely size=3 x=2 y=-1 time=0.5
+[flown] := 1
+wait 0.5
+focuson_b time=0.2 @Box
+", box);
+        EngineLoop.RunSeconds(0.3f);
+        Assert.Equal("1", Scenario.Var("[small]"));
+        Assert.Null(Scenario.Var("[flown]"));
+        EngineLoop.RunSeconds(0.3f);
+        Assert.Equal("1", Scenario.Var("[flown]"));
+        Assert.Equal(3f, Camera.main.orthographicSize, 2);
+        Assert.Equal(new Vector3(2, -1, -10), Camera.main.transform.position);
+        EngineLoop.RunSeconds(0.8f);
+        Assert.Equal(new Vector3(6, 1, -10), Camera.main.transform.position);
+    }
+
+    [Fact]
+    public void TrianglesWrittenByTriSerializerReadBackOnTheRemappedVertices()
+    {
+        var verts = new List<Vector3>();
+        var tris = new List<int>();
+        for (int y = 0; y < 5; y++)
+            for (int x = 0; x < 5; x++)
+                verts.Add(new Vector3(x, y, 0));
+        verts.Add(new Vector3(99, 99, 0));
+        for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 4; x++)
+            {
+                int i = y * 5 + x;
+                tris.AddRange(new[] { i, i + 5, i + 1, i + 1, i + 5, i + 6 });
+            }
+        Vector3[] newVerts;
+        byte[] bytes;
+        TriSerializer.TrisToBytes(verts.ToArray(), tris.ToArray(), out newVerts, out bytes);
+        int at = 0;
+        int[] read = TriSerializer.Read(bytes, ref at);
+
+        Assert.Equal(25, newVerts.Length);
+        Assert.Equal(bytes.Length, at);
+        System.Func<IEnumerable<Vector3>, IEnumerable<string>> shape = corners => corners
+            .Select((v, i) => new { v, t = i / 3 }).GroupBy(c => c.t)
+            .Select(g => string.Join(";", g.Select(c => c.v.ToString()).OrderBy(s => s))).OrderBy(s => s);
+        Assert.Equal(shape(tris.Select(i => verts[i])), shape(read.Select(i => newVerts[i])));
     }
 }
