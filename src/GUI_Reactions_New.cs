@@ -227,8 +227,8 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 
         SetScreenshotActive(true);
 
-		screenshotter = SceneObjects.FirstComponent<Screenshotter>(includeInactive: true, mustBeActive: true);
-		scene_fader = SceneObjects.FirstComponent<SceneFader>(includeInactive: true, mustBeActive: true);
+		screenshotter = SceneObjects.FirstComponent<Screenshotter>(include_inactive: true, checkOnlyGameObj: true);
+		scene_fader = SceneObjects.FirstComponent<SceneFader>(include_inactive: true, checkOnlyGameObj: true);
         // 19:9 screens use alternate end and number animations, chosen through scenario variables.
         if (MgCommonUtils.GetAspectRatio(Camera.main) == MageAppAspectRatio.Aspect19by9)
         {
@@ -438,15 +438,15 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         _scenario_next.SetActive(true);
         PlayerPrefs.SetInt("CanRate", 0);
         SetValue(VarNext, 1);
-        if (__unlock_home)
+        // The arrow is locked for two seconds, so repeated taps do not ask again.
+        if (__unlock_arrow)
         {
-            __unlock_mode = false;
+            __unlock_arrow = false;
             StartCoroutine(MgCoroutineHelper.WaitThenCallback(2f, delegate
             {
-                __unlock_home = true;
+                __unlock_arrow = true;
             }));
             ScenarioUtils.PlaySound(this.Sound_Home);
-            __unlock_arrow = true;
         }
     }
 

@@ -17,6 +17,8 @@ namespace UnityEngine
 
         public T GetStatic<T>(string fieldName) { return default(T); }
 
+        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+
         public void Dispose() { }
     }
 
