@@ -1,3 +1,4 @@
+using Beldero.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -48,6 +49,7 @@ static class Scenes
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildScenario();
+        BuildDrawing();
     }
 
     /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
@@ -65,6 +67,74 @@ static class Scenes
             Line("wait 0.5"),
             Line("print [name] jumped [jumps] times"),
             Line("broadcast ClickPers 1"));
+    }
+
+    /// <summary>
+    /// The drawing: its settings, the camera flights (SuperCam2 on the main camera), the drawing GUI seen through
+    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), and a
+    /// character, Ladybag, whose scenario loads its kept painting, then has the child colour its two sections
+    /// (blank 2x2 ellipses at x -2.5 and 2.5, which wait for "next" when coloured) and records it drawn.
+    /// </summary>
+    static void BuildDrawing()
+    {
+        Camera.main.gameObject.AddComponent<SuperCam2>();
+        new GameObject("ContourAnalyzisSettings").AddComponent<ContourAnalyzisSettings>();
+
+        var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
+        guiCamera.transform.position = new Vector3(100f, 0f, -10f);
+        guiCamera.depth = 1f;
+        var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
+        gui.guiCamera = guiCamera;
+        gui.transform.position = new Vector3(100f, 0f, 0f);
+        var blank = new Texture2D(32, 32);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 32; x++)
+                blank.SetPixel(x, y, Color.white);
+        System.Func<string, float, float, GameObject> widget = (name, x, y) =>
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(gui.transform, false);
+            go.transform.localPosition = new Vector3(x, y, 0f);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(blank, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f);
+            go.AddComponent<SpriteGUIWidget>();
+            go.AddComponent<WidgetWobbleReaction>();
+            return go;
+        };
+        string[] colours = { "255,0,0", "0,230,0", "0,125,255", "253,246,18", "eraser" };
+        for (int i = 0; i < colours.Length; i++)
+            widget("pencil" + i + ":color=" + colours[i], -4.5f + 1.5f * i, -4.3f);
+        widget("pencil9:color=random", 3f, -4.3f).AddComponent<WidgetSwirlReaction>();
+        widget("btn:arrow", 4.5f, -4.3f);
+        foreach (var arrow in new[] { widget("btn:prev", -6f, 0f), widget("btn:next", 6f, 0f), widget("btn:number", 6f, -1.5f) })
+            widget("off", 0f, 0f).transform.SetParent(arrow.transform, false);
+        widget("btn:home", -6f, 4.3f);
+        widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
+        widget("btn:camera2", -6f, -1.5f);
+        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
+        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
+        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
+        if (reactions != null)
+            gui.gameObject.AddComponent(reactions);
+
+        var ladybag = new GameObject("Ladybag");
+        foreach (string section in new[] { "Body", "Head" })
+        {
+            var zone = new GameObject(section);
+            zone.transform.SetParent(ladybag.transform, false);
+            zone.transform.localPosition = new Vector3(section == "Body" ? -2.5f : 2.5f, 0f, 0f);
+            zone.AddComponent<ContourDrawable>().NextOnComplete = false;
+        }
+        var player = new GameObject("Ladybag_Scenario").AddComponent<ScenarioPlayer>();
+        player.PrintTrace = true;
+        player.scenario = Line("",
+            Line("loadtex var=drawn", ladybag),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Body").gameObject),
+            Line("draw 2 2 R=1 G=0 B=0", ladybag.transform.Find("Body").gameObject),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Head").gameObject),
+            Line("draw 2 2", ladybag.transform.Find("Head").gameObject),
+            Line("enddraw 1"),
+            Line("focuson time=0.5", ladybag),
+            Line("print Ladybag drawn: [endpers], kept painting loaded at start: [drawn]"));
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
