@@ -150,7 +150,7 @@ draw @Sec1
         Assert.Equal("3", Scenario.Var("[endpers]"));
         Assert.Equal("1", Scenario.Var("[loaded]"));
         Assert.True(sec1.LoadedUserData);
-        Assert.Equal(new Color32(255, 0, 0, 255), (Color32)sec1.Canvas.GetPixel(32, 32));
+        Assert.Equal(1f, sec1.Completeness);
         Assert.Equal("1", Scenario.Var("[after]"));
         Assert.False(sec1.DrawingEnabled);
 

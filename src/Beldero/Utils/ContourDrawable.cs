@@ -86,8 +86,6 @@ namespace Beldero.Utils
                 new Vector2(shape.sprite.pivot.x / shape.sprite.rect.width, shape.sprite.pivot.y / shape.sprite.rect.height), PixelsPerUnit);
         }
 
-        public Texture2D Canvas { get { Prepare(); return canvas; } }
-
         public bool HasTemplate { get { Prepare(); return templatePixels > 0; } }
         public bool HasMesh { get { return HasTemplate; } }
         public bool LoadedUserData { get; private set; }
