@@ -162,6 +162,17 @@ draw @Sec1
     }
 
     [Fact]
+    public void DrawSetsTheMarkerInRgbThenShiftsItInHsv()
+    {
+        Scene();
+        ContourDrawable sec1 = Zone("Sec1", -4);
+        Scenario.Play("draw begin R=1 G=0 B=0 A=0.5 H+=0.33333 V+=-0.5 @Sec1", sec1.gameObject);
+        EngineLoop.Frame();
+        Assert.Equal(new Color32(0, 128, 0, 128), settings.MarkerColor);
+        Assert.True(sec1.DrawingEnabled);
+    }
+
+    [Fact]
     public void AnUnfinishedPaintingIsDroppedByClearTmpSaves()
     {
         ContourDrawable sec1 = Started()[0];
