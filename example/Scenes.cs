@@ -52,6 +52,41 @@ static class Scenes
         BuildVoices();
         BuildScenario();
         BuildDrawing();
+        BuildUI();
+    }
+
+    /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
+    public static readonly Vector3 InfoButtonPosition = new Vector3(-5.5f, 4f, 0f), ClearButtonPosition = new Vector3(-3.5f, 4f, 0f);
+
+    /// <summary>UIContainer, where views open: the info and clear-menu buttons, behind the parental gate; the back key's UIViewRecognizer.</summary>
+    static void BuildUI()
+    {
+        var container = new GameObject("UIContainer");
+        var info = new GameObject("InfoButton");
+        info.transform.parent = container.transform;
+        info.transform.position = InfoButtonPosition;
+        info.AddComponent<BoxCollider>();
+        info.AddComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        var clear = new GameObject("ClearMenuButton");
+        clear.transform.parent = container.transform;
+        clear.transform.position = ClearButtonPosition;
+        clear.AddComponent<BoxCollider>();
+        OpenClearMenu clearMenu = clear.AddComponent<OpenClearMenu>();
+        clearMenu.uriUIView = "UI/ClearMenu";
+        clearMenu.modeUIView = MageAppUIViewMode.HelpView;
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        BuildTitle();
+    }
+
+    /// <summary>The title in the UI's language: one object per language, Select_Lang_GObj shows the current one.</summary>
+    static void BuildTitle()
+    {
+        var title = new GameObject("Title");
+        var select = title.AddComponent<Select_Lang_GObj>();
+        select.ruGO = new GameObject("Title_ru");
+        select.enGO = new GameObject("Title_en");
+        select.chGO = new GameObject("Title_zh");
+        foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
     }
 
     /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
@@ -144,7 +179,7 @@ static class Scenes
         widget("btn:arrow", 4.5f, -4.3f);
         foreach (var arrow in new[] { widget("btn:prev", -6f, 0f), widget("btn:next", 6f, 0f), widget("btn:number", 6f, -1.5f) })
             widget("off", 0f, 0f).transform.SetParent(arrow.transform, false);
-        widget("btn:home", -6f, 4.3f);
+        widget("btn:home", 4.5f, 4.3f);
         widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
         widget("btn:camera2", -6f, -1.5f);
         // GUI_Reactions_New joins the build with the classes it reads (Start123Beldero, ScreenFader,

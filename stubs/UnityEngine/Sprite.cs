@@ -32,6 +32,17 @@ namespace UnityEngine
             _pixels = new Color[width * height];
             return true;
         }
+
+        static Texture2D _white;
+        /// <summary>Unity's built-in 4x4 white texture.</summary>
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (_white == null) { _white = new Texture2D(4, 4) { name = "UnityWhite" }; for (int i = 0; i < 16; i++) _white._pixels[i] = Color.white; }
+                return _white;
+            }
+        }
     }
 
     public class Sprite : Object
