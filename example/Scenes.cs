@@ -182,7 +182,7 @@ static class Scenes
         widget("btn:home", 4.5f, 4.3f);
         widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
         widget("btn:camera2", -6f, -1.5f);
-        // GUI_Reactions_New joins the build with the classes it reads (Start123Beldero, ScreenFader,
+        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
         // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
         System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
         if (reactions != null)
