@@ -1,4 +1,5 @@
 using System.Reflection;
+using Beldero.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -125,7 +126,8 @@ static class Scenes
 
     /// <summary>
     /// The game: the fades (Fading, ScreenFader), ScenROOT where a character's scenario plays, the drawing-or-dancing
-    /// choice (ChooseScript123 and its AnimDrawGUI_New), the characters (a sprite, a collider and a figure each) and
+    /// choice (ChooseScript123, with AnimDrawGUI_New in the drawing GUI), the characters (a sprite, a collider and two
+    /// sections to colour each) and
     /// their scenarios (Scenars, kept under an inactive holder), and SCENARIO_UP with the menu scenario that clones
     /// the tapped character's scenario under ScenROOT.
     /// </summary>
@@ -134,7 +136,7 @@ static class Scenes
         new GameObject("Fading").AddComponent<Fading>();
         new GameObject("ScreenFader").AddComponent<ScreenFader>();
         var root = new GameObject("ScenROOT");
-        new GameObject("AnimDrawGUI_New").AddComponent<Animation>().AddClip(new AnimationClip { name = "Choose", length = 0.5f }, "Choose");
+        BuildDrawing();
         new GameObject("ChooseScript123").AddComponent<ChooseScript123>();
         var holder = new GameObject("Scenars");
         holder.SetActive(false);
@@ -142,30 +144,41 @@ static class Scenes
         var scenars = new GameObject[Characters.Length];
         for (int i = 0; i < Characters.Length; i++)
         {
-            characters[i] = Sprite(Characters[i], null, CharacterPosition(i), 1.5f);
+            characters[i] = Blank(Characters[i], CharacterPosition(i), 1.5f);
             characters[i].AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
             var anim = characters[i].AddComponent<Animation>();
             anim.AddClip(new AnimationClip { name = "Hello", length = 0.5f }, "Hello");
             anim.AddClip(new AnimationClip { name = "Dance", length = 1f }, "Dance");
-            Sprite("Figure", characters[i].transform, CharacterPosition(i) + new Vector3(0f, 1.25f, 0f), 0.5f);
+            foreach (string section in new[] { "Body", "Head" })
+            {
+                var zone = new GameObject(section);
+                zone.transform.SetParent(characters[i].transform, false);
+                zone.transform.localPosition = new Vector3(0f, section == "Body" ? -0.25f : 0.5f, 0f);
+                zone.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+                zone.AddComponent<ContourDrawable>().NextOnComplete = false;
+            }
             scenars[i] = CharacterScenario(i, characters[i], holder.transform);
         }
         var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
         menu.scenario = MenuScenario(characters, scenars, root);
     }
 
-    /// <summary>A sprite of a blank square, size units wide.</summary>
-    static GameObject Sprite(string name, Transform parent, Vector3 position, float size)
+    /// <summary>A sprite of a blank white square, size units wide.</summary>
+    static GameObject Blank(string name, Vector3 position, float size)
     {
         var go = new GameObject(name);
-        go.transform.parent = parent;
         go.transform.position = position;
-        var texture = new Texture2D(16, 16);
-        for (int y = 0; y < 16; y++)
-            for (int x = 0; x < 16; x++)
-                texture.SetPixel(x, y, Color.white);
-        go.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f), 16f / size);
+        go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(BlankTexture(), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f / size);
         return go;
+    }
+
+    static Texture2D BlankTexture()
+    {
+        var blank = new Texture2D(32, 32);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 32; x++)
+                blank.SetPixel(x, y, Color.white);
+        return blank;
     }
 
     /// <summary>
@@ -180,10 +193,9 @@ static class Scenes
         var loop = Line("nested -1", touch);
         for (int i = 0; i < characters.Length; i++)
         {
-            ScenarioEntry play = Line("clone P children", scenars[i]);
-            play.subentries.Add(Line("", root));
+            ScenarioEntry play = Line("clone P children", scenars[i], Line("", root));
             if (i > 0)
-                start.subentries.Add(Line("if [ifnext] == " + i, Line("clone P children", scenars[i], Line("", root)), Line("broadcast ClickPers " + (i + 1) + " ^")));
+                start.subentries.Add(Line("if [ifnext] == " + i, play, Line("broadcast ClickPers " + (i + 1) + " ^")));
             touch.subentries.Add(Line("var=pers" + i, characters[i]));
             loop.subentries.Add(Line("if [pers" + i + "] == 1",
                 Line("[wrong] := 1"),
@@ -205,6 +217,7 @@ static class Scenes
     /// </summary>
     static GameObject CharacterScenario(int i, GameObject character, Transform holder)
     {
+        GameObject body = character.transform.Find("Body").gameObject, head = character.transform.Find("Head").gameObject;
         var player = new GameObject(Characters[i] + "_Scenario").AddComponent<ScenarioPlayer>();
         player.transform.parent = holder;
         player.PrintTrace = true;
@@ -218,8 +231,64 @@ static class Scenes
                 Line("anim Dance L=2", character),
                 Line("print " + Characters[i] + " danced")),
             Line("if [toplay] == 0",
-                Line("print " + Characters[i] + " to be drawn")));
+                Line("loadtex var=drawn", character),
+                Line("focuson time=0.5 size=0.6", body),
+                Line("draw 2 2", body),
+                Line("focuson time=0.5 size=0.6", head),
+                Line("draw 2 2", head),
+                Line("enddraw " + (i + 1)),
+                Line("focuson time=0.5", character),
+                Line("print " + Characters[i] + " drawn: [endpers], kept painting loaded at start: [drawn]")));
         return player.gameObject;
+    }
+
+    /// <summary>
+    /// The drawing: its settings, the camera flights (SuperCam2 on the main camera), the drawing GUI seen through
+    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), with the
+    /// drawing-or-dancing buttons under AnimDrawGUI_New, whose "Choose" clip ChooseScript123 plays.
+    /// </summary>
+    static void BuildDrawing()
+    {
+        Camera.main.gameObject.AddComponent<SuperCam2>();
+        new GameObject("ContourAnalyzisSettings").AddComponent<ContourAnalyzisSettings>();
+
+        var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
+        guiCamera.transform.position = new Vector3(100f, 0f, -10f);
+        guiCamera.depth = 1f;
+        var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
+        gui.guiCamera = guiCamera;
+        gui.transform.position = new Vector3(100f, 0f, 0f);
+        Texture2D blank = BlankTexture();
+        System.Func<string, float, float, GameObject> widget = (name, x, y) =>
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(gui.transform, false);
+            go.transform.localPosition = new Vector3(x, y, 0f);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(blank, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f);
+            go.AddComponent<SpriteGUIWidget>();
+            go.AddComponent<WidgetWobbleReaction>();
+            return go;
+        };
+        string[] colours = { "255,0,0", "0,230,0", "0,125,255", "253,246,18", "eraser" };
+        for (int i = 0; i < colours.Length; i++)
+            widget("pencil" + i + ":color=" + colours[i], -4.5f + 1.5f * i, -4.3f);
+        widget("pencil9:color=random", 3f, -4.3f).AddComponent<WidgetSwirlReaction>();
+        widget("btn:arrow", 4.5f, -4.3f);
+        foreach (var arrow in new[] { widget("btn:prev", -6f, 0f), widget("btn:next", 6f, 0f), widget("btn:number", 6f, -1.5f) })
+            widget("off", 0f, 0f).transform.SetParent(arrow.transform, false);
+        widget("btn:home", 4.5f, 4.3f);
+        widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
+        widget("btn:camera2", -6f, -1.5f);
+        var choose = new GameObject("AnimDrawGUI_New");
+        choose.transform.SetParent(gui.transform, false);
+        choose.AddComponent<Animation>().AddClip(new AnimationClip { name = "Choose", length = 0.5f }, "Choose");
+        widget("btn:drawing", -1.5f, 1f).transform.SetParent(choose.transform, true);
+        widget("btn:dancing", 1.5f, 1f).transform.SetParent(choose.transform, true);
+        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
+        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
+        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
+        if (reactions != null)
+            gui.gameObject.AddComponent(reactions);
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
