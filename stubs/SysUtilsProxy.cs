@@ -1,5 +1,8 @@
 // Stand-in for the native system-utilities plug-in (device queries): answers as an editor device that is
-// not a TV, has no Android API level and has no other app installed; each query is logged.
+// not a TV, has no Android API level and has no other app installed; each query is logged. Free disk space is the
+// real free space of the disk that holds persistentDataPath; the screen size comes from the Screen stand-in.
+using System;
+using System.IO;
 using UnityEngine;
 
 public static class SysUtilsProxy
@@ -7,6 +10,12 @@ public static class SysUtilsProxy
     public static bool isTV { get { return false; } }
 
     public static int apiLevel { get { return 0; } }
+
+    /// <summary>Free bytes on the disk that holds the app's data.</summary>
+    public static long freeDiskSpace { get { return new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace; } }
+
+    /// <summary>The screen's diagonal in inches.</summary>
+    public static float screenSize { get { return (float)Math.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi; } }
 
     public static bool AppIsInstalled(string appUri)
     {
