@@ -215,7 +215,7 @@ public class IAPUILockButton : ButtonWidget
 
     protected override void DoTouch()
     {
-        Debug.LogError("点击锁上的关卡按钮IAPUILockButton脚本");
+        DoCreateUIView();
     } // DoTouch
 
     protected override void DoDestroy()
