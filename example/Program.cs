@@ -48,6 +48,9 @@ static class Program
                 case "drag":
                     Touch(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)), DragFrames);
                     break;
+                case "drag2":
+                    Touch2(new Vector2(n(0), n(1)), new Vector2(n(2), n(3)));
+                    break;
                 case "key" when Enum.TryParse(words[1], out key):
                     Input.SetKey(key, true);
                     EngineLoop.Frame(FrameTime);
@@ -86,6 +89,23 @@ static class Program
         string run = Path.Combine(Application.persistentDataPath, "remote-settings-run.json");
         File.WriteAllText(run, values.ToString());
         RemoteSettings.filePath = run;
+    }
+
+    /// <summary>Two fingers side by side (60 px apart) down at from, moved together to to over ten frames (the mouse
+    /// following the first), lifted.</summary>
+    static void Touch2(Vector2 from, Vector2 to)
+    {
+        for (int i = 0; i <= DragFrames; i++)
+        {
+            Vector2 at = Vector2.Lerp(from, to, (float)i / DragFrames);
+            Input.SetTouch(0, at);
+            Input.SetTouch(1, at + new Vector2(60, 0));
+            Input.SetMousePosition(at);
+            EngineLoop.Frame(FrameTime);
+        }
+        Input.ReleaseTouch(0);
+        Input.ReleaseTouch(1);
+        EngineLoop.Frame(FrameTime);
     }
 
     /// <summary>A finger down at from, moved to to over the given frames, then lifted.</summary>

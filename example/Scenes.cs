@@ -49,7 +49,31 @@ static class Scenes
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildVoices();
+        BuildStore();
         BuildScenario();
+    }
+
+    /// <summary>Where the lock on product "numbers" is (screen point (282, 230)) and the get-full-version button (512, 115).</summary>
+    public static readonly Vector3 LockPosition = new Vector3(-3f, -2f, 0f);
+    public static readonly Vector3 FullVersionButtonPosition = new Vector3(0f, -3.5f, 0f);
+
+    /// <summary>
+    /// The views' UIContainer, the lock on product "numbers" (the object Start123Beldero's lockControll holds),
+    /// which opens the store window, and the get-full-version button.
+    /// </summary>
+    static void BuildStore()
+    {
+        new GameObject("UIContainer");
+        var lockObject = new GameObject("Lock");
+        lockObject.SetActive(false);
+        lockObject.transform.position = LockPosition;
+        lockObject.AddComponent<BoxCollider>();
+        lockObject.AddComponent<IAPUILockButton>().productName = "numbers";
+        lockObject.SetActive(true);
+        var fullVersion = new GameObject("GetFullVersion");
+        fullVersion.transform.position = FullVersionButtonPosition;
+        fullVersion.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        fullVersion.AddComponent<GetFullVersionButton>();
     }
 
     /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>

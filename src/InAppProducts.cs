@@ -55,6 +55,7 @@ public class InAppProducts : GlobalSingletonBehaviour<InAppProducts>
         AppState.instance.uiViewMode |= _uiViewMode;
         _uiView = Instantiate(prefab, parent ? parent.transform : null);
         _uiView.name = prefab.name;
+        Debug.Log("InAppProducts: store window '" + path + "' for '" + productName + "' opened, view mode " + AppState.instance.uiViewMode);
     }
 
     void OnReqProduct()
@@ -79,6 +80,7 @@ public class InAppProducts : GlobalSingletonBehaviour<InAppProducts>
         _uiView = null;
         AppState.instance.uiViewMode &= ~_uiViewMode;
         _uiViewMode = MageAppUIViewMode.Normal;
+        Debug.Log("InAppProducts: store window closed, view mode " + AppState.instance.uiViewMode);
         Messenger.Broadcast("mg_iapUIViewAfterClose", didRefreshing);
     }
 
