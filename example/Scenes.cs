@@ -59,11 +59,14 @@ static class Scenes
 
     /// <summary>
     /// The views' UIContainer, the lock on product "numbers" (the object Start123Beldero's lockControll holds),
-    /// which opens the store window, and the get-full-version button.
+    /// which opens the store window, the get-full-version button, and the full-version window's and the
+    /// full-version switch's controllers.
     /// </summary>
     static void BuildStore()
     {
         new GameObject("UIContainer");
+        new GameObject("GFVController").AddComponent<GFVController>();
+        new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
         var lockObject = new GameObject("Lock");
         lockObject.SetActive(false);
         lockObject.transform.position = LockPosition;
