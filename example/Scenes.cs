@@ -1,4 +1,5 @@
 using System.Reflection;
+using Beldero.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -49,8 +50,44 @@ static class Scenes
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildVoices();
-        BuildStore();
         BuildScenario();
+        BuildDrawing();
+        BuildUI();
+        BuildStore();
+    }
+
+    /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
+    public static readonly Vector3 InfoButtonPosition = new Vector3(-5.5f, 4f, 0f), ClearButtonPosition = new Vector3(-3.5f, 4f, 0f);
+
+    /// <summary>UIContainer, where views open: the info and clear-menu buttons, behind the parental gate; the back key's UIViewRecognizer.</summary>
+    static void BuildUI()
+    {
+        var container = new GameObject("UIContainer");
+        var info = new GameObject("InfoButton");
+        info.transform.parent = container.transform;
+        info.transform.position = InfoButtonPosition;
+        info.AddComponent<BoxCollider>();
+        info.AddComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        var clear = new GameObject("ClearMenuButton");
+        clear.transform.parent = container.transform;
+        clear.transform.position = ClearButtonPosition;
+        clear.AddComponent<BoxCollider>();
+        OpenClearMenu clearMenu = clear.AddComponent<OpenClearMenu>();
+        clearMenu.uriUIView = "UI/ClearMenu";
+        clearMenu.modeUIView = MageAppUIViewMode.HelpView;
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        BuildTitle();
+    }
+
+    /// <summary>The title in the UI's language: one object per language, Select_Lang_GObj shows the current one.</summary>
+    static void BuildTitle()
+    {
+        var title = new GameObject("Title");
+        var select = title.AddComponent<Select_Lang_GObj>();
+        select.ruGO = new GameObject("Title_ru");
+        select.enGO = new GameObject("Title_en");
+        select.chGO = new GameObject("Title_zh");
+        foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
     }
 
     /// <summary>Where the lock on product "numbers" is (screen point (282, 230)) and the get-full-version button (512, 115).</summary>
@@ -58,13 +95,12 @@ static class Scenes
     public static readonly Vector3 FullVersionButtonPosition = new Vector3(0f, -3.5f, 0f);
 
     /// <summary>
-    /// The views' UIContainer, the lock on product "numbers" (the object Start123Beldero's lockControll holds),
-    /// which opens the store window, the get-full-version button, and the full-version window's and the
-    /// full-version switch's controllers.
+    /// The lock on product "numbers" (the object Start123Beldero's lockControll holds), which opens the store
+    /// window under UIContainer, the get-full-version button, and the full-version window's and the full-version
+    /// switch's controllers.
     /// </summary>
     static void BuildStore()
     {
-        new GameObject("UIContainer");
         new GameObject("GFVController").AddComponent<GFVController>();
         new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
         var lockObject = new GameObject("Lock");
@@ -129,6 +165,74 @@ static class Scenes
             Line("wait 0.5"),
             Line("print [name] jumped [jumps] times"),
             Line("broadcast ClickPers 1"));
+    }
+
+    /// <summary>
+    /// The drawing: its settings, the camera flights (SuperCam2 on the main camera), the drawing GUI seen through
+    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), and a
+    /// character, Ladybag, whose scenario loads its kept painting, then has the child colour its two sections
+    /// (blank 2x2 ellipses at x -2.5 and 2.5, which wait for "next" when coloured) and records it drawn.
+    /// </summary>
+    static void BuildDrawing()
+    {
+        Camera.main.gameObject.AddComponent<SuperCam2>();
+        new GameObject("ContourAnalyzisSettings").AddComponent<ContourAnalyzisSettings>();
+
+        var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
+        guiCamera.transform.position = new Vector3(100f, 0f, -10f);
+        guiCamera.depth = 1f;
+        var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
+        gui.guiCamera = guiCamera;
+        gui.transform.position = new Vector3(100f, 0f, 0f);
+        var blank = new Texture2D(32, 32);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 32; x++)
+                blank.SetPixel(x, y, Color.white);
+        System.Func<string, float, float, GameObject> widget = (name, x, y) =>
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(gui.transform, false);
+            go.transform.localPosition = new Vector3(x, y, 0f);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(blank, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f);
+            go.AddComponent<SpriteGUIWidget>();
+            go.AddComponent<WidgetWobbleReaction>();
+            return go;
+        };
+        string[] colours = { "255,0,0", "0,230,0", "0,125,255", "253,246,18", "eraser" };
+        for (int i = 0; i < colours.Length; i++)
+            widget("pencil" + i + ":color=" + colours[i], -4.5f + 1.5f * i, -4.3f);
+        widget("pencil9:color=random", 3f, -4.3f).AddComponent<WidgetSwirlReaction>();
+        widget("btn:arrow", 4.5f, -4.3f);
+        foreach (var arrow in new[] { widget("btn:prev", -6f, 0f), widget("btn:next", 6f, 0f), widget("btn:number", 6f, -1.5f) })
+            widget("off", 0f, 0f).transform.SetParent(arrow.transform, false);
+        widget("btn:home", 4.5f, 4.3f);
+        widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
+        widget("btn:camera2", -6f, -1.5f);
+        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
+        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
+        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
+        if (reactions != null)
+            gui.gameObject.AddComponent(reactions);
+
+        var ladybag = new GameObject("Ladybag");
+        foreach (string section in new[] { "Body", "Head" })
+        {
+            var zone = new GameObject(section);
+            zone.transform.SetParent(ladybag.transform, false);
+            zone.transform.localPosition = new Vector3(section == "Body" ? -2.5f : 2.5f, 0f, 0f);
+            zone.AddComponent<ContourDrawable>().NextOnComplete = false;
+        }
+        var player = new GameObject("Ladybag_Scenario").AddComponent<ScenarioPlayer>();
+        player.PrintTrace = true;
+        player.scenario = Line("",
+            Line("loadtex var=drawn", ladybag),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Body").gameObject),
+            Line("draw 2 2 R=1 G=0 B=0", ladybag.transform.Find("Body").gameObject),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Head").gameObject),
+            Line("draw 2 2", ladybag.transform.Find("Head").gameObject),
+            Line("enddraw 1"),
+            Line("focuson time=0.5", ladybag),
+            Line("print Ladybag drawn: [endpers], kept painting loaded at start: [drawn]"));
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
