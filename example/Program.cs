@@ -7,7 +7,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
-/// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left).
+/// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left), `push [URL]` (the user opens
+/// a push notification whose banner is that URL; without one, a notification with no picture).
 /// </summary>
 static class Program
 {
@@ -45,6 +46,9 @@ static class Program
                     Input.SetKey(key, false);
                     EngineLoop.Frame(FrameTime);
                     break;
+                case "push":
+                    OneSignalPush.OneSignal.OpenNotification(Push(words.Length > 1 ? words[1] : null));
+                    break;
                 default:
                     Console.Error.WriteLine("unknown input line: " + raw);
                     return 2;
@@ -52,6 +56,14 @@ static class Program
         }
         EngineLoop.Quit();
         return 0;
+    }
+
+    /// <summary>A notification of another app, with the banner URL among its data when there is one.</summary>
+    static OneSignalPush.OSNotificationPayload Push(string bannerUrl)
+    {
+        var data = new System.Collections.Generic.Dictionary<string, object> { { "bundleID", "org.example.pushed" } };
+        if (bannerUrl != null) data["banner"] = bannerUrl;
+        return new OneSignalPush.OSNotificationPayload { title = "New game", body = "Try our new game", additionalData = data };
     }
 
     /// <summary>A finger down at from, moved to to over the given frames, then lifted.</summary>

@@ -8,11 +8,13 @@ static class Scenes
 {
     public const int Logo = 0;
     public const int Main = 2;
+    public const int Banner = 1;
 
     public static void Register()
     {
         EngineLoop.RegisterScene(Logo, "Logo", BuildLogo);
         EngineLoop.RegisterScene(Main, "Main", BuildMain);
+        EngineLoop.RegisterScene(Banner, "PushBanner", BuildBanner);
     }
 
     static Camera MainCamera()
@@ -31,6 +33,8 @@ static class Scenes
         var anim = logo.AddComponent<Animation>();
         anim.clip = new AnimationClip { name = "Intro", length = 2f };
         logo.AddComponent<LoadScene>();
+        new GameObject("RennoviaSomeAnalytics").AddComponent<RENNOVIA.Services.Analytics.RennoviaSomeAnalytics>();
+        new GameObject("OneSignalPushController").AddComponent<ZalteRex.Services.Push.OneSignalPushController>();
     }
 
     /// <summary>Where the main scene's button is: screen point (742, 230) on the 1024x768 screen.</summary>
@@ -77,5 +81,14 @@ static class Scenes
     static ScenarioEntry Line(string text, Object obj)
     {
         return new ScenarioEntry { val_data = text, obj_data = obj };
+    }
+
+    /// <summary>The push banner: the downloaded picture on a quad that fills the camera.</summary>
+    static void BuildBanner()
+    {
+        MainCamera().gameObject.AddComponent<MagePushAdaptiveSize>();
+        var banner = new GameObject("Banner");
+        banner.AddComponent<Renderer>().material.name = "PushBanner";
+        banner.AddComponent<MagePushGetTexure>();
     }
 }

@@ -80,4 +80,24 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     {
         SceneManager.LoadScene(index);
     }
+
+    /// <summary>
+    /// true: the push-banner scene (AppSettings scene.bannerIndex); false: the scene the logo hands
+    /// over to.
+    /// </summary>
+    public void LoadScene(bool banner)
+    {
+        LoadScene(banner ? AppSettings.instance.scene.bannerIndex : loadingSceneIndex);
+    }
+
+    /// <summary>
+    /// Back to no view shown and nothing locked, for a scene opened over whatever was on screen (the
+    /// push banner).
+    /// </summary>
+    public void ResetState()
+    {
+        uiViewMode = MageAppUIViewMode.Normal;
+        lockWidgets = false;
+        breakScroll = false;
+    }
 }

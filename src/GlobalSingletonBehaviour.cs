@@ -45,6 +45,22 @@ public class GlobalSingletonBehaviour<T> : MonoBehaviour where T : GlobalSinglet
         }
     }
 
+    /// <summary>
+    /// Gives up the instance: destroys its GameObject, or only this component when destroyGameObject is
+    /// false; the next instance read creates a new one.
+    /// </summary>
+    public void Release(bool destroyGameObject)
+    {
+        if (destroyGameObject)
+        {
+            Destroy(gameObject);
+        }
+        else
+        {
+            Destroy(this);
+        }
+    }
+
     protected virtual void DoAwake() { }
 
     protected virtual void DoDestroy() { }

@@ -63,6 +63,19 @@ public static class MgUnityExtension
     }
 
     /// <summary>
+    /// The text as an Unity Analytics parameter value: empty for null, cut to the 100 characters a
+    /// value may hold.
+    /// </summary>
+    public static string ToUnityAnalytics(this string text)
+    {
+        if (text == null)
+        {
+            return string.Empty;
+        }
+        return text.Length > 100 ? text.Substring(0, 100) : text;
+    }
+
+    /// <summary>
     /// The store the app runs for, from the project settings; fallback when they cannot tell.
     /// </summary>
     public static MageAppStore AutoDetect(this MageAppStore fallback)

@@ -1,12 +1,13 @@
-// Stand-in for the native system-utilities plug-in (device queries): answers as an editor device that is
-// not a TV, has no Android API level and has no other app installed; each query is logged.
+// Stand-in for the native system-utilities plug-in (device queries): answers as a device that is not a TV,
+// of Android API level 26 (so the push service, which needs 16, is on) and with no other app installed;
+// each query is logged.
 using UnityEngine;
 
 public static class SysUtilsProxy
 {
     public static bool isTV { get { return false; } }
 
-    public static int apiLevel { get { return 0; } }
+    public static int apiLevel { get { return 26; } }
 
     public static bool AppIsInstalled(string appUri)
     {

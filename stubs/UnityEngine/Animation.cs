@@ -130,6 +130,8 @@ namespace UnityEngine
             get { if (!_ownMaterial) { m_Material = m_Material == null ? new Material() : new Material(m_Material); _ownMaterial = true; } return m_Material; }
             set { m_Material = value; _ownMaterial = true; }
         }
+        /// <summary>The material itself, shared with every renderer that uses it.</summary>
+        public Material sharedMaterial { get { return m_Material; } }
         /// <summary>The world-space box the renderer draws in: a point at the object for a renderer of no geometry.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }

@@ -39,6 +39,7 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
+            mainTexture = source.mainTexture;
             foreach (KeyValuePair<string, Color> pair in source._colors) _colors[pair.Key] = pair.Value;
         }
 
@@ -49,6 +50,9 @@ namespace UnityEngine
             get { return GetColor("_Color"); }
             set { SetColor("_Color", value); }
         }
+
+        /// <summary>The main texture ("_MainTex"); nothing is drawn with it.</summary>
+        public Texture mainTexture { get; set; }
 
         public bool HasProperty(string name) { return name != null && _colors.ContainsKey(name); }
 

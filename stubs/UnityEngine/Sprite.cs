@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        readonly Color[] _pixels;
+        Color[] _pixels;
 
         /// <summary>A texture of the given size, every pixel transparent black.</summary>
         public Texture2D(int width, int height)
@@ -20,10 +20,37 @@ namespace UnityEngine
             _pixels = new Color[width * height];
         }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+
+        static Texture2D _black;
+        /// <summary>One shared 4x4 texture of opaque black.</summary>
+        public static Texture2D blackTexture
+        {
+            get
+            {
+                if (_black == null)
+                {
+                    _black = new Texture2D(4, 4) { name = "BlackTexture" };
+                    for (int i = 0; i < _black._pixels.Length; i++) _black._pixels[i] = new Color(0f, 0f, 0f, 1f);
+                }
+                return _black;
+            }
+        }
+
+        /// <summary>Takes a new size and pixels (rows from the bottom), as loading an image does.</summary>
+        internal void Replace(int width, int height, Color[] pixels)
+        {
+            this.width = width;
+            this.height = height;
+            _pixels = pixels;
+        }
+
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
     }
+
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Sprite : Object
     {

@@ -176,6 +176,9 @@ namespace UnityEngine.Networking
 
         public string text { get { return GetText(); } }
 
+        /// <summary>The body as it arrived.</summary>
+        public byte[] data { get { return _data; } }
+
         protected virtual string GetText()
         {
             return _data == null ? "" : Encoding.UTF8.GetString(_data).TrimStart('\uFEFF');

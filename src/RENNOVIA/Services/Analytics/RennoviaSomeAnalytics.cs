@@ -35,7 +35,7 @@ namespace RENNOVIA.Services.Analytics
         /// </summary>
         public static int TotalInGameTime { get { return (int)((DateTime.Now.Ticks - _timeSessionsStart) / TicksToMinutes + _totalGameTimeInMinutes); } }
 
-        void Awake()
+        protected override void DoAwake()
         {
             int count = 0;
             MgLocalPrefs.instance.GetInt(KEY_CURRENT_GAME_LAUNCH_COUNT, ref count);

@@ -1,0 +1,50 @@
+// Stand-in for the Unity engine's WWW: a GET of the URL through the UnityWebRequest stand-in (real HTTP),
+// waited on with yield return; LoadImageIntoTexture decodes a downloaded PNG into the texture, taking the
+// image's size, as Unity does.
+using System;
+using BigGustave;
+using UnityEngine.Networking;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction
+    {
+        readonly UnityWebRequest _request;
+
+        public WWW(string url)
+        {
+            _request = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
+            _request.SendWebRequest();
+        }
+
+        public override bool keepWaiting { get { return !_request.isDone; } }
+
+        public string url { get { return _request.url; } }
+
+        public string error { get { return _request.error; } }
+
+        public int bytesDownloaded { get { return (int)_request.downloadedBytes; } }
+
+        /// <summary>Leaves the texture as it is, with an error logged, when the data is no PNG image.</summary>
+        public void LoadImageIntoTexture(Texture2D texture)
+        {
+            Png png;
+            try { png = Png.Open(_request.downloadHandler.data); }
+            catch (Exception e)
+            {
+                Debug.LogError("WWW.LoadImageIntoTexture: " + url + " is no image: " + e.Message);
+                return;
+            }
+            var pixels = new Color[png.Width * png.Height];
+            for (int y = 0; y < png.Height; y++)
+            {
+                for (int x = 0; x < png.Width; x++)
+                {
+                    Pixel p = png.GetPixel(x, png.Height - 1 - y);
+                    pixels[y * png.Width + x] = new Color(p.R / 255f, p.G / 255f, p.B / 255f, p.A / 255f);
+                }
+            }
+            texture.Replace(png.Width, png.Height, pixels);
+        }
+    }
+}
