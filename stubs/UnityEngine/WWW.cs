@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's WWW: a GET of the URL through the UnityWebRequest stand-in (real HTTP),
+// Stand-in for the Unity engine's legacy WWW class: its URL escaping (form encoding, UTF-8, a space
+// as "+"), and a GET of the URL through the UnityWebRequest stand-in (real HTTP),
 // waited on with yield return; LoadImageIntoTexture decodes a downloaded PNG into the texture, taking the
 // image's size, as Unity does.
 using System;
@@ -9,6 +10,11 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction
     {
+        public static string EscapeURL(string s)
+        {
+            return System.Net.WebUtility.UrlEncode(s);
+        }
+
         readonly UnityWebRequest _request;
 
         public WWW(string url)
