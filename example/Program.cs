@@ -8,7 +8,8 @@ using UnityEngine.SceneManagement;
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
 /// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left), `push [URL]` (the user opens
-/// a push notification whose banner is that URL; without one, a notification with no picture).
+/// a push notification whose banner is that URL, or that path on the storage stand-in; without one, a
+/// notification with no picture).
 /// </summary>
 static class Program
 {
@@ -32,7 +33,7 @@ static class Program
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.RunSeconds(n(0), FrameTime);
+                    Wait(n(0));
                     break;
                 case "tap":
                     Touch(new Vector2(n(0), n(1)), new Vector2(n(0), n(1)), 0);
@@ -47,7 +48,7 @@ static class Program
                     EngineLoop.Frame(FrameTime);
                     break;
                 case "push":
-                    OneSignalPush.OneSignal.OpenNotification(Push(words.Length > 1 ? words[1] : null));
+                    OneSignalPush.OneSignal.OpenNotification(Push(words.Length > 1 ? StorageUrl(words[1]) : null));
                     break;
                 default:
                     Console.Error.WriteLine("unknown input line: " + raw);
@@ -56,6 +57,28 @@ static class Program
         }
         EngineLoop.Quit();
         return 0;
+    }
+
+    /// <summary>Runs the frame loop for the given seconds, a frame no sooner than the device would: web requests take real time.</summary>
+    static void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-5f; t += FrameTime)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            EngineLoop.Frame(FrameTime);
+            int rest = (int)(FrameTime * 1000 - clock.ElapsedMilliseconds);
+            if (rest > 0) System.Threading.Thread.Sleep(rest);
+        }
+    }
+
+    static StorageServer _storage;
+
+    /// <summary>A path ("/AUTH_game/push/banner.png") is taken on the storage stand-in, started on first use.</summary>
+    static string StorageUrl(string url)
+    {
+        if (!url.StartsWith("/")) return url;
+        if (_storage == null) _storage = new StorageServer(StorageServer.DataFolder);
+        return _storage.Url + url.TrimStart('/');
     }
 
     /// <summary>A notification of another app, with the banner URL among its data when there is one.</summary>

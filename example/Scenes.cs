@@ -83,12 +83,26 @@ static class Scenes
         return new ScenarioEntry { val_data = text, obj_data = obj };
     }
 
-    /// <summary>The push banner: the downloaded picture on a quad that fills the camera.</summary>
+    /// <summary>
+    /// The push banner: the downloaded picture on a quad, an open button below it at screen point (512, 140)
+    /// (the pushed app's store page, behind the parental gate) and a close button at (966, 698). The camera
+    /// shows 550 units above and below the centre, 0.7 px a unit.
+    /// </summary>
     static void BuildBanner()
     {
         MainCamera().gameObject.AddComponent<MagePushAdaptiveSize>();
+        new GameObject("InputMT").AddComponent<InputMT>();
+        new GameObject("UIContainer");
         var banner = new GameObject("Banner");
         banner.AddComponent<Renderer>().material.name = "PushBanner";
         banner.AddComponent<MagePushGetTexure>();
+
+        var open = new GameObject("OpenButton");
+        open.transform.position = new Vector3(0f, -350f, 0f);
+        open.AddComponent<BoxCollider>().size = new Vector3(400f, 120f, 1f);
+        var close = new GameObject("CloseButton");
+        close.transform.position = new Vector3(650f, 450f, 0f);
+        close.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+        close.AddComponent<MagePushCloseButton>().openButton = open.AddComponent<MagePushOpenButton>();
     }
 }
