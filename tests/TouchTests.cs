@@ -31,7 +31,7 @@ public class TouchTests
         EngineLoop.Frame();
     }
 
-    static void Key(KeyCode key)
+    internal static void Key(KeyCode key)
     {
         Input.SetKey(key, true);
         EngineLoop.Frame();

@@ -12,7 +12,7 @@ public class ViewTests
 
     static Vector2 At(float x, float y) { return TouchTests.At(x, y); }
 
-    static void Tap(Vector2 at)
+    internal static void Tap(Vector2 at)
     {
         Input.SetTouch(0, at);
         EngineLoop.Frame();
@@ -21,7 +21,7 @@ public class ViewTests
     }
 
     /// <summary>Two fingers side by side moved together over ten frames, as a grown-up swipes; the mouse follows them.</summary>
-    static void Swipe2(Vector2 from, Vector2 to)
+    internal static void Swipe2(Vector2 from, Vector2 to)
     {
         for (int i = 0; i <= 10; i++)
         {
