@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -10,6 +13,8 @@ using UnityEngine.SceneManagement;
 /// `key NAME`, `wait SECONDS` (screen points in pixels from the bottom left), `push [URL]` (the user opens
 /// a push notification whose banner is that URL, or that path on the storage stand-in; without one, a
 /// notification with no picture).
+/// The storage server stand-in serves StorageServer/data and the remote settings point the game at it;
+/// GAME_SYSTEM_LANGUAGE (a SystemLanguage name, e.g. Russian) is the device's language.
 /// </summary>
 static class Program
 {
@@ -19,6 +24,10 @@ static class Program
     static int Main(string[] args)
     {
         string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 4" };
+        SystemLanguage language;
+        if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_SYSTEM_LANGUAGE"), out language)) Application.systemLanguage = language;
+        using var storage = new StorageServer(StorageServer.DataFolder);
+        PointRemoteSettingsAt(storage.Url);
         Scenes.Register();
         SceneManager.sceneLoaded += (scene, mode) =>
             Console.WriteLine("[{0:0.00}s] scene {1} '{2}' loaded", Time.time, scene.buildIndex, scene.name);
@@ -33,7 +42,7 @@ static class Program
             switch (words[0])
             {
                 case "wait":
-                    Wait(n(0));
+                    Run(n(0));
                     break;
                 case "tap":
                     Touch(new Vector2(n(0), n(1)), new Vector2(n(0), n(1)), 0);
@@ -48,7 +57,8 @@ static class Program
                     EngineLoop.Frame(FrameTime);
                     break;
                 case "push":
-                    OneSignalPush.OneSignal.OpenNotification(Push(words.Length > 1 ? StorageUrl(words[1]) : null));
+                    string url = words.Length < 2 ? null : words[1].StartsWith("/") ? storage.Url + words[1].TrimStart('/') : words[1];
+                    OneSignalPush.OneSignal.OpenNotification(Push(url));
                     break;
                 default:
                     Console.Error.WriteLine("unknown input line: " + raw);
@@ -59,26 +69,29 @@ static class Program
         return 0;
     }
 
-    /// <summary>Runs the frame loop for the given seconds, a frame no sooner than the device would: web requests take real time.</summary>
-    static void Wait(float seconds)
+    static readonly Stopwatch Clock = Stopwatch.StartNew();
+
+    /// <summary>Runs frames for that many seconds, no faster than real time (downloads take real time).</summary>
+    static void Run(float seconds)
     {
         for (float t = 0; t < seconds - 1e-5f; t += FrameTime)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
             EngineLoop.Frame(FrameTime);
-            int rest = (int)(FrameTime * 1000 - clock.ElapsedMilliseconds);
-            if (rest > 0) System.Threading.Thread.Sleep(rest);
+            double ahead = Time.time - Clock.Elapsed.TotalSeconds;
+            if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
         }
     }
 
-    static StorageServer _storage;
-
-    /// <summary>A path ("/AUTH_game/push/banner.png") is taken on the storage stand-in, started on first use.</summary>
-    static string StorageUrl(string url)
+    /// <summary>The remote settings of this run: those of the settings file, with ovhUrl and ovhAcc naming the storage stand-in.</summary>
+    static void PointRemoteSettingsAt(string url)
     {
-        if (!url.StartsWith("/")) return url;
-        if (_storage == null) _storage = new StorageServer(StorageServer.DataFolder);
-        return _storage.Url + url.TrimStart('/');
+        string file = RemoteSettings.filePath;
+        JObject values = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+        values[new RennoviaAnalyticsKey("ss", "ovhUrl").SetStore().ToString()] = url;
+        values[new RennoviaAnalyticsKey("ss", "ovhAcc").SetStore().ToString()] = "game";
+        string run = Path.Combine(Application.persistentDataPath, "remote-settings-run.json");
+        File.WriteAllText(run, values.ToString());
+        RemoteSettings.filePath = run;
     }
 
     /// <summary>A notification of another app, with the banner URL among its data when there is one.</summary>
