@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
@@ -40,11 +39,11 @@ public class PushTests
         EngineLoop.RunSeconds(1.2f);
     }
 
-    /// <summary>Frames until the scene of that index is shown, at most two seconds of real time for the download.</summary>
-    static bool FramesUntilScene(int index)
+    /// <summary>Frames until the scene of that index is shown, for at most the given real time (the download takes real time).</summary>
+    static bool FramesUntilScene(int index, int milliseconds = 5000)
     {
         var clock = Stopwatch.StartNew();
-        while (SceneManager.GetActiveScene().buildIndex != index && clock.ElapsedMilliseconds < 2000)
+        while (SceneManager.GetActiveScene().buildIndex != index && clock.ElapsedMilliseconds < milliseconds)
         {
             EngineLoop.Frame();
             Thread.Sleep(2);
@@ -137,7 +136,7 @@ public class PushTests
             log = Engine.Output(() =>
             {
                 OneSignal.OpenNotification(Payload(BannerUrl(server, "missing.png")));
-                FramesUntilScene(1);
+                FramesUntilScene(1, 1500);
             });
         }
 
