@@ -63,8 +63,7 @@ public static class MgUnityExtension
     }
 
     /// <summary>
-    /// The text as an Unity Analytics parameter value: empty for null, cut to the 100 characters a
-    /// value may hold.
+    /// The text as a Unity Analytics parameter value: empty for null, at most 100 characters.
     /// </summary>
     public static string ToUnityAnalytics(this string text)
     {

@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !_request.isDone; } }
 
-        public string url { get { return _request.url; } }
-
         public string error { get { return _request.error; } }
 
         public int bytesDownloaded { get { return (int)_request.downloadedBytes; } }
@@ -38,7 +36,7 @@ namespace UnityEngine
             try { png = Png.Open(_request.downloadHandler.data); }
             catch (Exception e)
             {
-                Debug.LogError("WWW.LoadImageIntoTexture: " + url + " is no image: " + e.Message);
+                Debug.LogError("WWW.LoadImageIntoTexture: " + _request.url + " is no image: " + e.Message);
                 return;
             }
             var pixels = new Color[png.Width * png.Height];
