@@ -54,6 +54,41 @@ static class Scenes
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildVoices();
         BuildScenario();
+        BuildUI();
+    }
+
+    /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
+    public static readonly Vector3 InfoButtonPosition = new Vector3(-5.5f, 4f, 0f), ClearButtonPosition = new Vector3(-3.5f, 4f, 0f);
+
+    /// <summary>UIContainer, where views open: the info and clear-menu buttons, behind the parental gate; the back key's UIViewRecognizer.</summary>
+    static void BuildUI()
+    {
+        var container = new GameObject("UIContainer");
+        var info = new GameObject("InfoButton");
+        info.transform.parent = container.transform;
+        info.transform.position = InfoButtonPosition;
+        info.AddComponent<BoxCollider>();
+        info.AddComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        var clear = new GameObject("ClearMenuButton");
+        clear.transform.parent = container.transform;
+        clear.transform.position = ClearButtonPosition;
+        clear.AddComponent<BoxCollider>();
+        OpenClearMenu clearMenu = clear.AddComponent<OpenClearMenu>();
+        clearMenu.uriUIView = "UI/ClearMenu";
+        clearMenu.modeUIView = MageAppUIViewMode.HelpView;
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        BuildTitle();
+    }
+
+    /// <summary>The title in the UI's language: one object per language, Select_Lang_GObj shows the current one.</summary>
+    static void BuildTitle()
+    {
+        var title = new GameObject("Title");
+        var select = title.AddComponent<Select_Lang_GObj>();
+        select.ruGO = new GameObject("Title_ru");
+        select.enGO = new GameObject("Title_en");
+        select.chGO = new GameObject("Title_zh");
+        foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
     }
 
     /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
