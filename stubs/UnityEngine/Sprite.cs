@@ -37,7 +37,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Takes a new size and pixels (rows from the bottom), as loading an image does.</summary>
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
