@@ -1,6 +1,7 @@
-// Stand-in for the native system-utilities plug-in (device queries): answers as an editor device that is
-// not a TV, has no Android API level and has no other app installed; each query is logged. Free disk space is the
-// real free space of the disk that holds persistentDataPath; the screen size comes from the Screen stand-in.
+// Stand-in for the native system-utilities plug-in (device queries): answers as a device that is not a TV,
+// of Android API level 26 (so the push service, which needs 16, is on) and with no other app installed;
+// each query is logged. Free disk space is the real free space of the disk that holds persistentDataPath;
+// the screen size comes from the Screen stand-in.
 using System;
 using System.IO;
 using UnityEngine;
@@ -9,7 +10,7 @@ public static class SysUtilsProxy
 {
     public static bool isTV { get { return false; } }
 
-    public static int apiLevel { get { return 0; } }
+    public static int apiLevel { get { return 26; } }
 
     /// <summary>Free bytes on the disk that holds the app's data.</summary>
     public static long freeDiskSpace { get { return new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace; } }

@@ -20,6 +20,23 @@ namespace UnityEngine
             _pixels = new Color[width * height];
         }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+
+        static Texture2D _black;
+        /// <summary>One shared 4x4 texture of opaque black.</summary>
+        public static Texture2D blackTexture
+        {
+            get
+            {
+                if (_black == null)
+                {
+                    _black = new Texture2D(4, 4) { name = "BlackTexture" };
+                    for (int i = 0; i < _black._pixels.Length; i++) _black._pixels[i] = new Color(0f, 0f, 0f, 1f);
+                }
+                return _black;
+            }
+        }
+
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
@@ -44,6 +61,8 @@ namespace UnityEngine
             }
         }
     }
+
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Sprite : Object
     {
