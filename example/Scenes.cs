@@ -57,6 +57,7 @@ static class Scenes
         BuildScenario();
         BuildDrawing();
         BuildUI();
+        BuildStore();
     }
 
     /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
@@ -91,6 +92,31 @@ static class Scenes
         select.enGO = new GameObject("Title_en");
         select.chGO = new GameObject("Title_zh");
         foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
+    }
+
+    /// <summary>Where the lock on product "numbers" is (screen point (282, 230)) and the get-full-version button (512, 115).</summary>
+    public static readonly Vector3 LockPosition = new Vector3(-3f, -2f, 0f);
+    public static readonly Vector3 FullVersionButtonPosition = new Vector3(0f, -3.5f, 0f);
+
+    /// <summary>
+    /// The lock on product "numbers" (the object Start123Beldero's lockControll holds), which opens the store
+    /// window under UIContainer, the get-full-version button, and the full-version window's and the full-version
+    /// switch's controllers.
+    /// </summary>
+    static void BuildStore()
+    {
+        new GameObject("GFVController").AddComponent<GFVController>();
+        new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
+        var lockObject = new GameObject("Lock");
+        lockObject.SetActive(false);
+        lockObject.transform.position = LockPosition;
+        lockObject.AddComponent<BoxCollider>();
+        lockObject.AddComponent<IAPUILockButton>().productName = "numbers";
+        lockObject.SetActive(true);
+        var fullVersion = new GameObject("GetFullVersion");
+        fullVersion.transform.position = FullVersionButtonPosition;
+        fullVersion.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        fullVersion.AddComponent<GetFullVersionButton>();
     }
 
     /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
