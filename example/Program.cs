@@ -12,7 +12,8 @@ using UnityEngine.SceneManagement;
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
 /// `drag2 X1 Y1 X2 Y2` (two fingers side by side), `key NAME`, `wait SECONDS` (screen points in pixels from the
-/// bottom left).
+/// bottom left), `push [URL]` (the user opens a push notification whose banner is that URL, or that path on the
+/// storage stand-in; without one, a notification with no picture).
 /// The storage server stand-in serves StorageServer/data and the remote settings point the game at it;
 /// GAME_SYSTEM_LANGUAGE (a SystemLanguage name, e.g. Russian) is the device's language.
 /// </summary>
@@ -62,6 +63,10 @@ static class Program
                     Input.SetKey(key, false);
                     EngineLoop.Frame(FrameTime);
                     break;
+                case "push":
+                    string url = words.Length < 2 ? null : words[1].StartsWith("/") ? storage.Url + words[1].TrimStart('/') : words[1];
+                    OneSignalPush.OneSignal.OpenNotification(Push(url));
+                    break;
                 default:
                     Console.Error.WriteLine("unknown input line: " + raw);
                     return 2;
@@ -94,6 +99,14 @@ static class Program
         string run = Path.Combine(Application.persistentDataPath, "remote-settings-run.json");
         File.WriteAllText(run, values.ToString());
         RemoteSettings.filePath = run;
+    }
+
+    /// <summary>A notification of another app, with the banner URL among its data when there is one.</summary>
+    static OneSignalPush.OSNotificationPayload Push(string bannerUrl)
+    {
+        var data = new Dictionary<string, object> { { "bundleID", "org.example.pushed" } };
+        if (bannerUrl != null) data["banner"] = bannerUrl;
+        return new OneSignalPush.OSNotificationPayload { title = "New game", body = "Try our new game", additionalData = data };
     }
 
     /// <summary>How many words each known input line needs after its name.</summary>

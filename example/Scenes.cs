@@ -10,11 +10,13 @@ static class Scenes
 {
     public const int Logo = 0;
     public const int Main = 2;
+    public const int Banner = 1;
 
     public static void Register()
     {
         EngineLoop.RegisterScene(Logo, "Logo", BuildLogo);
         EngineLoop.RegisterScene(Main, "Main", BuildMain);
+        EngineLoop.RegisterScene(Banner, "PushBanner", BuildBanner);
     }
 
     static Camera MainCamera()
@@ -39,6 +41,8 @@ static class Scenes
         logo.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
         logo.AddComponent<LogoTap>().levelToLoad = Main;
         new GameObject("SceneFader").AddComponent<SceneFader>();
+        new GameObject("RennoviaSomeAnalytics").AddComponent<RENNOVIA.Services.Analytics.RennoviaSomeAnalytics>();
+        new GameObject("OneSignalPushController").AddComponent<ZalteRex.Services.Push.OneSignalPushController>();
     }
 
     static void BuildMain()
@@ -49,6 +53,7 @@ static class Scenes
         new GameObject("InputMT").AddComponent<InputMT>();
         BuildVoices();
         BuildUI();
+        BuildStore();
         BuildGame();
     }
 
@@ -84,6 +89,31 @@ static class Scenes
         select.enGO = new GameObject("Title_en");
         select.chGO = new GameObject("Title_zh");
         foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
+    }
+
+    /// <summary>Where the lock on product "numbers" is (screen point (282, 230)) and the get-full-version button (512, 115).</summary>
+    public static readonly Vector3 LockPosition = new Vector3(-3f, -2f, 0f);
+    public static readonly Vector3 FullVersionButtonPosition = new Vector3(0f, -3.5f, 0f);
+
+    /// <summary>
+    /// The lock on product "numbers" (the object Start123Beldero's lockControll holds), which opens the store
+    /// window under UIContainer, the get-full-version button, and the full-version window's and the full-version
+    /// switch's controllers.
+    /// </summary>
+    static void BuildStore()
+    {
+        new GameObject("GFVController").AddComponent<GFVController>();
+        new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
+        var lockObject = new GameObject("Lock");
+        lockObject.SetActive(false);
+        lockObject.transform.position = LockPosition;
+        lockObject.AddComponent<BoxCollider>();
+        lockObject.AddComponent<IAPUILockButton>().productName = "numbers";
+        lockObject.SetActive(true);
+        var fullVersion = new GameObject("GetFullVersion");
+        fullVersion.transform.position = FullVersionButtonPosition;
+        fullVersion.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        fullVersion.AddComponent<GetFullVersionButton>();
     }
 
     /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
@@ -140,11 +170,13 @@ static class Scenes
         new GameObject("ChooseScript123").AddComponent<ChooseScript123>();
         var holder = new GameObject("Scenars");
         holder.SetActive(false);
+        var row = new GameObject("Characters");
         var characters = new GameObject[Characters.Length];
         var scenars = new GameObject[Characters.Length];
         for (int i = 0; i < Characters.Length; i++)
         {
             characters[i] = Blank(Characters[i], CharacterPosition(i), 1.5f);
+            characters[i].transform.SetParent(row.transform, true);
             characters[i].AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
             var anim = characters[i].AddComponent<Animation>();
             anim.AddClip(new AnimationClip { name = "Hello", length = 0.5f }, "Hello");
@@ -161,6 +193,18 @@ static class Scenes
         }
         var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
         menu.scenario = MenuScenario(characters, scenars, root);
+        BuildGalleryHint(row);
+    }
+
+    /// <summary>GalleryHint: its first child, the pointing hand (hidden until a wrong pick), over the next character to draw.</summary>
+    static void BuildGalleryHint(GameObject row)
+    {
+        var hint = new GameObject("GalleryHint");
+        var hand = new GameObject("Hand");
+        hand.transform.SetParent(hint.transform, false);
+        hand.AddComponent<Animation>().clip = new AnimationClip { name = "Point", length = 1f };
+        hand.SetActive(false);
+        typeof(GalleryHint).GetField("Start_SceneObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint.AddComponent<GalleryHint>(), row);
     }
 
     /// <summary>A sprite of a blank white square, size units wide.</summary>
@@ -255,6 +299,7 @@ static class Scenes
         var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
         guiCamera.transform.position = new Vector3(100f, 0f, -10f);
         guiCamera.depth = 1f;
+        guiCamera.clearFlags = CameraClearFlags.Depth;
         var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
         gui.guiCamera = guiCamera;
         gui.transform.position = new Vector3(100f, 0f, 0f);
@@ -303,5 +348,28 @@ static class Scenes
         ScenarioEntry entry = Line(text, lines);
         entry.obj_data = obj;
         return entry;
+    }
+
+    /// <summary>
+    /// The push banner: the downloaded picture on a quad, an open button below it at screen point (512, 140)
+    /// (the pushed app's store page, behind the parental gate) and a close button at (966, 698). The camera
+    /// shows 550 units above and below the centre, 0.7 px a unit.
+    /// </summary>
+    static void BuildBanner()
+    {
+        MainCamera().gameObject.AddComponent<MagePushAdaptiveSize>();
+        new GameObject("InputMT").AddComponent<InputMT>();
+        new GameObject("UIContainer");
+        var banner = new GameObject("Banner");
+        banner.AddComponent<Renderer>().material.name = "PushBanner";
+        banner.AddComponent<MagePushGetTexure>();
+
+        var open = new GameObject("OpenButton");
+        open.transform.position = new Vector3(0f, -350f, 0f);
+        open.AddComponent<BoxCollider>().size = new Vector3(400f, 120f, 1f);
+        var close = new GameObject("CloseButton");
+        close.transform.position = new Vector3(650f, 450f, 0f);
+        close.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+        close.AddComponent<MagePushCloseButton>().openButton = open.AddComponent<MagePushOpenButton>();
     }
 }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -64,5 +65,37 @@ if [toplay] == 0
         Assert.True(scenario.enabled);
         Assert.Equal("dance", Scenario.Var("[played]"));
         Assert.False(ChooseScript123.TapDancing);
+    }
+
+    [Fact]
+    public void WrongPickPointsTheHintAtTheNextCharacterToDrawFlippedFromTheEighthOn()
+    {
+        Engine.Fresh();
+        PlayerPrefs.SetInt("[endpers]", 7);
+        InAppProducts.instance.MarkOwned("numbers");
+        var row = new GameObject("Characters");
+        for (int i = 0; i < 10; i++)
+            TouchTests.Box("Pers" + i, i, 0, row.transform);
+        var hint = new GameObject("GalleryHint");
+        var hand = new GameObject("Hand");
+        hand.transform.parent = hint.transform;
+        hand.AddComponent<Animation>().clip = new AnimationClip { name = "Point", length = 1f };
+        hand.SetActive(false);
+        typeof(GalleryHint).GetField("Start_SceneObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint.AddComponent<GalleryHint>(), row);
+        EngineLoop.Frame();
+
+        Messenger.Broadcast("ClickWrongPers");
+        EngineLoop.RunSeconds(0.2f);
+        Assert.True(hand.activeSelf);
+        Assert.Equal(7f, hand.transform.position.x);
+        Assert.Equal(new Vector3(1, -1, 1), hand.transform.localScale);
+        EngineLoop.RunSeconds(1.5f);
+        Assert.False(hand.activeSelf);
+
+        Messenger.Broadcast("ClickPers", "8");
+        EngineLoop.RunSeconds(5f);
+        Messenger.Broadcast("ClickWrongPers");
+        EngineLoop.RunSeconds(0.2f);
+        Assert.False(hand.activeSelf);
     }
 }

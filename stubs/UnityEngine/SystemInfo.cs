@@ -3,6 +3,11 @@
 using System;
 using System.Runtime.InteropServices;
 
+namespace UnityEngine.Rendering
+{
+    public enum GraphicsDeviceType { Null = 4 }
+}
+
 namespace UnityEngine
 {
     public static class SystemInfo
@@ -14,5 +19,6 @@ namespace UnityEngine
         public static string graphicsDeviceVersion { get { return "NULL 1.0 [1.0]"; } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
         public static int graphicsMemorySize { get { return 0; } }
+        public static Rendering.GraphicsDeviceType graphicsDeviceType { get { return Rendering.GraphicsDeviceType.Null; } }
     }
 }
