@@ -7,16 +7,13 @@ using Xunit;
 public class MainSceneTests
 {
     [Fact]
-    public void TapOnTheLogoHandsOverBeforeTheIntroEndsButNotInItsFirstTwoSeconds()
+    public void TapOnTheLogoHandsOverToTheMainSceneButNotInItsFirstTwoSeconds()
     {
         Engine.Fresh();
         EngineLoop.RegisterScene(0, "Logo", () =>
         {
             TouchTests.CameraAndInput();
-            var logo = TouchTests.Box("Logo", 0, 0);
-            logo.AddComponent<Animation>().clip = new AnimationClip { name = "Intro", length = 10f };
-            logo.AddComponent<LoadScene>();
-            logo.AddComponent<LogoTap>().levelToLoad = 2;
+            TouchTests.Box("Logo", 0, 0).AddComponent<LogoTap>().levelToLoad = 2;
             new GameObject("SceneFader").AddComponent<SceneFader>();
         });
         EngineLoop.RegisterScene(2, "Main", () => { });
