@@ -24,6 +24,18 @@ public class GlobalSingletonBehaviour<T> : MonoBehaviour where T : GlobalSinglet
         }
     }
 
+    /// <summary>
+    /// Starts the singleton now (it is otherwise made on first use); logs it when showLog.
+    /// </summary>
+    public static T Run(bool showLog)
+    {
+        if (showLog)
+        {
+            Debug.Log(typeof(T).Name + ": run");
+        }
+        return instance;
+    }
+
     void Awake()
     {
         if (_instance != null && _instance != this)

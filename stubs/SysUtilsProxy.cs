@@ -8,6 +8,9 @@ public static class SysUtilsProxy
 
     public static int apiLevel { get { return 0; } }
 
+    /// <summary>The screen's dots per inch, as the engine reports them.</summary>
+    public static float dpi { get { return Screen.dpi; } }
+
     public static bool AppIsInstalled(string appUri)
     {
         Debug.Log("SysUtilsProxy.AppIsInstalled " + appUri + ": no");

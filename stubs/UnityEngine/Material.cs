@@ -44,6 +44,9 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
+        /// <summary>Readies the material for low-level drawing (GL); nothing is drawn.</summary>
+        public bool SetPass(int pass) { return true; }
+
         public Color color
         {
             get { return GetColor("_Color"); }

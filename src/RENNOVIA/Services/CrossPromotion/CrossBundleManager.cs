@@ -100,7 +100,7 @@ namespace RENNOVIA.Services.CrossPromotion
             Available
         }
 
-        public void GetPrefabAsync(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler)
+        public void GetPrefabAsync(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler = null)
         {
             if (_bundles.ContainsKey(bundleName))
             {

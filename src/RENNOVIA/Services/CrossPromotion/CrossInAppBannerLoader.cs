@@ -355,7 +355,7 @@ namespace RENNOVIA.Services.CrossPromotion {
         void OnAppLanguageChanged(LanguageChangedEventArgs args) {
             // A change away from English does not start loading; any other change loads the banner
             // for the new language.
-            if (args.PreviousLanguage != MageAppUILang.ENGLISH) {
+            if (args.PreviousLanguage != MageAppUILang.en) {
                 Log("Registered language change");
                 RunLoader();
             }

@@ -463,11 +463,9 @@ namespace RENNOVIA.Services.CrossPromotion
     {
       if (Application.internetReachability != NetworkReachability.NotReachable)
       {
-        // Wait at most about one second for remote config when online; if the controller finishes
-        // updating sooner, the wait still lasts until the one-second mark, so init always takes at
-        // least that long with a network.
+        // Wait at most about one second for remote config when online.
         float maxWaitTime = Time.time + 1.0f; // in case remote config timeouts, init script will wait anyway for some time
-        yield return new WaitWhile(() => CrossPromoStateController.instance.waitingForUpdate || (Time.time < maxWaitTime));
+        yield return new WaitWhile(() => CrossPromoStateController.instance.waitingForUpdate && (Time.time < maxWaitTime));
       }
 
       // Remote delay values replace the AppSettings defaults only when they parse as integers;
