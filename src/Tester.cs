@@ -12,6 +12,8 @@ public class Tester : MonoBehaviour
 
     void Start ()
     {
+        // Nothing else starts the shell; Init is done once, later calls return at once.
+        ShellManager.Init();
         // Lists may already be filled if the config arrived before this script started; otherwise
         // it waits for the update event.
         if (ShellManager.All != null && ShellManager.All.Count > 0)

@@ -36,8 +36,10 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> _states = new List<AnimationState>();
-        AnimationClip _clip;
+        readonly List<AnimationState> _statesMade = new List<AnimationState>();
+        [SerializeField] AnimationClip _clip;
+        /// <summary>The clips of the component, as Unity keeps them (so copies and prefabs carry them).</summary>
+        [SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
         public bool playAutomatically = true;
         public WrapMode wrapMode;
         public bool animatePhysics;
@@ -52,12 +54,29 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return _states.ToList().GetEnumerator(); }
         AnimationState GetState(string name) { return _states.FirstOrDefault(s => s.name == name); }
 
+        /// <summary>A state for each clip kept (made on first use, for a copy or a loaded prefab).</summary>
+        List<AnimationState> _states
+        {
+            get
+            {
+                if (_statesMade.Count == 0)
+                    foreach (AnimationClip c in m_Animations.Where(c => c != null))
+                        _statesMade.Add(new AnimationState { clip = c, name = c.name, wrapMode = c.wrapMode });
+                return _statesMade;
+            }
+        }
+
         public void AddClip(AnimationClip clip, string newName)
         {
             _states.RemoveAll(s => s.name == newName);
             _states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
+            if (!m_Animations.Contains(clip)) m_Animations = m_Animations.Concat(new[] { clip }).ToArray();
         }
-        public void RemoveClip(string clipName) { _states.RemoveAll(s => s.name == clipName); }
+        public void RemoveClip(string clipName)
+        {
+            _states.RemoveAll(s => s.name == clipName);
+            m_Animations = m_Animations.Where(c => c != null && c.name != clipName).ToArray();
+        }
 
         public bool Play() { return _clip != null && Play(_clip.name); }
         public bool Play(PlayMode mode) { return Play(); }

@@ -82,6 +82,14 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>The paths of the bundle's assets, lower case, as Unity lists them.</summary>
+        public string[] GetAllAssetNames()
+        {
+            if (_folder == null) return new string[0];
+            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
+                .Select(f => Path.GetRelativePath(_folder, f).Replace('\\', '/').ToLowerInvariant()).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        }
+
         /// <summary>Loaded at once; the request is done when the caller next looks (a coroutine yielding it resumes next frame).</summary>
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
 

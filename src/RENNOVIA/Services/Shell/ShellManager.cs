@@ -182,9 +182,9 @@ namespace RENNOVIA.Services.Shell
             }
             Debug.Log(sb.ToString());
 
-            // Both steps compare against NotDownloaded, not All, so a cached bundle is treated as
-            // absent from the new list.
-            RemoveOldBundlsFromCache(all_old, NotDownloaded);
+            // The cache is pruned against the whole new list; New is built from the bundles not
+            // downloaded yet.
+            RemoveOldBundlsFromCache(all_old, All);
             UpdateListOfNewBundles(all_old, NotDownloaded);
         }
         private static void RemoveOldBundlsFromCache(List<BundleInfo> old_bundleInfos, List<BundleInfo> new_bundleInfos)
@@ -224,9 +224,7 @@ namespace RENNOVIA.Services.Shell
             if (new_bundleInfos == null)
             {
                 New = list;
-                // Here and in the next branch the stored key is cleared even though New in memory
-                // may hold entries.
-                SaveBundleInfoList(null, L_NEW);
+                SaveBundleInfoList(New, L_NEW);
                 Debug.Log("ShellManager: UpdateListOfNewBundles: List \" New\":", ListToDebugLog(New));
             }
             else if (old_bundleInfos == null || old_bundleInfos.Count == 0)
@@ -240,7 +238,7 @@ namespace RENNOVIA.Services.Shell
                     list.AddRange(new_bundleInfos);
                 }
                 New = list;
-                SaveBundleInfoList(null, L_NEW);
+                SaveBundleInfoList(New, L_NEW);
                 Debug.Log("ShellManager: UpdateListOfNewBundles: List \" New\":", ListToDebugLog(New));
             }
             else
@@ -279,7 +277,7 @@ namespace RENNOVIA.Services.Shell
             }
             else
             {
-                var json = JsonUtility.ToJson(bundleInfos);
+                var json = JsonUtility.ToJson(new RESTClient.Wrapper<BundleInfo> { array = bundleInfos.ToArray() });
                 localPrefs.SetValue(json, key);
             }
             localPrefs.Save();
@@ -300,8 +298,8 @@ namespace RENNOVIA.Services.Shell
             if (localPrefs.GetValue(key, ref json) == false || string.IsNullOrEmpty(json)) return;
             try
             {
-                var list = JsonUtility.FromJson<List<BundleInfo>>(json);
-                bundleInfos = list;
+                var list = JsonUtility.FromJson<RESTClient.Wrapper<BundleInfo>>(json);
+                bundleInfos = new List<BundleInfo>(list.array);
             }
             catch (System.Exception)
             {
