@@ -31,6 +31,12 @@ namespace UnityEngine
         readonly List<Object> _loadedAssets = new List<Object>();
         string _folder;
 
+        static AssetBundle()
+        {
+            // A fresh start of the engine is a new app start: no bundle is loaded.
+            EngineLoop.Resetting += () => _loaded.Clear();
+        }
+
         AssetBundle(string bundleName, string folder)
         {
             name = bundleName;

@@ -421,6 +421,9 @@ namespace RENNOVIA.Services.DynamicLinks
 
 	        SendComeBackAnalytics();
 
+	        // Checks the values Remote Settings already holds, so a version that arrived before this
+	        // controller was made is not missed.
+	        HandleRemoteUpdate();
             _remoteUpdateHandler = HandleRemoteUpdate;
             RemoteSettings.Updated += _remoteUpdateHandler;
         }
