@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using RENNOVIA.Services.CrossPromotion;
+using RENNOVIA.Services.DynamicLinks;
+using UnityEngine;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>
+/// Cross-promotion against the storage stand-in (a copy of its data): the promo config (v3) and app-id
+/// list (v5), the English icon and banner bundles of two apps (sunny, moony).
+/// </summary>
+public class CrossPromoTests : IDisposable
+{
+    readonly Storage _storage = new Storage();
+
+    public void Dispose() { _storage.Dispose(); }
+
+    string Bundle(string tag, string kind) { return Path.Combine(_storage.Objects, "appcommunication/release", tag, "std-prefab-" + tag + "-" + kind + "-1-2-en.unity3d"); }
+
+    /// <summary>A fresh engine whose remote settings (beside the stand-in's) name the versions given.</summary>
+    void Start(int configVersion = 3, params (string key, object value)[] more)
+    {
+        Engine.Fresh();
+        // The saved files' paths are kept from the first test of the run.
+        if (File.Exists(CrossPromoState.localUri)) File.Delete(CrossPromoState.localUri);
+        if (File.Exists(AppsIdentifiersState.localUri)) File.Delete(AppsIdentifiersState.localUri);
+        var settings = JObject.Parse(File.ReadAllText(RemoteSettings.filePath));
+        settings[CPRemoteSettings.configVersionKey] = configVersion;
+        settings[CPRemoteSettings.useSharedConfigKey] = true;
+        settings[AnalyticsKey.Create(new RennoviaAnalyticsKey("ai", "configVersion"))] = 5;
+        settings["CountCrossPromo"] = 2;
+        foreach (var (key, value) in more) settings[key] = JToken.FromObject(value);
+        File.WriteAllText(RemoteSettings.filePath, settings.ToString());
+    }
+
+    /// <summary>The app started again on the same device: same data folder and remote settings.</summary>
+    static void Restart()
+    {
+        EngineLoop.Reset();
+    }
+
+    /// <summary>What the main scene holds for the promo: camera, UI container, the services as the code makes them.</summary>
+    static void Scene()
+    {
+        AppSettings.instance.promo.sendAnalyticsInEditor = true;
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>();
+        new GameObject("UIContainer");
+        AppsIdentifiersContoller.Run(false);
+        CrossPromoStateController.Run(false);
+        new GameObject("RemoteSettingsController").AddComponent<RemoteSettingsController>();
+    }
+
+    /// <summary>Runs frames in real time until the condition holds (the server answers in the background).</summary>
+    static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < end)
+        {
+            EngineLoop.Frame();
+            Thread.Sleep(16);
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>The main scene is made, then frames run until the condition holds.</summary>
+    static void Run(Func<bool> done)
+    {
+        Scene();
+        RunUntil(done);
+    }
+
+    static int Icons() { return CrossManager.instance.CountIconsForCurrentLanguage(); }
+
+    [Fact]
+    public void ConfigAndAppIdsAreFetchedOnlyForANewRemoteVersionSavedAndUsed()
+    {
+        Start();
+        string log = Engine.Output(() => Run(() => Icons() == 2));
+        Assert.Contains("stage=configRequest", log);
+        Assert.Contains("configUsedVersion=3", log);
+        Assert.Equal(3, CrossPromoState.CreateFromFile(CrossPromoState.localUri).codeVersion);
+        Assert.Equal(5, AppsIdentifiersState.CreateFromFile(AppsIdentifiersState.localUri).codeVersion);
+        Assert.Equal("com.bridetia.moony", AppsIdentifiersContoller.instance.GetAppIdentifierInfoByTag("moony").appId);
+
+        Restart();
+        log = Engine.Output(() => Run(() => Icons() == 2));
+        Assert.DoesNotContain("stage=configRequest", log);
+        Assert.Contains("configSavedVersion=3", log);
+        Assert.Contains("rsNoUpdateReason=sameValue", log);
+    }
+
+    [Fact]
+    public void AConfigOfAnotherVersionThanTheRemoteOneIsRefused()
+    {
+        Start(configVersion: 4);
+        string log = Engine.Output(() => Run(() => CrossManager.instance.initialized && !CrossPromoStateController.instance.waitingForUpdate));
+        Assert.Contains("configFailureReason=versionMismatch", log);
+        Assert.False(File.Exists(CrossPromoState.localUri));
+        Assert.Equal(0, Icons());
+    }
+
+    [Fact]
+    public void IconsAndBannersAreDownloadedOnceAndServedFromTheCacheAfterwards()
+    {
+        Start();
+        string log = Engine.Output(() => Run(() => Icons() == 2 && GameObject.Find("sunny-banner-en") != null && GameObject.Find("moony-banner-en") != null));
+        Assert.Equal(4, log.Split('\n').Count(l => l.Contains("stage=loadSuccess")));
+        PromoIconCopy first = CrossManager.instance.GetIconCopyByIndex(0);
+        Assert.Equal("sunny", first.appTag);
+        Assert.NotNull(first.animationController);
+
+        Restart();
+        log = Engine.Output(() => Run(() => Icons() == 2 && GameObject.Find("moony-banner-en") != null));
+        Assert.DoesNotContain("stage=request", log);
+        Assert.DoesNotContain("stage=loadSuccess", log);
+    }
+
+    [Fact]
+    public void AMissingBundleIsGivenUpAndAnotherFailureIsTriedAgain()
+    {
+        File.Delete(Bundle("sunny", "ico"));
+        byte[] moony = File.ReadAllBytes(Bundle("moony", "ico"));
+        File.WriteAllText(Bundle("moony", "ico"), "not a bundle");
+        Start(3, (CPRemoteSettings.bundleRequestDelayKey, 1), (CPRemoteSettings.extendedBundleAnalyticsKey, true));
+
+        var log = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Run(() => log.ToString().Contains("reason=404") && log.ToString().Contains("reason=emptyContent"));
+            File.WriteAllBytes(Bundle("moony", "ico"), moony);
+            RunUntil(() => Icons() == 1);
+        }
+        finally { Console.SetOut(old); }
+        Assert.Equal("moony", CrossManager.instance.GetIconCopyByIndex(0).appTag);
+        Assert.Contains("{reason=404, bundle=sunny-ico-1-2-en, stage=loadFailure, attempt=1, server=OVH}", log.ToString());
+        Assert.DoesNotContain("bundle=sunny-ico-1-2-en, stage=request, attempt=2", log.ToString());
+        Assert.Contains("bundle=moony-ico-1-2-en, stage=request, attempt=2", log.ToString());
+    }
+
+    [Fact]
+    public void RemovingAllActiveIconsDestroysTheShownCopiesAndKeepsTheOriginals()
+    {
+        Start();
+        Engine.Output(() => Run(() => Icons() == 2));
+        List<PromoIconCopy> shown = CrossManager.instance.GetIconCopiesForCurrentLanguage();
+        Assert.Equal(new[] { "sunny", "moony" }, shown.Select(icon => icon.appTag));
+
+        CrossManager.instance.RemoveAllActiveIcons();
+        EngineLoop.Frame();
+        Assert.All(shown, icon => Assert.True(icon == null));
+        Assert.Equal(2, Icons());
+        Assert.Equal("moony", CrossManager.instance.GetIconCopyByIndex(1).appTag);
+    }
+
+    [Fact]
+    public void TheAppLinkButtonOpensTheStorePageOfAnAppNotInstalledAndItsReturnIsReported()
+    {
+        Start();
+        string log = Engine.Output(() =>
+        {
+            Run(() => AppsIdentifiersContoller.instance.HasCurrentPlatformEntry("sunny"));
+            new GameObject("InputMT").AddComponent<InputMT>();
+            var link = new GameObject("SunnyLink");
+            link.AddComponent<BoxCollider>();
+            var button = link.AddComponent<OpenAppLinkButton>();
+            button.appKey = "sunny";
+            button.widgetSettings.parentalGate = false;
+            EngineLoop.Frame();
+            Input.SetTouch(0, Camera.main.WorldToScreenPoint(Vector3.zero));
+            EngineLoop.Frame();
+            Input.ReleaseTouch(0);
+            EngineLoop.RunSeconds(1f);
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+        });
+        Assert.Contains("Application.OpenURL: market://details?id=com.bridetia.sunny", log);
+        Assert.Contains("{action=openStore, app=sunny, tag=sunny}", log);
+        Assert.Contains("{action=comeBackStore, app=sunny, tag=sunny}", log);
+    }
+
+    [Fact]
+    public void AfterAPurchaseTheBannerOfAnAppNotInstalledShowsOnceAndItsCloseButtonClosesIt()
+    {
+        Start();
+        PromoBannerCopy banner = null;
+        var log = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            // The loader readies the first listed banner at start; the purchase comes later.
+            Run(() => log.ToString().Contains("bundle=std-prefab-moony-banner-1-2-en, stage=loadSuccess"));
+            CrossManager.instance.RegisterInappPurchase("numbers");
+            RunUntil(() => banner != null || (banner = CrossManager.instance.GetInappBannerCopy()) != null);
+            EngineLoop.Frame();
+        }
+        finally { Console.SetOut(old); }
+        Assert.Equal("moony-banner-en", banner.name);
+        Assert.Same(GameObject.Find("UIContainer").transform, banner.transform.parent);
+        Assert.Contains("{action=buy, product=numbers}", log.ToString());
+        Assert.Contains("{tag=moony, timer=", log.ToString());
+        Assert.Null(CrossManager.instance.GetInappBannerCopy());
+        Assert.False(CrossManager.instance.isInappBannerEnabled);
+
+        new GameObject("InputMT").AddComponent<InputMT>();
+        var closed = new List<MageAppUIViewMode>();
+        Callback<MageAppUIViewMode> listener = closed.Add;
+        Messenger.AddListener("MageAppUIViewEvent.AfterCloseUIView", listener);
+        try
+        {
+            Input.SetTouch(0, Camera.main.WorldToScreenPoint(banner.GetComponentInChildren<PromoBannerCloseBtn>().transform.position));
+            EngineLoop.Frame();
+            Input.ReleaseTouch(0);
+            EngineLoop.RunSeconds(1f);
+        }
+        finally { Messenger.RemoveListener("MageAppUIViewEvent.AfterCloseUIView", listener); }
+        Assert.True(banner == null);
+        Assert.Equal(new[] { MageAppUIViewMode.CrossPromotionView }, closed);
+    }
+}
