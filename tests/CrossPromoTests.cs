@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
+using RENNOVIA.Services.Shell;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -224,5 +225,21 @@ public class CrossPromoTests : IDisposable
         finally { Messenger.RemoveListener("MageAppUIViewEvent.AfterCloseUIView", listener); }
         Assert.True(banner == null);
         Assert.Equal(new[] { MageAppUIViewMode.CrossPromotionView }, closed);
+    }
+
+    [Fact]
+    public void TheShellSortsItsConfigsBundlesAndDownloadsTheOneNotDownloaded()
+    {
+        Start();
+        string log = Engine.Output(() =>
+        {
+            new GameObject("Tester").AddComponent<Tester>();
+            RunUntil(() => ShellManager.Downloaded != null && ShellManager.Downloaded.Count == 1);
+        });
+        Assert.Contains("Not cached AssetBundles:\nThis bundles is not downloaded. Loading will start from web.\n   menus/mainmenu.unity3d", log);
+        Assert.Contains("Bundle Name: \"mainmenu.unity3d\" is dowloaded. It contains next Assets:\n   mainmenu.json", log);
+        Assert.Empty(ShellManager.NotDownloaded);
+        Assert.Empty(ShellManager.New);
+        Assert.True(Caching.IsVersionCached("mainmenu.unity3d", Hash128.Parse("5d41402abc4b2a76b9719d911017c592")));
     }
 }

@@ -26,8 +26,18 @@ namespace RENNOVIA.Services.Shell
 
 
         #region Log debug messages
+        /// <summary>
+        /// Writes the parts as one line to the engine's log and, when the scene gives one, to the
+        /// text UI.
+        /// </summary>
         public static void Log(params object[] message)
         {
+            string text = string.Concat(message);
+            UnityEngine.Debug.Log(text);
+            if (_textUI != null)
+            {
+                _textUI.text += text + "\n";
+            }
         }
 
 
@@ -36,6 +46,12 @@ namespace RENNOVIA.Services.Shell
 
         public static void LogError(params object[] message)
         {
+            string text = string.Concat(message);
+            UnityEngine.Debug.LogError(text);
+            if (_textUI != null)
+            {
+                _textUI.text += text + "\n";
+            }
         }
 
         #endregion
