@@ -26,9 +26,12 @@ public class CrossPromoTests : IDisposable
     void Start(int configVersion = 3, params (string key, object value)[] more)
     {
         Engine.Fresh();
-        // The saved files' paths are kept from the first test of the run.
-        if (File.Exists(CrossPromoState.localUri)) File.Delete(CrossPromoState.localUri);
-        if (File.Exists(AppsIdentifiersState.localUri)) File.Delete(AppsIdentifiersState.localUri);
+        // The saved files' paths are taken once a run, under the first test's data folder.
+        foreach (string saved in new[] { CrossPromoState.localUri, AppsIdentifiersState.localUri })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(saved));
+            File.Delete(saved);
+        }
         var settings = JObject.Parse(File.ReadAllText(RemoteSettings.filePath));
         settings[CPRemoteSettings.configVersionKey] = configVersion;
         settings[CPRemoteSettings.useSharedConfigKey] = true;

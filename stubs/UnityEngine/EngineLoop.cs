@@ -55,7 +55,9 @@ namespace UnityEngine
         public static void Reset()
         {
             Resetting?.Invoke();
-            foreach (GameObject go in _objects.ToList()) if (go.transform.parent == null) go.DestroyNow();
+            // An object made by an OnDestroy meanwhile (a singleton asked for) goes in the next pass.
+            for (int pass = 0; pass < 3 && _objects.Count > 0; pass++)
+                foreach (GameObject go in _objects.ToList()) if (go != null && go.transform.parent == null) go.DestroyNow();
             _objects.Clear(); _routines.Clear(); _invokes.Clear(); _destroyQueue.Clear(); _deferred.Clear();
             _pendingScene = null; _deferDepth = 0; _fixedAccumulator = 0; activeSceneHandle = 0; activeSceneName = "";
             Time.Reset();
