@@ -1,3 +1,5 @@
+using System.Reflection;
+using Beldero.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -8,11 +10,13 @@ static class Scenes
 {
     public const int Logo = 0;
     public const int Main = 2;
+    public const int Banner = 1;
 
     public static void Register()
     {
         EngineLoop.RegisterScene(Logo, "Logo", BuildLogo);
         EngineLoop.RegisterScene(Main, "Main", BuildMain);
+        EngineLoop.RegisterScene(Banner, "PushBanner", BuildBanner);
     }
 
     static Camera MainCamera()
@@ -31,6 +35,8 @@ static class Scenes
         var anim = logo.AddComponent<Animation>();
         anim.clip = new AnimationClip { name = "Intro", length = 2f };
         logo.AddComponent<LoadScene>();
+        new GameObject("RennoviaSomeAnalytics").AddComponent<RENNOVIA.Services.Analytics.RennoviaSomeAnalytics>();
+        new GameObject("OneSignalPushController").AddComponent<ZalteRex.Services.Push.OneSignalPushController>();
     }
 
     /// <summary>Where the main scene's button is: screen point (742, 230) on the 1024x768 screen.</summary>
@@ -47,7 +53,77 @@ static class Scenes
         button.transform.position = ButtonPosition;
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
         button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
+        BuildVoices();
         BuildScenario();
+        BuildDrawing();
+        BuildUI();
+    }
+
+    /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
+    public static readonly Vector3 InfoButtonPosition = new Vector3(-5.5f, 4f, 0f), ClearButtonPosition = new Vector3(-3.5f, 4f, 0f);
+
+    /// <summary>UIContainer, where views open: the info and clear-menu buttons, behind the parental gate; the back key's UIViewRecognizer.</summary>
+    static void BuildUI()
+    {
+        var container = new GameObject("UIContainer");
+        var info = new GameObject("InfoButton");
+        info.transform.parent = container.transform;
+        info.transform.position = InfoButtonPosition;
+        info.AddComponent<BoxCollider>();
+        info.AddComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
+        var clear = new GameObject("ClearMenuButton");
+        clear.transform.parent = container.transform;
+        clear.transform.position = ClearButtonPosition;
+        clear.AddComponent<BoxCollider>();
+        OpenClearMenu clearMenu = clear.AddComponent<OpenClearMenu>();
+        clearMenu.uriUIView = "UI/ClearMenu";
+        clearMenu.modeUIView = MageAppUIViewMode.HelpView;
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
+        BuildTitle();
+    }
+
+    /// <summary>The title in the UI's language: one object per language, Select_Lang_GObj shows the current one.</summary>
+    static void BuildTitle()
+    {
+        var title = new GameObject("Title");
+        var select = title.AddComponent<Select_Lang_GObj>();
+        select.ruGO = new GameObject("Title_ru");
+        select.enGO = new GameObject("Title_en");
+        select.chGO = new GameObject("Title_zh");
+        foreach (GameObject go in new[] { select.ruGO, select.enGO, select.chGO }) go.transform.parent = title.transform;
+    }
+
+    /// <summary>Where the music and voice sliders are: screen points (128, 576) and (128, 480).</summary>
+    public static readonly Vector3 MusicSliderPosition = new Vector3(-5f, 2.5f, 0f);
+    public static readonly Vector3 VoiceSliderPosition = new Vector3(-5f, 1.25f, 0f);
+
+    /// <summary>
+    /// The voices of the device's language (AudioBundle), the load menu shown at the start until their
+    /// download is over, the music switch and the music and voice sliders.
+    /// </summary>
+    static void BuildVoices()
+    {
+        new GameObject("AudioBundle").AddComponent<AudioBundle>();
+        var container = new GameObject("UIContainer_New");
+        GameObject menu = Object.Instantiate(Resources.Load<GameObject>("UI/LoadMenu"), container.transform);
+        var init = new GameObject("LoadMenuInitialize").AddComponent<LoadMenuInitialize>();
+        typeof(LoadMenuInitialize).GetField("LoadMenu", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(init, menu);
+        new GameObject("buttonMusic").AddComponent<CustomAudioModeBtn>().uriAudioObject = "Audio/Music";
+        Slider("MusicSlider", MusicSliderPosition, SoundBtnReaction.SoundMode.music);
+        Slider("VoiceSlider", VoiceSliderPosition, SoundBtnReaction.SoundMode.voice);
+        Debug.Log("Main scene: music " + (PlayerPrefs.GetInt("MusicTheme", 1) == 1 ? "on" : "off") + ", voice " + (PlayerPrefs.GetInt("IsVoice", 1) == 1 ? "on" : "off"));
+    }
+
+    static void Slider(string name, Vector3 position, SoundBtnReaction.SoundMode mode)
+    {
+        var slider = new GameObject(name);
+        slider.transform.position = position;
+        slider.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        var knob = new GameObject("Knob");
+        knob.transform.parent = slider.transform;
+        var reaction = slider.AddComponent<SoundBtnReaction>();
+        reaction.mode = mode;
+        reaction.button = knob;
     }
 
     /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
@@ -62,9 +138,79 @@ static class Scenes
             Line("[jumps] := 1 + 1"),
             Line("anim Jump L=[jumps]", sun),
             Line("voice HELLO"),
+            Line("LoadMenu N=1"),
+            Line("voiceB SUN_01"),
             Line("wait 0.5"),
             Line("print [name] jumped [jumps] times"),
             Line("broadcast ClickPers 1"));
+    }
+
+    /// <summary>
+    /// The drawing: its settings, the camera flights (SuperCam2 on the main camera), the drawing GUI seen through
+    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), and a
+    /// character, Ladybag, whose scenario loads its kept painting, then has the child colour its two sections
+    /// (blank 2x2 ellipses at x -2.5 and 2.5, which wait for "next" when coloured) and records it drawn.
+    /// </summary>
+    static void BuildDrawing()
+    {
+        Camera.main.gameObject.AddComponent<SuperCam2>();
+        new GameObject("ContourAnalyzisSettings").AddComponent<ContourAnalyzisSettings>();
+
+        var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
+        guiCamera.transform.position = new Vector3(100f, 0f, -10f);
+        guiCamera.depth = 1f;
+        var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
+        gui.guiCamera = guiCamera;
+        gui.transform.position = new Vector3(100f, 0f, 0f);
+        var blank = new Texture2D(32, 32);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 32; x++)
+                blank.SetPixel(x, y, Color.white);
+        System.Func<string, float, float, GameObject> widget = (name, x, y) =>
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(gui.transform, false);
+            go.transform.localPosition = new Vector3(x, y, 0f);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(blank, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f);
+            go.AddComponent<SpriteGUIWidget>();
+            go.AddComponent<WidgetWobbleReaction>();
+            return go;
+        };
+        string[] colours = { "255,0,0", "0,230,0", "0,125,255", "253,246,18", "eraser" };
+        for (int i = 0; i < colours.Length; i++)
+            widget("pencil" + i + ":color=" + colours[i], -4.5f + 1.5f * i, -4.3f);
+        widget("pencil9:color=random", 3f, -4.3f).AddComponent<WidgetSwirlReaction>();
+        widget("btn:arrow", 4.5f, -4.3f);
+        foreach (var arrow in new[] { widget("btn:prev", -6f, 0f), widget("btn:next", 6f, 0f), widget("btn:number", 6f, -1.5f) })
+            widget("off", 0f, 0f).transform.SetParent(arrow.transform, false);
+        widget("btn:home", 4.5f, 4.3f);
+        widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
+        widget("btn:camera2", -6f, -1.5f);
+        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
+        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
+        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
+        if (reactions != null)
+            gui.gameObject.AddComponent(reactions);
+
+        var ladybag = new GameObject("Ladybag");
+        foreach (string section in new[] { "Body", "Head" })
+        {
+            var zone = new GameObject(section);
+            zone.transform.SetParent(ladybag.transform, false);
+            zone.transform.localPosition = new Vector3(section == "Body" ? -2.5f : 2.5f, 0f, 0f);
+            zone.AddComponent<ContourDrawable>().NextOnComplete = false;
+        }
+        var player = new GameObject("Ladybag_Scenario").AddComponent<ScenarioPlayer>();
+        player.PrintTrace = true;
+        player.scenario = Line("",
+            Line("loadtex var=drawn", ladybag),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Body").gameObject),
+            Line("draw 2 2 R=1 G=0 B=0", ladybag.transform.Find("Body").gameObject),
+            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Head").gameObject),
+            Line("draw 2 2", ladybag.transform.Find("Head").gameObject),
+            Line("enddraw 1"),
+            Line("focuson time=0.5", ladybag),
+            Line("print Ladybag drawn: [endpers], kept painting loaded at start: [drawn]"));
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
@@ -77,5 +223,28 @@ static class Scenes
     static ScenarioEntry Line(string text, Object obj)
     {
         return new ScenarioEntry { val_data = text, obj_data = obj };
+    }
+
+    /// <summary>
+    /// The push banner: the downloaded picture on a quad, an open button below it at screen point (512, 140)
+    /// (the pushed app's store page, behind the parental gate) and a close button at (966, 698). The camera
+    /// shows 550 units above and below the centre, 0.7 px a unit.
+    /// </summary>
+    static void BuildBanner()
+    {
+        MainCamera().gameObject.AddComponent<MagePushAdaptiveSize>();
+        new GameObject("InputMT").AddComponent<InputMT>();
+        new GameObject("UIContainer");
+        var banner = new GameObject("Banner");
+        banner.AddComponent<Renderer>().material.name = "PushBanner";
+        banner.AddComponent<MagePushGetTexure>();
+
+        var open = new GameObject("OpenButton");
+        open.transform.position = new Vector3(0f, -350f, 0f);
+        open.AddComponent<BoxCollider>().size = new Vector3(400f, 120f, 1f);
+        var close = new GameObject("CloseButton");
+        close.transform.position = new Vector3(650f, 450f, 0f);
+        close.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+        close.AddComponent<MagePushCloseButton>().openButton = open.AddComponent<MagePushOpenButton>();
     }
 }

@@ -63,6 +63,18 @@ public static class MgUnityExtension
     }
 
     /// <summary>
+    /// The text as a Unity Analytics parameter value: empty for null, at most 100 characters.
+    /// </summary>
+    public static string ToUnityAnalytics(this string text)
+    {
+        if (text == null)
+        {
+            return string.Empty;
+        }
+        return text.Length > 100 ? text.Substring(0, 100) : text;
+    }
+
+    /// <summary>
     /// The store the app runs for, from the project settings; fallback when they cannot tell.
     /// </summary>
     public static MageAppStore AutoDetect(this MageAppStore fallback)

@@ -39,13 +39,11 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
+            mainTexture = source.mainTexture;
             foreach (KeyValuePair<string, Color> pair in source._colors) _colors[pair.Key] = pair.Value;
         }
 
         public Shader shader { get; set; }
-
-        /// <summary>Readies the material for low-level drawing (GL); nothing is drawn.</summary>
-        public bool SetPass(int pass) { return true; }
 
         public Color color
         {
@@ -53,7 +51,16 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
+        /// <summary>The main texture ("_MainTex"); nothing is drawn with it.</summary>
+        public Texture mainTexture { get; set; }
+
         public bool HasProperty(string name) { return name != null && _colors.ContainsKey(name); }
+
+        /// <summary>Float properties are not kept: nothing reads them back.</summary>
+        public void SetFloat(string name, float value) { }
+
+        /// <summary>Readies the pass for GL drawing; nothing is drawn.</summary>
+        public bool SetPass(int pass) { return true; }
 
         public Color GetColor(string name)
         {
