@@ -89,13 +89,14 @@ static class Program
         }
     }
 
-    /// <summary>The remote settings of this run: those of the settings file, with ovhUrl and ovhAcc naming the storage stand-in.</summary>
+    /// <summary>The remote settings of this run: those of the settings file, with ovhUrl and ovhAcc naming the storage stand-in and the versions of what it holds.</summary>
     static void PointRemoteSettingsAt(string url)
     {
         string file = RemoteSettings.filePath;
         JObject values = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
         values[new RennoviaAnalyticsKey("ss", "ovhUrl").SetStore().ToString()] = url;
         values[new RennoviaAnalyticsKey("ss", "ovhAcc").SetStore().ToString()] = "game";
+        Promo.NameVersions(values);
         string run = Path.Combine(Application.persistentDataPath, "remote-settings-run.json");
         File.WriteAllText(run, values.ToString());
         RemoteSettings.filePath = run;

@@ -57,6 +57,7 @@ static class Scenes
         BuildScenario();
         BuildDrawing();
         BuildUI();
+        Promo.Build();
     }
 
     /// <summary>Where the info and clear-menu buttons are: screen points (90, 691) and (243, 691).</summary>
@@ -159,6 +160,8 @@ static class Scenes
         var guiCamera = new GameObject("GUI Camera").AddComponent<Camera>();
         guiCamera.transform.position = new Vector3(100f, 0f, -10f);
         guiCamera.depth = 1f;
+        // Drawn over the main camera without clearing it, so touches it misses reach the main scene.
+        guiCamera.clearFlags = CameraClearFlags.Depth;
         var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
         gui.guiCamera = guiCamera;
         gui.transform.position = new Vector3(100f, 0f, 0f);

@@ -1,0 +1,38 @@
+using Newtonsoft.Json.Linq;
+using RENNOVIA.Services.CrossPromotion;
+using RENNOVIA.Services.DynamicLinks;
+using UnityEngine;
+
+/// <summary>
+/// The cross-promotion part of the main scene: the services as the code makes them, the remote settings
+/// controller that starts the promo, an app-link button for one listed app, and the shell sample.
+/// </summary>
+static class Promo
+{
+    /// <summary>
+    /// Where the app-link button (to the app "sunny") is: in the GUI camera's view (at x 100), so at screen
+    /// point (934, 538) whatever the main camera frames.
+    /// </summary>
+    public static readonly Vector3 LinkPosition = new Vector3(105.5f, 2f, 0f);
+
+    /// <summary>The versions of the promo config and the app-id list that the storage stand-in holds, and the number of icons.</summary>
+    public static void NameVersions(JObject values)
+    {
+        values[CPRemoteSettings.configVersionKey] = 3;
+        values[CPRemoteSettings.useSharedConfigKey] = true;
+        values[AnalyticsKey.Create(new RennoviaAnalyticsKey("ai", "configVersion"))] = 5;
+        values["CountCrossPromo"] = 2;
+    }
+
+    public static void Build()
+    {
+        GlobalSingletonBehaviour<AppsIdentifiersContoller>.Run(false);
+        GlobalSingletonBehaviour<CrossPromoStateController>.Run(false);
+        new GameObject("RemoteSettingsController").AddComponent<RemoteSettingsController>();
+        var link = new GameObject("AppLink");
+        link.transform.position = LinkPosition;
+        link.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+        link.AddComponent<OpenAppLinkButton>().appKey = "sunny";
+        new GameObject("ShellTester").AddComponent<Tester>();
+    }
+}
