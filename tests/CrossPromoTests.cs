@@ -156,6 +156,15 @@ public class CrossPromoTests : IDisposable
         Engine.Output(() => Run(() => Icons() == 2));
         List<PromoIconCopy> shown = CrossManager.instance.GetIconCopiesForCurrentLanguage();
         Assert.Equal(new[] { "sunny", "moony" }, shown.Select(icon => icon.appTag));
+        // A shown icon plays its intro, then its background, as the main scene's promo windows ask.
+        Assert.True(shown[0].animationController.PlayAnimationSequence());
+        EngineLoop.Frame();
+        Assert.True(shown[0].animationController.isPlaying);
+        Animation clips = shown[0].GetComponentInChildren<Animation>();
+        Assert.True(clips.IsPlaying("intro"));
+        // The background follows after the random switch delay (at most 1.5 s).
+        for (int i = 0; i < 150 && !clips.IsPlaying("background"); i++) EngineLoop.Frame();
+        Assert.True(clips.IsPlaying("background"));
 
         CrossManager.instance.RemoveAllActiveIcons();
         EngineLoop.Frame();
@@ -243,6 +252,21 @@ public class CrossPromoTests : IDisposable
         Assert.Contains("Bundle Name: \"mainmenu.unity3d\" is dowloaded. It contains next Assets:\n   mainmenu.json", log);
         Assert.Empty(ShellManager.NotDownloaded);
         Assert.Empty(ShellManager.New);
+        Assert.True(Caching.IsVersionCached("mainmenu.unity3d", Hash128.Parse("5d41402abc4b2a76b9719d911017c592")));
+
+        // The remote settings move the app to the config of 1.0.1: the same menu bundle and a new one.
+        string next = Path.Combine(_storage.Objects, "shell/std/colors/1.0.1/release/config.json");
+        Directory.CreateDirectory(Path.GetDirectoryName(next));
+        File.WriteAllText(next, File.ReadAllText(Path.Combine(_storage.Objects, "shell/std/colors/1.0.0/release/config.json"))
+            .Replace("}\n  ]", "},\n    { \"Name\": \"extra.unity3d\", \"Subpath\": \"menus\", \"Hash\": \"0123456789abcdef0123456789abcdef\", \"CRC\": 0 }\n  ]"));
+        var settings = JObject.Parse(File.ReadAllText(RemoteSettings.filePath));
+        settings[new RennoviaAnalyticsKey("shell", "compatibleVersion").SetStore().ToString()] = "1.0.1";
+        File.WriteAllText(RemoteSettings.filePath, settings.ToString());
+        RemoteSettings.ForceUpdate();
+        Engine.Output(() => RunUntil(() => ShellManager.All.Count == 2));
+        Assert.Equal(new[] { "mainmenu.unity3d" }, ShellManager.Downloaded.Select(b => b.Name));
+        Assert.Equal(new[] { "extra.unity3d" }, ShellManager.NotDownloaded.Select(b => b.Name));
+        Assert.Equal(new[] { "extra.unity3d" }, ShellManager.New.Select(b => b.Name));
         Assert.True(Caching.IsVersionCached("mainmenu.unity3d", Hash128.Parse("5d41402abc4b2a76b9719d911017c592")));
     }
 }

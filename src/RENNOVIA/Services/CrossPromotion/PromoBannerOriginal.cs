@@ -27,12 +27,16 @@ namespace RENNOVIA.Services.CrossPromotion
         }
 
         /// <summary>
-        /// The size of the banner's CTRL at scale one, the shift of its centre from its pivot, and
-        /// a further shift of the whole banner (none here).
+        /// The size of the banner's CTRL at scale one and the shift of its centre from its pivot,
+        /// measured when the banner arrives.
         /// </summary>
         public Vector3 size { get; private set; }
         public Vector3 centerShift { get; private set; }
-        public Vector3 extraShift { get; private set; }
+
+        /// <summary>
+        /// A further shift of the banner from the screen's centre, in its own units (none unless set).
+        /// </summary>
+        public Vector3 extraShift;
 
         private void Awake()
         {
