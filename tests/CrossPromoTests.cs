@@ -209,8 +209,8 @@ public class CrossPromoTests : IDisposable
         Console.SetOut(log);
         try
         {
-            // The loader readies the first listed banner at start; the purchase comes later.
-            Run(() => log.ToString().Contains("bundle=std-prefab-moony-banner-1-2-en, stage=loadSuccess"));
+            // The loader readies the first listed banner at start; the purchase comes while it loads.
+            Run(() => CrossManager.instance.initialized);
             CrossManager.instance.RegisterInappPurchase("numbers");
             RunUntil(() => banner != null || (banner = CrossManager.instance.GetInappBannerCopy()) != null);
             EngineLoop.Frame();

@@ -180,6 +180,12 @@ namespace RENNOVIA.Services.CrossPromotion {
                 return;
             }
 
+            // One app at a time: a second request while the first is loading would skip it.
+            if (_loadingData[lang].inProgress && _loadingData[lang].appCounter >= 0) {
+                Log("Loading process for", lang, " is running already.");
+                return;
+            }
+
             AppBundleInfo nextAppInfo = _loadingData[lang].GetNextApp();
             if (nextAppInfo == null) {
                 Log("Loading process for", lang, " failed. Reached end of apps list and did not find any suitable banner");
@@ -187,6 +193,7 @@ namespace RENNOVIA.Services.CrossPromotion {
             }
 
             Log("Start loading process for", lang,". Request banner for ", nextAppInfo.appTag);
+            _loadingData[lang].inProgress = true;
             GlobalSingletonBehaviour<CrossManager>.instance.bundleManager.GetPrefabAsync(
                 nextAppInfo.GetBannerAssetBundleName(lang),
                 OnBannerDownload,
@@ -227,6 +234,7 @@ namespace RENNOVIA.Services.CrossPromotion {
 
             // On failure the next app in the same language's list is tried, and this stops once
             // GetNextApp returns null.
+            _loadingData[lang].inProgress = false;
             LoadBanner(lang);
         }
 

@@ -463,9 +463,11 @@ namespace RENNOVIA.Services.CrossPromotion
     {
       if (Application.internetReachability != NetworkReachability.NotReachable)
       {
-        // Wait at most about one second for remote config when online.
+        // When online, waits a second for the remote settings and then as long as a config
+        // download runs, so the promo lists come from the newest config (a shorter wait would read
+        // the saved one for the whole session).
         float maxWaitTime = Time.time + 1.0f; // in case remote config timeouts, init script will wait anyway for some time
-        yield return new WaitWhile(() => CrossPromoStateController.instance.waitingForUpdate && (Time.time < maxWaitTime));
+        yield return new WaitWhile(() => CrossPromoStateController.instance.waitingForUpdate || (Time.time < maxWaitTime));
       }
 
       // Remote delay values replace the AppSettings defaults only when they parse as integers;
