@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Shell;
@@ -60,23 +59,11 @@ public class CrossPromoTests : IDisposable
         new GameObject("RemoteSettingsController").AddComponent<RemoteSettingsController>();
     }
 
-    /// <summary>Runs frames in real time until the condition holds (the server answers in the background).</summary>
-    static void RunUntil(Func<bool> done, float seconds = 10f)
-    {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < end)
-        {
-            EngineLoop.Frame();
-            Thread.Sleep(16);
-        }
-        Assert.True(done());
-    }
-
     /// <summary>The main scene is made, then frames run until the condition holds.</summary>
     static void Run(Func<bool> done)
     {
         Scene();
-        RunUntil(done);
+        Storage.RunUntil(done);
     }
 
     static int Icons() { return CrossManager.instance.CountIconsForCurrentLanguage(); }
@@ -140,7 +127,7 @@ public class CrossPromoTests : IDisposable
         {
             Run(() => log.ToString().Contains("reason=404") && log.ToString().Contains("reason=emptyContent"));
             File.WriteAllBytes(Bundle("moony", "ico"), moony);
-            RunUntil(() => Icons() == 1);
+            Storage.RunUntil(() => Icons() == 1);
         }
         finally { Console.SetOut(old); }
         Assert.Equal("moony", CrossManager.instance.GetIconCopyByIndex(0).appTag);
@@ -212,7 +199,7 @@ public class CrossPromoTests : IDisposable
             // The loader readies the first listed banner at start; the purchase comes while it loads.
             Run(() => CrossManager.instance.initialized);
             CrossManager.instance.RegisterInappPurchase("numbers");
-            RunUntil(() => banner != null || (banner = CrossManager.instance.GetInappBannerCopy()) != null);
+            Storage.RunUntil(() => banner != null || (banner = CrossManager.instance.GetInappBannerCopy()) != null);
             EngineLoop.Frame();
         }
         finally { Console.SetOut(old); }
@@ -246,7 +233,7 @@ public class CrossPromoTests : IDisposable
         string log = Engine.Output(() =>
         {
             new GameObject("Tester").AddComponent<Tester>();
-            RunUntil(() => ShellManager.Downloaded != null && ShellManager.Downloaded.Count == 1);
+            Storage.RunUntil(() => ShellManager.Downloaded != null && ShellManager.Downloaded.Count == 1);
         });
         Assert.Contains("Not cached AssetBundles:\nThis bundles is not downloaded. Loading will start from web.\n   menus/mainmenu.unity3d", log);
         Assert.Contains("Bundle Name: \"mainmenu.unity3d\" is dowloaded. It contains next Assets:\n   mainmenu.json", log);
@@ -263,7 +250,7 @@ public class CrossPromoTests : IDisposable
         settings[new RennoviaAnalyticsKey("shell", "compatibleVersion").SetStore().ToString()] = "1.0.1";
         File.WriteAllText(RemoteSettings.filePath, settings.ToString());
         RemoteSettings.ForceUpdate();
-        Engine.Output(() => RunUntil(() => ShellManager.All.Count == 2));
+        Engine.Output(() => Storage.RunUntil(() => ShellManager.All.Count == 2));
         Assert.Equal(new[] { "mainmenu.unity3d" }, ShellManager.Downloaded.Select(b => b.Name));
         Assert.Equal(new[] { "extra.unity3d" }, ShellManager.NotDownloaded.Select(b => b.Name));
         Assert.Equal(new[] { "extra.unity3d" }, ShellManager.New.Select(b => b.Name));
