@@ -40,12 +40,6 @@ public class CrossPromoTests : IDisposable
         File.WriteAllText(RemoteSettings.filePath, settings.ToString());
     }
 
-    /// <summary>The app started again on the same device: same data folder and remote settings.</summary>
-    static void Restart()
-    {
-        EngineLoop.Reset();
-    }
-
     /// <summary>What the main scene holds for the promo: camera, UI container, the services as the code makes them.</summary>
     static void Scene()
     {
@@ -79,7 +73,7 @@ public class CrossPromoTests : IDisposable
         Assert.Equal(5, AppsIdentifiersState.CreateFromFile(AppsIdentifiersState.localUri).codeVersion);
         Assert.Equal("com.bridetia.moony", AppsIdentifiersContoller.instance.GetAppIdentifierInfoByTag("moony").appId);
 
-        Restart();
+        EngineLoop.Reset(); // the app starts again on the same device
         log = Engine.Output(() => Run(() => Icons() == 2));
         Assert.DoesNotContain("stage=configRequest", log);
         Assert.Contains("configSavedVersion=3", log);
@@ -106,7 +100,7 @@ public class CrossPromoTests : IDisposable
         Assert.Equal("sunny", first.appTag);
         Assert.NotNull(first.animationController);
 
-        Restart();
+        EngineLoop.Reset(); // the app starts again on the same device
         log = Engine.Output(() => Run(() => Icons() == 2 && GameObject.Find("moony-banner-en") != null));
         Assert.DoesNotContain("stage=request", log);
         Assert.DoesNotContain("stage=loadSuccess", log);
