@@ -57,7 +57,7 @@ public class CrossPromoTests : IDisposable
     static void Run(Func<bool> done)
     {
         Scene();
-        Storage.RunUntil(done);
+        Storage.RunUntil(done, 20);
     }
 
     static int Icons() { return CrossManager.instance.CountIconsForCurrentLanguage(); }
@@ -249,5 +249,24 @@ public class CrossPromoTests : IDisposable
         Assert.Equal(new[] { "extra.unity3d" }, ShellManager.NotDownloaded.Select(b => b.Name));
         Assert.Equal(new[] { "extra.unity3d" }, ShellManager.New.Select(b => b.Name));
         Assert.True(Caching.IsVersionCached("mainmenu.unity3d", Hash128.Parse("5d41402abc4b2a76b9719d911017c592")));
+    }
+
+    [Fact]
+    public void AfterALanguageChangeTheOtherLanguagesIconsAreUnloadedAndComeBackWithIt()
+    {
+        Start(3, (CPRemoteSettings.langLoadingDelaysKey, "load=1, delete=2"));
+        Engine.Output(() => Run(() => Icons() == 2));
+        PromoIconCopy shown = CrossManager.instance.GetIconCopyByIndex(0);
+
+        AppState.instance.currentLang = MageAppUILang.ru;
+        CrossManager.instance.ChangedLanguage();
+        Engine.Output(() => EngineLoop.RunSeconds(2.5f));
+        Assert.Equal(0, Icons());
+        Assert.True(shown == null);
+        Assert.Null(GameObject.Find("sunny-ico-en"));
+
+        AppState.instance.currentLang = MageAppUILang.en;
+        CrossManager.instance.ChangedLanguage();
+        Engine.Output(() => Storage.RunUntil(() => Icons() == 2));
     }
 }
