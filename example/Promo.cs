@@ -11,9 +11,9 @@ static class Promo
 {
     /// <summary>
     /// Where the app-link button (to the app "sunny") is: in the GUI camera's view (at x 100), so at screen
-    /// point (934, 538) whatever the main camera frames.
+    /// point (627, 691) whatever the main camera frames.
     /// </summary>
-    public static readonly Vector3 LinkPosition = new Vector3(105.5f, 2f, 0f);
+    public static readonly Vector3 LinkPosition = new Vector3(101.5f, 4f, 0f);
 
     /// <summary>The versions of the promo config and the app-id list that the storage stand-in holds, and the number of icons.</summary>
     public static void NameVersions(JObject values)

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Views opened and closed by buttons, behind the parental gate, on a 1024x768 screen (76.8 px a unit).</summary>
 public class ViewTests
 {
-    static void Scene()
+    internal static void Scene()
     {
         TouchTests.Scene();
         new GameObject("UIContainer");
