@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace RENNOVIA.Services.CrossPromotion
 {
@@ -15,9 +14,7 @@ namespace RENNOVIA.Services.CrossPromotion
         public bool useBckg = true;
         public bool useSwitchDelay = true;
         public bool useBckgDelay = true;
-        [SerializeField]
         public FloatInterval switchDelay = new FloatInterval(0.5f, 1.5f);
-        [SerializeField]
         public FloatInterval bckgDelay = new FloatInterval(3f, 6f);
     }
 }
