@@ -115,6 +115,33 @@ public class MgLocalPrefs
     }
 
     /// <summary>
+    /// Stores the value as text; null removes the key.
+    /// </summary>
+    public void SetValue<T>(T value, string key)
+    {
+        this[key] = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// Puts the stored value into value and returns true; leaves value as it is and returns false
+    /// when the key is absent or its text is no T.
+    /// </summary>
+    public bool GetValue<T>(string key, ref T value)
+    {
+        string text;
+        if (!_values.TryGetValue(key, out text)) { return false; }
+        try
+        {
+            value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+            return true;
+        }
+        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
     /// Writes the file if anything changed since the last write.
     /// </summary>
     public void Save()

@@ -12,6 +12,9 @@ public static class SysUtilsProxy
 
     public static int apiLevel { get { return 26; } }
 
+    /// <summary>The screen's dots per inch, as the engine reports them.</summary>
+    public static float dpi { get { return Screen.dpi; } }
+
     /// <summary>Free bytes on the disk that holds the app's data.</summary>
     public static long freeDiskSpace { get { return new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace; } }
 

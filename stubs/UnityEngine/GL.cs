@@ -3,6 +3,7 @@ namespace UnityEngine
 {
     public static class GL
     {
+        public const int LINES = 1;
         public const int QUADS = 7;
 
         public static void PushMatrix() { }
@@ -10,7 +11,9 @@ namespace UnityEngine
         public static void LoadOrtho() { }
         public static void Begin(int mode) { }
         public static void End() { }
+        public static void Color(Color c) { }
         public static void TexCoord2(float x, float y) { }
+        public static void Vertex(Vector3 v) { }
         public static void Vertex3(float x, float y, float z) { }
     }
 }
