@@ -31,6 +31,12 @@ namespace UnityEngine
         readonly List<Object> _loadedAssets = new List<Object>();
         string _folder;
 
+        static AssetBundle()
+        {
+            // A fresh start of the engine is a new app start: no bundle is loaded.
+            EngineLoop.Resetting += () => _loaded.Clear();
+        }
+
         AssetBundle(string bundleName, string folder)
         {
             name = bundleName;
@@ -80,6 +86,14 @@ namespace UnityEngine
             }
             if (asset != null && !_loadedAssets.Contains(asset)) _loadedAssets.Add(asset);
             return asset;
+        }
+
+        /// <summary>The paths of the bundle's assets, lower case, as Unity lists them.</summary>
+        public string[] GetAllAssetNames()
+        {
+            if (_folder == null) return new string[0];
+            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
+                .Select(f => Path.GetRelativePath(_folder, f).Replace('\\', '/').ToLowerInvariant()).OrderBy(f => f, StringComparer.Ordinal).ToArray();
         }
 
         /// <summary>Whether the bundle holds an asset of that name (its path in the bundle or its file name, without extension, any case).</summary>
