@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Beldero.Utils;
 using UnityEngine;
@@ -195,6 +198,43 @@ static class Scenes
         var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
         menu.scenario = MenuScenario(characters, scenars, root);
         BuildGalleryHint(row);
+
+        var game = new GameObject("Start123Beldero");
+        game.transform.position = new Vector3(0f, 0f, -1f);
+        game.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+        var start = game.AddComponent<Start123Beldero>();
+        start.tapObjects = new Start123Beldero.GhostObject[characters.Length];
+        for (int i = 0; i < characters.Length; i++)
+            start.tapObjects[i] = new Start123Beldero.GhostObject { pers = characters[i] };
+        start.Scenars = scenars;
+        start.lockControll = GameObject.Find("Lock");
+        start.leftOnPromo = new GameObject("LeftOnPromo");
+        start.rightOnPromo = new GameObject("RightOnPromo");
+        start.leftOffPromo = OffPromo("LeftOffPromo");
+        start.rightOffPromo = OffPromo("RightOffPromo");
+        game.AddComponent<RandomPlay>()._instPromo = new List<GameObject> { start.leftOffPromo, start.rightOffPromo };
+        game.AddComponent<ShadeReport>().characters = characters;
+    }
+
+    /// <summary>An off-promo picture with its two animations, which RandomPlay picks from.</summary>
+    static GameObject OffPromo(string name)
+    {
+        var anim = new GameObject(name).AddComponent<Animation>();
+        anim.AddClip(new AnimationClip { name = "Wink", length = 0.5f }, "Wink");
+        anim.AddClip(new AnimationClip { name = "Shake", length = 0.5f }, "Shake");
+        return anim.gameObject;
+    }
+
+    /// <summary>Logs the characters' shade a second after the main scene loads: Start123Beldero fades those not yet reached.</summary>
+    class ShadeReport : MonoBehaviour
+    {
+        public GameObject[] characters;
+
+        IEnumerator Start()
+        {
+            yield return new WaitForSeconds(1f);
+            Debug.Log("Main scene: characters' alpha " + string.Join(", ", characters.Select(c => c.name + " " + c.GetComponent<Renderer>().material.color.a)));
+        }
     }
 
     /// <summary>GalleryHint: its first child, the pointing hand (hidden until a wrong pick), over the next character to draw.</summary>
@@ -250,10 +290,10 @@ static class Scenes
                         play,
                         Line("broadcast ClickPers " + (i + 1) + " ^"))),
                 Line("if [wrong] == 1",
-                    Line("print Menu: " + Characters[i] + " is not yet to be played"),
+                    Line("print Menu: not yet " + Characters[i] + ", character " + (i + 1) + ": drawn [endpers], the game goes up to [max]"),
                     Line("broadcast ClickWrongPers"))));
         }
-        return Line("", Line("wait 0.2"), start, loop);
+        return Line("", Line("wait 1.5"), start, loop);
     }
 
     /// <summary>
@@ -331,11 +371,7 @@ static class Scenes
         choose.AddComponent<Animation>().AddClip(new AnimationClip { name = "Choose", length = 0.5f }, "Choose");
         widget("btn:drawing", -1.5f, 1f).transform.SetParent(choose.transform, true);
         widget("btn:dancing", 1.5f, 1f).transform.SetParent(choose.transform, true);
-        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
-        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
-        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
-        if (reactions != null)
-            gui.gameObject.AddComponent(reactions);
+        gui.gameObject.AddComponent<GUI_Reactions_New>();
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)

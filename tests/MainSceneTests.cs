@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -62,6 +63,145 @@ if [toplay] == 0
         Assert.True(scenario.enabled);
         Assert.Equal("dance", Scenario.Var("[played]"));
         Assert.False(ChooseScript123.TapDancing);
+    }
+
+    /// <summary>
+    /// The main scene as the code expects it: ScenROOT, UIContainer, Fading, the lock on "numbers", five characters
+    /// (Pers0..4, one unit apart from x -4, y -2.5) and their scenarios (Scen0..4, each setting [played]), the menu
+    /// scenario (a tap on Pers0 plays Scen0; [ifnext] 3 plays Scen3) and Start123Beldero.
+    /// </summary>
+    static void MainScene()
+    {
+        TouchTests.CameraAndInput();
+        new GameObject("UIContainer");
+        new GameObject("Fading").AddComponent<Fading>();
+        var root = new GameObject("ScenROOT");
+        var holder = new GameObject("Scenars");
+        holder.SetActive(false);
+        var lockButton = TouchTests.Box("Lock", 6, 4);
+        lockButton.AddComponent<IAPUILockButton>().productName = "numbers";
+        new GameObject("Icon").transform.parent = lockButton.transform;
+        var row = new GameObject("Characters");
+        var texture = new Texture2D(4, 4);
+        var objects = new System.Collections.Generic.List<Object> { root };
+        var start = TouchTests.Box("Start123Beldero", 0, 0).AddComponent<Start123Beldero>();
+        start.tapObjects = new Start123Beldero.GhostObject[5];
+        start.Scenars = new GameObject[5];
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject pers = TouchTests.Box("Pers" + i, -4 + 2 * i, -2.5f, row.transform);
+            pers.AddComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 4f);
+            start.tapObjects[i] = new Start123Beldero.GhostObject { pers = pers };
+            ScenarioPlayer scenario = Scenario.Play("[played] := " + i + "\nwait 100");
+            scenario.name = "Scen" + i;
+            scenario.transform.parent = holder.transform;
+            start.Scenars[i] = scenario.gameObject;
+            objects.Add(pers);
+            objects.Add(scenario.gameObject);
+        }
+        start.lockControll = lockButton;
+        start.leftOnPromo = start.rightOnPromo = start.leftOffPromo = start.rightOffPromo = new GameObject("Promo");
+        var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        menu.scenario = Scenario.Parse(@"
+wait 1.5
+if [ifnext] == 3
+  clone P children @Scen3
+    @ScenROOT
+  broadcast ClickPers 4 ^
+nested -1
+  touch
+    var=pers0 @Pers0
+  if [pers0] == 1
+    clone P children @Scen0
+      @ScenROOT
+    broadcast ClickPers 1 ^
+", objects.ToArray());
+    }
+
+    static void StartMainScene(System.Action prepare = null)
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        typeof(Start123Beldero).GetField("ifNext", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        prepare?.Invoke();
+        EngineLoop.RegisterScene(2, "Main", MainScene);
+        EngineLoop.LoadSceneNow(2);
+    }
+
+    static float Alpha(int character) { return GameObject.Find("Pers" + character).GetComponent<Renderer>().material.color.a; }
+
+    [Fact]
+    public void TapOnTheFirstCharacterPlaysItsScenarioUnderScenROOTAndHidesTheUI()
+    {
+        StartMainScene();
+        EngineLoop.RunSeconds(1.6f);
+        Assert.Equal("4", Scenario.Var("[max]"));
+        Assert.Equal(new[] { 1f, 0.65f, 0.65f, 0.65f, 0.65f }, Enumerable.Range(0, 5).Select(Alpha));
+
+        TouchTests.Touch(TouchTests.At(-4, -2.5f), TouchTests.At(-4, -2.5f));
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("Scen0", GameObject.Find("ScenROOT").transform.GetChild(0).name);
+        Assert.Equal("0", Scenario.Var("[played]"));
+        Assert.Equal(1, PlayerPrefs.GetInt("GetPers"));
+        Assert.Null(GameObject.Find("UIContainer"));
+        Assert.True(AppState.instance.lockWidgets);
+    }
+
+    [Fact]
+    public void NextReloadsTheSceneOnTheNextCharacterAndTheFourthOpensTheStoreWindowWhosePurchaseFailsLeavingTheCap()
+    {
+        StartMainScene();
+        PlayerPrefs.SetInt("GetPers", 3);
+        Object.Instantiate(Object.FindObjectOfType<Start123Beldero>().Scenars[2], GameObject.Find("ScenROOT").transform).name = "Scen2";
+        ScenarioPlayer.global_vars["[next]"] = "1";
+        EngineLoop.RunSeconds(1.1f);
+        Assert.Equal("3", Scenario.Var("[ifnext]"));
+        Assert.Equal(4, PlayerPrefs.GetInt("GetPers"));
+
+        EngineLoop.RunSeconds(1.3f);
+        Assert.Equal("IAPUIView", GameObject.Find("UIContainer").transform.GetChild(0).name);
+        Assert.True(AppState.instance.isShowInAppUIView);
+        Messenger.Broadcast("mg_iapAction", IAPAction.Purchase, "numbers");
+        Messenger.Broadcast("mg_iapCloseUIView", false);
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal("3", Scenario.Var("[played]"));
+        Assert.Equal("4", Scenario.Var("[max]"));
+        Assert.NotNull(GameObject.Find("Lock"));
+        Assert.Equal(0.65f, Alpha(4));
+    }
+
+    [Fact]
+    public void WithNumbersBoughtTheLockGoesAndTheCapRisesToTen()
+    {
+        StartMainScene(() => InAppProducts.instance.MarkOwned("numbers"));
+        EngineLoop.RunSeconds(1f);
+        Assert.Null(GameObject.Find("Lock"));
+        Assert.Equal("10", Scenario.Var("[max]"));
+        Assert.Equal("0", Scenario.Var("[isblockpers]"));
+    }
+
+    [Fact]
+    public void DrawnCharactersAndTheNextOneShowWhileTheOthersStayFaded()
+    {
+        StartMainScene(() => PlayerPrefs.SetInt("drawedPerses", 2));
+        EngineLoop.RunSeconds(1f);
+        Assert.Equal(new[] { 1f, 1f, 1f, 0.65f, 0.65f }, Enumerable.Range(0, 5).Select(Alpha));
+    }
+
+    [Fact]
+    public void HomeLeavesTheCharactersScenarioForTheMenu()
+    {
+        StartMainScene();
+        EngineLoop.RunSeconds(1.6f);
+        TouchTests.Touch(TouchTests.At(-4, -2.5f), TouchTests.At(-4, -2.5f));
+        EngineLoop.RunSeconds(1f);
+        Start123Beldero.TapBack = true;
+        EngineLoop.RunSeconds(2f);
+        Assert.False(Start123Beldero.TapBack);
+        Assert.Equal(0, GameObject.Find("ScenROOT").transform.childCount);
+        Assert.Equal("0", Scenario.Var("[ifnext]"));
+        EngineLoop.RunSeconds(2f);
+        Assert.Equal(0, GameObject.Find("ScenROOT").transform.childCount);
     }
 
     [Fact]
