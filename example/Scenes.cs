@@ -154,16 +154,16 @@ static class Scenes
     }
 
     /// <summary>The characters: name, the voice they say first (a LoadMenu picture's clip), in a row at screen y 192.</summary>
-    public static readonly string[] Characters = { "Sun", "Frog", "Snail", "Butterfly", "Mouse" };
+    static readonly string[] Characters = { "Sun", "Frog", "Snail", "Butterfly", "Mouse" };
     static readonly string[] Voices = { "SUN_01", "FROG_01", "SNAIL_01", "BUTERRFLY_01", "MOUSE_01" };
-    public static Vector3 CharacterPosition(int i) { return new Vector3(-4f + 2f * i, -2.5f, 0f); }
+    static Vector3 CharacterPosition(int i) { return new Vector3(-4f + 2f * i, -2.5f, 0f); }
 
     /// <summary>
     /// The game: the fades (Fading, ScreenFader), ScenROOT where a character's scenario plays, the drawing-or-dancing
     /// choice (ChooseScript123, with AnimDrawGUI_New in the drawing GUI), the characters (a sprite, a collider and two
-    /// sections to colour each) and
-    /// their scenarios (Scenars, kept under an inactive holder), and SCENARIO_UP with the menu scenario that clones
-    /// the tapped character's scenario under ScenROOT.
+    /// sections to colour each) and their scenarios (Scenars, kept under an inactive holder), SCENARIO_UP with the
+    /// menu scenario that clones the tapped character's scenario under ScenROOT, the gallery hint, and Start123Beldero
+    /// with the lock (lockControll) and the promo pictures.
     /// </summary>
     static void BuildGame()
     {
