@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Beldero.Utils;
 using UnityEngine;
@@ -27,20 +30,23 @@ static class Scenes
         return go.AddComponent<Camera>();
     }
 
-    /// <summary>The splash: LoadScene waits for the intro animation, then opens the main scene.</summary>
+    /// <summary>
+    /// The splash: LoadScene waits for the four-second intro animation, then opens the main scene; LogoTap
+    /// hands over at a tap anywhere (accepted from two seconds on) through the SceneFader.
+    /// </summary>
     static void BuildLogo()
     {
         MainCamera();
         var logo = new GameObject("Logo");
         var anim = logo.AddComponent<Animation>();
-        anim.clip = new AnimationClip { name = "Intro", length = 2f };
+        anim.clip = new AnimationClip { name = "Intro", length = 4f };
         logo.AddComponent<LoadScene>();
+        logo.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+        logo.AddComponent<LogoTap>().levelToLoad = Main;
+        new GameObject("SceneFader").AddComponent<SceneFader>();
         new GameObject("RennoviaSomeAnalytics").AddComponent<RENNOVIA.Services.Analytics.RennoviaSomeAnalytics>();
         new GameObject("OneSignalPushController").AddComponent<ZalteRex.Services.Push.OneSignalPushController>();
     }
-
-    /// <summary>Where the main scene's button is: screen point (742, 230) on the 1024x768 screen.</summary>
-    public static readonly Vector3 ButtonPosition = new Vector3(3f, -2f, 0f);
 
     static void BuildMain()
     {
@@ -48,16 +54,10 @@ static class Scenes
         AppState appState = AppState.instance;
         Debug.Log("Main scene: language " + appState.currentLangStr + ", view mode " + appState.uiViewMode);
         new GameObject("InputMT").AddComponent<InputMT>();
-
-        var button = new GameObject("Button");
-        button.transform.position = ButtonPosition;
-        button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
-        button.AddComponent<GenericButton>().Selected += (sender, e) => Debug.Log("Main scene: button tapped");
         BuildVoices();
-        BuildScenario();
-        BuildDrawing();
         BuildUI();
         BuildStore();
+        BuildGame();
         Promo.Build();
     }
 
@@ -153,30 +153,184 @@ static class Scenes
         reaction.button = knob;
     }
 
-    /// <summary>SCENARIO_UP: a character's scenario player (here a short scenario, traced line by line).</summary>
-    static void BuildScenario()
+    /// <summary>The characters: name, the voice they say first (a LoadMenu picture's clip), in a row at screen y 192.</summary>
+    static readonly string[] Characters = { "Sun", "Frog", "Snail", "Butterfly", "Mouse" };
+    static readonly string[] Voices = { "SUN_01", "FROG_01", "SNAIL_01", "BUTERRFLY_01", "MOUSE_01" };
+    static Vector3 CharacterPosition(int i) { return new Vector3(-4f + 2f * i, -2.5f, 0f); }
+
+    /// <summary>
+    /// The game: the fades (Fading, ScreenFader), ScenROOT where a character's scenario plays, the drawing-or-dancing
+    /// choice (ChooseScript123, with AnimDrawGUI_New in the drawing GUI), the characters (a sprite, a collider and two
+    /// sections to colour each) and their scenarios (Scenars, kept under an inactive holder), SCENARIO_UP with the
+    /// menu scenario that clones the tapped character's scenario under ScenROOT, the gallery hint, and Start123Beldero
+    /// with the lock (lockControll) and the promo pictures.
+    /// </summary>
+    static void BuildGame()
     {
-        var sun = new GameObject("Sun");
-        sun.AddComponent<Animation>().AddClip(new AnimationClip { name = "Jump", length = 0.6f }, "Jump");
-        var player = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        new GameObject("Fading").AddComponent<Fading>();
+        new GameObject("ScreenFader").AddComponent<ScreenFader>();
+        var root = new GameObject("ScenROOT");
+        BuildDrawing();
+        new GameObject("ChooseScript123").AddComponent<ChooseScript123>();
+        var holder = new GameObject("Scenars");
+        holder.SetActive(false);
+        var row = new GameObject("Characters");
+        var characters = new GameObject[Characters.Length];
+        var scenars = new GameObject[Characters.Length];
+        for (int i = 0; i < Characters.Length; i++)
+        {
+            characters[i] = Blank(Characters[i], CharacterPosition(i), 1.5f);
+            characters[i].transform.SetParent(row.transform, true);
+            characters[i].AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+            var anim = characters[i].AddComponent<Animation>();
+            anim.AddClip(new AnimationClip { name = "Hello", length = 0.5f }, "Hello");
+            anim.AddClip(new AnimationClip { name = "Dance", length = 1f }, "Dance");
+            foreach (string section in new[] { "Body", "Head" })
+            {
+                var zone = new GameObject(section);
+                zone.transform.SetParent(characters[i].transform, false);
+                zone.transform.localPosition = new Vector3(0f, section == "Body" ? -0.25f : 0.5f, 0f);
+                zone.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+                zone.AddComponent<ContourDrawable>().NextOnComplete = false;
+            }
+            scenars[i] = CharacterScenario(i, characters[i], holder.transform);
+        }
+        var menu = new GameObject("SCENARIO_UP").AddComponent<ScenarioPlayer>();
+        menu.scenario = MenuScenario(characters, scenars, root);
+        BuildGalleryHint(row);
+
+        var game = new GameObject("Start123Beldero");
+        game.transform.position = new Vector3(0f, 0f, -1f);
+        game.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+        var start = game.AddComponent<Start123Beldero>();
+        start.tapObjects = new Start123Beldero.GhostObject[characters.Length];
+        for (int i = 0; i < characters.Length; i++)
+            start.tapObjects[i] = new Start123Beldero.GhostObject { pers = characters[i] };
+        start.Scenars = scenars;
+        start.lockControll = GameObject.Find("Lock");
+        start.leftOnPromo = new GameObject("LeftOnPromo");
+        start.rightOnPromo = new GameObject("RightOnPromo");
+        start.leftOffPromo = OffPromo("LeftOffPromo");
+        start.rightOffPromo = OffPromo("RightOffPromo");
+        game.AddComponent<RandomPlay>()._instPromo = new List<GameObject> { start.leftOffPromo, start.rightOffPromo };
+        game.AddComponent<ShadeReport>().characters = characters;
+    }
+
+    /// <summary>An off-promo picture with its two animations, which RandomPlay picks from.</summary>
+    static GameObject OffPromo(string name)
+    {
+        var anim = new GameObject(name).AddComponent<Animation>();
+        anim.AddClip(new AnimationClip { name = "Wink", length = 0.5f }, "Wink");
+        anim.AddClip(new AnimationClip { name = "Shake", length = 0.5f }, "Shake");
+        return anim.gameObject;
+    }
+
+    /// <summary>Logs the characters' shade a second after the main scene loads: Start123Beldero fades those not yet reached.</summary>
+    class ShadeReport : MonoBehaviour
+    {
+        public GameObject[] characters;
+
+        IEnumerator Start()
+        {
+            yield return new WaitForSeconds(1f);
+            Debug.Log("Main scene: characters' alpha " + string.Join(", ", characters.Select(c => c.name + " " + c.GetComponent<Renderer>().material.color.a)));
+        }
+    }
+
+    /// <summary>GalleryHint: its first child, the pointing hand (hidden until a wrong pick), over the next character to draw.</summary>
+    static void BuildGalleryHint(GameObject row)
+    {
+        var hint = new GameObject("GalleryHint");
+        var hand = new GameObject("Hand");
+        hand.transform.SetParent(hint.transform, false);
+        hand.AddComponent<Animation>().clip = new AnimationClip { name = "Point", length = 1f };
+        hand.SetActive(false);
+        typeof(GalleryHint).GetField("Start_SceneObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint.AddComponent<GalleryHint>(), row);
+    }
+
+    /// <summary>A sprite of a blank white square, size units wide.</summary>
+    static GameObject Blank(string name, Vector3 position, float size)
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(BlankTexture(), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32f / size);
+        return go;
+    }
+
+    static Texture2D BlankTexture()
+    {
+        var blank = new Texture2D(32, 32);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 32; x++)
+                blank.SetPixel(x, y, Color.white);
+        return blank;
+    }
+
+    /// <summary>
+    /// The menu: with [ifnext] set (the scene reloaded by "[next]") the next character's scenario starts at once;
+    /// else each frame's tap on a character starts its scenario if it is within the cap ([max]) and no further than
+    /// the next one to draw ([endpers]), or else broadcasts ClickWrongPers.
+    /// </summary>
+    static ScenarioEntry MenuScenario(GameObject[] characters, GameObject[] scenars, GameObject root)
+    {
+        var start = Line("nested");
+        var touch = Line("touch");
+        var loop = Line("nested -1", touch);
+        for (int i = 0; i < characters.Length; i++)
+        {
+            ScenarioEntry play = Line("clone P children", scenars[i], Line("", root));
+            if (i > 0)
+                start.subentries.Add(Line("if [ifnext] == " + i, play, Line("broadcast ClickPers " + (i + 1) + " ^")));
+            touch.subentries.Add(Line("var=pers" + i, characters[i]));
+            loop.subentries.Add(Line("if [pers" + i + "] == 1",
+                Line("[wrong] := 1"),
+                Line("if [endpers] >= " + i,
+                    Line("if [max] > " + i,
+                        Line("[wrong] := 0"),
+                        play,
+                        Line("broadcast ClickPers " + (i + 1) + " ^"))),
+                Line("if [wrong] == 1",
+                    Line("print Menu: not yet " + Characters[i] + ", character " + (i + 1) + ": drawn [endpers], the game goes up to [max]"),
+                    Line("broadcast ClickWrongPers"))));
+        }
+        return Line("", Line("wait 1.5"), start, loop);
+    }
+
+    /// <summary>
+    /// A character's scenario: the voice (after the load menu, if the voice is still downloading), a hello, then the
+    /// choice: dancing plays the dance, drawing has the child colour it.
+    /// </summary>
+    static GameObject CharacterScenario(int i, GameObject character, Transform holder)
+    {
+        GameObject body = character.transform.Find("Body").gameObject, head = character.transform.Find("Head").gameObject;
+        var player = new GameObject(Characters[i] + "_Scenario").AddComponent<ScenarioPlayer>();
+        player.transform.parent = holder;
         player.PrintTrace = true;
         player.scenario = Line("",
-            Line("[name] := Sun"),
-            Line("[jumps] := 1 + 1"),
-            Line("anim Jump L=[jumps]", sun),
-            Line("voice HELLO"),
-            Line("LoadMenu N=1"),
-            Line("voiceB SUN_01"),
-            Line("wait 0.5"),
-            Line("print [name] jumped [jumps] times"),
-            Line("broadcast ClickPers 1"));
+            Line("LoadMenu N=" + (i + 1)),
+            Line("voiceB " + Voices[i]),
+            Line("anim Hello", character),
+            Line("[choose] := 1"),
+            Line("wait 0.1"),
+            Line("if [toplay] == 1",
+                Line("anim Dance L=2", character),
+                Line("print " + Characters[i] + " danced")),
+            Line("if [toplay] == 0",
+                Line("loadtex var=drawn", character),
+                Line("focuson time=0.5 size=0.6", body),
+                Line("draw 2 2", body),
+                Line("focuson time=0.5 size=0.6", head),
+                Line("draw 2 2", head),
+                Line("enddraw " + (i + 1)),
+                Line("focuson time=0.5", character),
+                Line("print " + Characters[i] + " drawn: [endpers], kept painting loaded at start: [drawn]")));
+        return player.gameObject;
     }
 
     /// <summary>
     /// The drawing: its settings, the camera flights (SuperCam2 on the main camera), the drawing GUI seen through
-    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), and a
-    /// character, Ladybag, whose scenario loads its kept painting, then has the child colour its two sections
-    /// (blank 2x2 ellipses at x -2.5 and 2.5, which wait for "next" when coloured) and records it drawn.
+    /// its own camera (sprite widgets named as GUI_Reactions_New reads them; screen points in the README), with the
+    /// drawing-or-dancing buttons under AnimDrawGUI_New, whose "Choose" clip ChooseScript123 plays.
     /// </summary>
     static void BuildDrawing()
     {
@@ -191,10 +345,7 @@ static class Scenes
         var gui = new GameObject("DrawingGUI").AddComponent<SpriteGUIController>();
         gui.guiCamera = guiCamera;
         gui.transform.position = new Vector3(100f, 0f, 0f);
-        var blank = new Texture2D(32, 32);
-        for (int y = 0; y < 32; y++)
-            for (int x = 0; x < 32; x++)
-                blank.SetPixel(x, y, Color.white);
+        Texture2D blank = BlankTexture();
         System.Func<string, float, float, GameObject> widget = (name, x, y) =>
         {
             var go = new GameObject(name);
@@ -215,31 +366,12 @@ static class Scenes
         widget("btn:home", 4.5f, 4.3f);
         widget("off", 0f, 0f).transform.SetParent(widget("btn:camera", 6f, 4.3f).transform, false);
         widget("btn:camera2", -6f, -1.5f);
-        // GUI_Reactions_New joins the build with the main scene's classes it reads (Start123Beldero,
-        // ChooseScript123); until then the widgets stay inert and the scenario's red is the marker's colour.
-        System.Type reactions = System.Type.GetType("GUI_Reactions_New, Game");
-        if (reactions != null)
-            gui.gameObject.AddComponent(reactions);
-
-        var ladybag = new GameObject("Ladybag");
-        foreach (string section in new[] { "Body", "Head" })
-        {
-            var zone = new GameObject(section);
-            zone.transform.SetParent(ladybag.transform, false);
-            zone.transform.localPosition = new Vector3(section == "Body" ? -2.5f : 2.5f, 0f, 0f);
-            zone.AddComponent<ContourDrawable>().NextOnComplete = false;
-        }
-        var player = new GameObject("Ladybag_Scenario").AddComponent<ScenarioPlayer>();
-        player.PrintTrace = true;
-        player.scenario = Line("",
-            Line("loadtex var=drawn", ladybag),
-            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Body").gameObject),
-            Line("draw 2 2 R=1 G=0 B=0", ladybag.transform.Find("Body").gameObject),
-            Line("focuson time=0.5 size=0.6", ladybag.transform.Find("Head").gameObject),
-            Line("draw 2 2", ladybag.transform.Find("Head").gameObject),
-            Line("enddraw 1"),
-            Line("focuson time=0.5", ladybag),
-            Line("print Ladybag drawn: [endpers], kept painting loaded at start: [drawn]"));
+        var choose = new GameObject("AnimDrawGUI_New");
+        choose.transform.SetParent(gui.transform, false);
+        choose.AddComponent<Animation>().AddClip(new AnimationClip { name = "Choose", length = 0.5f }, "Choose");
+        widget("btn:drawing", -1.5f, 1f).transform.SetParent(choose.transform, true);
+        widget("btn:dancing", 1.5f, 1f).transform.SetParent(choose.transform, true);
+        gui.gameObject.AddComponent<GUI_Reactions_New>();
     }
 
     static ScenarioEntry Line(string text, params ScenarioEntry[] lines)
@@ -249,9 +381,11 @@ static class Scenes
         return entry;
     }
 
-    static ScenarioEntry Line(string text, Object obj)
+    static ScenarioEntry Line(string text, Object obj, params ScenarioEntry[] lines)
     {
-        return new ScenarioEntry { val_data = text, obj_data = obj };
+        ScenarioEntry entry = Line(text, lines);
+        entry.obj_data = obj;
+        return entry;
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ public class GalleryHint : MonoBehaviour
 		// From index 7 on, the hint is flipped vertically.
 		if (NumPersRealDraw >= 7)
 		{
-			hintHelper.transform.localScale = new Vector2(hintHelper.transform.localScale.x, 0f - hintHelper.transform.localScale.y);
+			hintHelper.transform.localScale = new Vector3(hintHelper.transform.localScale.x, 0f - hintHelper.transform.localScale.y, hintHelper.transform.localScale.z);
 		}
 		// Without the "numbers" unlock, no hint is shown from index 4 on.
 		if (!GlobalSingletonBehaviour<InAppProducts>.instance.GetUnlock("numbers") && NumPersRealDraw >= 4)
