@@ -18,6 +18,14 @@ sealed class Storage : IDisposable
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", "storage-" + Guid.NewGuid().ToString("N"));
     readonly StorageServer _server;
 
+    // The test runs its frames on a pool thread that sleeps between them; on a 2-core machine the pool
+    // (2 threads at least) is then short of threads for the exchanges, which stall ~0.5 s each time.
+    static Storage()
+    {
+        System.Threading.ThreadPool.GetMinThreads(out int workers, out int io);
+        System.Threading.ThreadPool.SetMinThreads(Math.Max(workers, 8), io);
+    }
+
     public Storage()
     {
         foreach (string file in Directory.GetFiles(StorageServer.DataFolder, "*", SearchOption.AllDirectories))
