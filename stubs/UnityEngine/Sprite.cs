@@ -15,26 +15,24 @@ namespace UnityEngine
         /// <summary>A texture of the given size, every pixel transparent black.</summary>
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
-            _pixels = new Color[width * height];
+            Reinitialize(width, height);
         }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         static Texture2D _black;
         /// <summary>One shared 4x4 texture of opaque black.</summary>
-        public static Texture2D blackTexture
+        public static Texture2D blackTexture { get { return _black ?? (_black = Filled("BlackTexture", new Color(0f, 0f, 0f, 1f))); } }
+
+        static Texture2D _white;
+        /// <summary>Unity's built-in 4x4 white texture.</summary>
+        public static Texture2D whiteTexture { get { return _white ?? (_white = Filled("UnityWhite", Color.white)); } }
+
+        static Texture2D Filled(string name, Color color)
         {
-            get
-            {
-                if (_black == null)
-                {
-                    _black = new Texture2D(4, 4) { name = "BlackTexture" };
-                    for (int i = 0; i < _black._pixels.Length; i++) _black._pixels[i] = new Color(0f, 0f, 0f, 1f);
-                }
-                return _black;
-            }
+            var texture = new Texture2D(4, 4) { name = name };
+            for (int i = 0; i < texture._pixels.Length; i++) texture._pixels[i] = color;
+            return texture;
         }
 
         /// <summary>The pixel at (x, y) from the bottom left; coordinates outside are clamped to the edge.</summary>
@@ -48,17 +46,6 @@ namespace UnityEngine
             this.height = height;
             _pixels = new Color[width * height];
             return true;
-        }
-
-        static Texture2D _white;
-        /// <summary>Unity's built-in 4x4 white texture.</summary>
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                if (_white == null) { _white = new Texture2D(4, 4) { name = "UnityWhite" }; for (int i = 0; i < 16; i++) _white._pixels[i] = Color.white; }
-                return _white;
-            }
         }
     }
 

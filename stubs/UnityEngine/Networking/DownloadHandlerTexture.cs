@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's DownloadHandlerTexture and UnityWebRequestTexture: the body is
-// read as a PNG image into a Texture2D of the image's size (its pixels are left blank: nothing is
-// drawn here).
-using System;
+// read as a PNG image into a Texture2D of the image's size and pixels (ImageConversion.LoadImage).
 
 namespace UnityEngine.Networking
 {
@@ -13,12 +11,10 @@ namespace UnityEngine.Networking
         {
             base.Receive(request, body, succeeded);
             if (!succeeded) return null;
-            // PNG: the 8-byte signature, then the IHDR chunk whose data starts with width and height (big-endian).
-            if (body == null || body.Length < 24 || body[0] != 0x89 || body[1] != 'P' || body[2] != 'N' || body[3] != 'G')
+            var image = new Texture2D(2, 2);
+            if (body == null || !image.LoadImage(body))
                 return "Failed to decode the image data from " + request.url;
-            int width = (body[16] << 24) | (body[17] << 16) | (body[18] << 8) | body[19];
-            int height = (body[20] << 24) | (body[21] << 16) | (body[22] << 8) | body[23];
-            texture = new Texture2D(width, height);
+            texture = image;
             return null;
         }
     }

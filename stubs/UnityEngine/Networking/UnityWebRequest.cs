@@ -231,12 +231,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        /// <summary>Not cached.</summary>
-        public DownloadHandlerAssetBundle(string url, uint crc) : this(url, new Hash128(), crc) { }
-
-        /// <summary>Cached under the version number (as the hash 0-0-0-version).</summary>
-        public DownloadHandlerAssetBundle(string url, uint version, uint crc) : this(url, new Hash128(0, 0, 0, version), crc) { }
-
         /// <summary>Cached under the given name and hash instead of the URL's file name.</summary>
         public DownloadHandlerAssetBundle(CachedAssetBundle cachedBundle, uint crc)
         {
