@@ -75,12 +75,11 @@ namespace UnityEngine
             if (asset == null)
             {
                 string shortName = Path.GetFileNameWithoutExtension(name);
-                foreach (string file in Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
-                             .Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), shortName, StringComparison.OrdinalIgnoreCase))
-                             .OrderBy(f => Path.GetFileNameWithoutExtension(f) == shortName ? 0 : 1).ThenBy(f => f, StringComparer.Ordinal))
+                foreach (string path in AssetPaths()
+                             .Where(a => string.Equals(Path.GetFileNameWithoutExtension(a), shortName, StringComparison.OrdinalIgnoreCase))
+                             .OrderBy(a => Path.GetFileNameWithoutExtension(a) == shortName ? 0 : 1).ThenBy(a => a, StringComparer.Ordinal))
                 {
-                    string relative = Path.ChangeExtension(Path.GetRelativePath(_folder, file), null).Replace('\\', '/');
-                    asset = AssetReader.Load(_folder, relative, type);
+                    asset = AssetReader.Load(_folder, Path.ChangeExtension(path, null), type);
                     if (asset != null) break;
                 }
             }
@@ -92,8 +91,7 @@ namespace UnityEngine
         public string[] GetAllAssetNames()
         {
             if (_folder == null) return new string[0];
-            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
-                .Select(f => Path.GetRelativePath(_folder, f).Replace('\\', '/').ToLowerInvariant()).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            return AssetPaths().Select(a => a.ToLowerInvariant()).OrderBy(a => a, StringComparer.Ordinal).ToArray();
         }
 
         /// <summary>Whether the bundle holds an asset of that name (its path in the bundle or its file name, without extension, any case).</summary>
@@ -101,9 +99,14 @@ namespace UnityEngine
         {
             if (_folder == null || string.IsNullOrEmpty(name)) return false;
             string wanted = Path.ChangeExtension(name, null).Replace('\\', '/');
-            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories)
-                .Select(f => Path.ChangeExtension(Path.GetRelativePath(_folder, f), null).Replace('\\', '/'))
+            return AssetPaths().Select(a => Path.ChangeExtension(a, null))
                 .Any(a => string.Equals(a, wanted, StringComparison.OrdinalIgnoreCase) || string.Equals(Path.GetFileName(a), wanted, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The bundle's files, by their path in it (with forward slashes).</summary>
+        IEnumerable<string> AssetPaths()
+        {
+            return Directory.EnumerateFiles(_folder, "*", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(_folder, f).Replace('\\', '/'));
         }
 
         /// <summary>Loaded at once; the request is done when the caller next looks (a coroutine yielding it resumes next frame).</summary>
