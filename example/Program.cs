@@ -12,10 +12,11 @@ using UnityEngine.SceneManagement;
 /// The start: opens scene 0 as Unity would and runs the frame loop, printing what the game logs.
 /// An optional input file gives what the device would, one line each: `tap X Y`, `drag X1 Y1 X2 Y2`,
 /// `drag2 X1 Y1 X2 Y2` (two fingers side by side), `key NAME`, `wait SECONDS` (screen points in pixels from the
-/// bottom left), `push [URL]` (the user opens a push notification whose banner is that URL, or that path on the
+/// bottom left), `pause SECONDS` (the app in the background that long, its frames stopped), `push [URL]` (the user opens a push notification whose banner is that URL, or that path on the
 /// storage stand-in; without one, a notification with no picture).
 /// The storage server stand-in serves StorageServer/data and the remote settings point the game at it;
-/// GAME_SYSTEM_LANGUAGE (a SystemLanguage name, e.g. Russian) is the device's language.
+/// GAME_SYSTEM_LANGUAGE (a SystemLanguage name, e.g. Russian) is the device's language, GAME_SCREEN (WxH, e.g. 768x1024)
+/// its screen in pixels (1024x768 if unset).
 /// </summary>
 static class Program
 {
@@ -28,6 +29,9 @@ static class Program
         string[] input = args.Length > 0 ? File.ReadAllLines(args[0]) : new[] { "wait 7" };
         SystemLanguage language;
         if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_SYSTEM_LANGUAGE"), out language)) Application.systemLanguage = language;
+        string[] screen = (Environment.GetEnvironmentVariable("GAME_SCREEN") ?? "").Split('x');
+        int width, height;
+        if (screen.Length == 2 && int.TryParse(screen[0], out width) && int.TryParse(screen[1], out height)) Screen.SetResolution(width, height, true);
         using var storage = new StorageServer(StorageServer.DataFolder);
         PointRemoteSettingsAt(storage.Url);
         Scenes.Register();
@@ -63,6 +67,13 @@ static class Program
                     Input.SetKey(key, false);
                     EngineLoop.Frame(FrameTime);
                     break;
+                case "pause":
+                    EngineLoop.Pause(true);
+                    Clock.Stop();
+                    Thread.Sleep(TimeSpan.FromSeconds(n(0)));
+                    Clock.Start();
+                    EngineLoop.Pause(false);
+                    break;
                 case "push":
                     string url = words.Length < 2 ? null : words[1].StartsWith("/") ? storage.Url + words[1].TrimStart('/') : words[1];
                     OneSignalPush.OneSignal.OpenNotification(Push(url));
@@ -93,7 +104,10 @@ static class Program
     static void PointRemoteSettingsAt(string url)
     {
         string file = RemoteSettings.filePath;
-        JObject values = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+        JObject values = new JObject();
+        // As the stand-in reads it, a broken file gives no keys.
+        try { if (File.Exists(file)) values = JObject.Parse(File.ReadAllText(file)); }
+        catch (Newtonsoft.Json.JsonException) { }
         values[new RennoviaAnalyticsKey("ss", "ovhUrl").SetStore().ToString()] = url;
         values[new RennoviaAnalyticsKey("ss", "ovhAcc").SetStore().ToString()] = "game";
         Promo.NameVersions(values);
@@ -111,7 +125,7 @@ static class Program
     }
 
     /// <summary>How many words each known input line needs after its name.</summary>
-    static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "drag2", 4 }, { "key", 1 } };
+    static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "drag2", 4 }, { "key", 1 }, { "pause", 1 } };
 
     /// <summary>Fingers down at from, moved to to over the given frames, then lifted.</summary>
     static void Touch(Vector2 from, Vector2 to, int moves, int fingers = 1)

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The cross-promotion part of the main scene: the services as the code makes them, the remote settings
-/// controller that starts the promo, an app-link button for one listed app, and the shell sample.
+/// controller that starts the promo, an app-link button for one listed app, and the shell sample (made once a run).
 /// </summary>
 static class Promo
 {
@@ -15,13 +15,12 @@ static class Promo
     /// </summary>
     public static readonly Vector3 LinkPosition = new Vector3(101.5f, 4f, 0f);
 
-    /// <summary>The versions of the promo config and the app-id list that the storage stand-in holds, and the number of icons.</summary>
+    /// <summary>The versions of the promo config and the app-id list that the storage stand-in holds.</summary>
     public static void NameVersions(JObject values)
     {
         values[CPRemoteSettings.configVersionKey] = 3;
         values[CPRemoteSettings.useSharedConfigKey] = true;
         values[AnalyticsKey.Create(new RennoviaAnalyticsKey("ai", "configVersion"))] = 5;
-        values["CountCrossPromo"] = 2;
     }
 
     public static void Build()
@@ -33,6 +32,9 @@ static class Promo
         link.transform.position = LinkPosition;
         link.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
         link.AddComponent<OpenAppLinkButton>().appKey = "sunny";
-        new GameObject("ShellTester").AddComponent<Tester>();
+        if (Object.FindObjectOfType<Tester>() != null) return;
+        var shell = new GameObject("ShellTester");
+        Object.DontDestroyOnLoad(shell);
+        shell.AddComponent<Tester>();
     }
 }

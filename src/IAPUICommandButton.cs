@@ -178,7 +178,7 @@ public class IAPUICommandButton : ButtonWidget
 
     void Update()
     {
-        if ((action == IAPAction.Close) && hookEsc && Input.GetKeyUp(KeyCode.Escape))
+        if ((action == IAPAction.Close) && hookEsc && Input.GetKeyUp(KeyCode.Escape) && !AppState.instance.isShowParentalGate)
         {
             // Resetting input stops the same Escape release from reaching other handlers in this
             // frame.

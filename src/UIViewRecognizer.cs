@@ -35,7 +35,8 @@ public class UIViewRecognizer : MonoBehaviour
 		{
 			return;
 		}
-		// The open view lies under the container where views open; its close button closes it.
+		// The open view lies under the container where views open; its close button closes it, and the
+		// wait below lasts until that view goes.
 		_obj = GameObject.Find("UIContainer");
 		if (_obj != null)
 		{
@@ -45,6 +46,7 @@ public class UIViewRecognizer : MonoBehaviour
 				return;
 			}
 			componentInChildren.Invoke("DoTouch", 0f);
+			_obj = componentInChildren.UIView;
 		}
 		MgAudioHelper.Click();
 		// Marks a close as in progress so further Escape presses are ignored until the view goes

@@ -131,11 +131,19 @@ public class DrawingGuiTests
     {
         Gui();
         ContourDrawable[] secs = Drawing();
-        Tap(-4, -4);
+        // A press on a pencil that lies over the section picks the colour and paints nothing.
+        Widget(GameObject.Find("GUI").transform, "p5:color=255,0,0", -2, 0);
+        Tap(-2, 0);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(0f, secs[0].Completeness);
         Tap(-6, 4);
         EngineLoop.RunSeconds(1.5f);
         Assert.Equal(1f, secs[0].Completeness);
         Assert.True(secs[1].DrawingEnabled);
+        // The cheat tapped again at the same point colours the next section.
+        Tap(-6, 4);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.Equal(1f, secs[1].Completeness);
 
         Tap(6, 4);
         var shot = new Texture2D(1, 1);

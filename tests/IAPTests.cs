@@ -46,6 +46,11 @@ public class IAPTests
         Assert.True(state.isShowInAppUIView);
         Assert.True(CanExecute("Purchase") && CanExecute("Restore"));
 
+        // Escape over the window closes only the gate.
+        Tap(-2, 0);
+        ViewTests.Key(KeyCode.Escape);
+        Assert.False(state.isShowParentalGate);
+        Assert.True(CanExecute("Close"));
         Tap(-2, 0);
         Assert.True(state.isShowParentalGate);
         Assert.Equal("", Text());

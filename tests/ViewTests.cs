@@ -38,7 +38,7 @@ public class ViewTests
         EngineLoop.RunSeconds(0.5f);
     }
 
-    static void Key(KeyCode key)
+    internal static void Key(KeyCode key)
     {
         Input.SetKey(key, true);
         EngineLoop.Frame();
@@ -71,7 +71,8 @@ public class ViewTests
         Assert.True(state.isShowParentalGate);
         Assert.Equal(AppSettings.instance.effect.parentalGateBackScreen.color,
             GameObject.Find("ParentalGateUIView(Clone)/BackScreen").GetComponent<Renderer>().material.color);
-        Tap(At(-3, 0));
+        // The gate covers the button: the tap only rejects the gate.
+        Tap(At(3, -2));
         Assert.False(state.isShowParentalGate);
         Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
         Assert.False(panel.activeSelf);
@@ -89,7 +90,7 @@ public class ViewTests
     {
         Scene();
         GameObject container = GameObject.Find("UIContainer");
-        container.AddComponent<UIViewRecognizer>();
+        container.AddComponent<UIViewRecognizer>().exitView = Resources.Load<GameObject>("UI/exitForm");
         GameObject info = Button<InfoButton>(-5, 4);
         info.GetComponent<InfoButton>().infoSettings = new InfoButton.InfoButtonSettings();
         EngineLoop.RunSeconds(0.1f);
@@ -106,6 +107,9 @@ public class ViewTests
         Assert.Null(GameObject.Find("InfoUIViewControl"));
         Assert.Equal(MageAppUIViewMode.Normal, state.uiViewMode);
         Assert.Null(GameObject.Find("exitForm(Clone)"));
+        // Half a second after the view went, Escape acts again.
+        Key(KeyCode.Escape);
+        Assert.NotNull(GameObject.Find("exitForm(Clone)"));
     }
 
     [Fact]
@@ -132,6 +136,7 @@ public class ViewTests
     public void ClearMenuBehindTheGateDeletesTheSavedPaintingsAndBroadcastsDoClearMenu()
     {
         Scene();
+        GameObject.Find("UIContainer").AddComponent<UIViewRecognizer>();
         string saved = Path.Combine(Application.persistentDataPath, "SavedTextures");
         Directory.CreateDirectory(saved);
         File.WriteAllText(Path.Combine(saved, "1.png"), "");
@@ -148,7 +153,13 @@ public class ViewTests
             Swipe2(At(-2, 2), At(-2, -2));
             Assert.NotNull(GameObject.Find("UIContainer/ClearMenu(Clone)"));
             Assert.Equal(MageAppUIViewMode.HelpView, AppState.instance.uiViewMode);
+            // Escape answers no.
+            Key(KeyCode.Escape);
+            Assert.True(Directory.Exists(saved));
+            Assert.Null(GameObject.Find("ClearMenu(Clone)"));
 
+            Tap(At(-3, 4));
+            Swipe2(At(-2, 2), At(-2, -2));
             Tap(At(-1.5f, 0));
             Assert.False(Directory.Exists(saved));
             Assert.Equal(1, cleared[0]);

@@ -149,8 +149,10 @@ namespace Beldero.Utils
             float fade = settings.ZoneFadeDuration <= 0f ? 1f : Time.deltaTime / settings.ZoneFadeDuration;
             FadeAlpha = drawingEnabled ? Mathf.Min(FadeAlpha + fade, 1f) : Mathf.Max(FadeAlpha - fade, 0f);
 
+            // A stroke does not start on a GUI widget: a press there selects the widget.
             var mouse = MouseEmulator.Instance;
-            if (drawingEnabled && FadeAlpha >= 1f && mouse.GetButton(MouseButton.Left) && Camera.main != null)
+            var gui = SpriteGUIController.Instance;
+            if (drawingEnabled && FadeAlpha >= 1f && mouse.GetButton(MouseButton.Left) && Camera.main != null && (stroking || gui == null || gui.WidgetUnderMouse == null))
             {
                 Vector3 local = transform.InverseTransformPoint(Camera.main.ScreenToWorldPoint(mouse.Position));
                 Bounds zone = DrawingZoneBounds;

@@ -11,7 +11,7 @@ namespace Beldero.Utils
 
     /// <summary>
     /// The pointer the drawing and the sprite GUI read. While UserInput is on it follows the user (InputMT):
-    /// the buttons as held, the position whenever the user's pointer moves. Code (the scenarios) can move it
+    /// the buttons as held, the position whenever the user's pointer moves or presses. Code (the scenarios) can move it
     /// and press its buttons instead. A button's delta is its edge in this frame: 1 pressed, -1 released.
     /// </summary>
     [MonoBehaviourSingleton(true, true, true)]
@@ -54,7 +54,7 @@ namespace Beldero.Utils
                     _delta[i] = _held[i] ? 1 : -1;
                 }
             }
-            if (UserInput && InputMT.mousePosition != _userPosition)
+            if (UserInput && (InputMT.mousePosition != _userPosition || _delta[0] > 0))
                 _position = _userPosition = InputMT.mousePosition;
         }
 

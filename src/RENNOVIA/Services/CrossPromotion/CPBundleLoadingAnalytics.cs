@@ -16,6 +16,9 @@ namespace RENNOVIA.Services.CrossPromotion
         private static string _toLoadKey { get { return __toLoadKey ?? (__toLoadKey = CPMgLocalPrefs.CreateKey("bundles.toLoad")); } }
         private static string _loadedKey { get { return __loadedKey ?? (__loadedKey = CPMgLocalPrefs.CreateKey("bundles.loaded")); } }
 
+        private static bool _previousSetAside;
+        private static int _previousToLoad, _previousLoaded;
+
         private static AppSettings.PromoSettings.ProcessingAndAnalyticsLog _logSettings
         {
             get { return AppSettings.instance.promo.loadingBundlesLog; }
@@ -48,16 +51,15 @@ namespace RENNOVIA.Services.CrossPromotion
         }
 
         /// <summary>
-        /// Reports the counters the previous session left ({stage: "session", toLoad, loaded}) and
-        /// clears them; nothing is sent when that session downloaded nothing.
+        /// Reports the counters the previous session left ({stage: "session", toLoad, loaded}) once;
+        /// nothing is sent when that session downloaded nothing.
         /// </summary>
         public static void SendAnalyticsFromPreviousSession()
         {
-            int toLoad = CPMgLocalPrefs.GetInt(_toLoadKey, 0);
-            int loaded = CPMgLocalPrefs.GetInt(_loadedKey, 0);
-            CPMgLocalPrefs.DeleteKey(_toLoadKey);
-            CPMgLocalPrefs.DeleteKey(_loadedKey);
-            CPMgLocalPrefs.TriggerSaveToFile();
+            SetPreviousSessionAside();
+            int toLoad = _previousToLoad;
+            int loaded = _previousLoaded;
+            _previousToLoad = _previousLoaded = 0;
             if (toLoad == 0 && loaded == 0) { return; }
 
             Send(new Dictionary<string, object>
@@ -68,8 +70,24 @@ namespace RENNOVIA.Services.CrossPromotion
             });
         }
 
+        /// <summary>
+        /// At the first use in this session the previous session's counters are taken out of the prefs,
+        /// so that downloads this session counts before the report are not reported as the previous one's.
+        /// </summary>
+        private static void SetPreviousSessionAside()
+        {
+            if (_previousSetAside) { return; }
+            _previousSetAside = true;
+            _previousToLoad = CPMgLocalPrefs.GetInt(_toLoadKey, 0);
+            _previousLoaded = CPMgLocalPrefs.GetInt(_loadedKey, 0);
+            CPMgLocalPrefs.DeleteKey(_toLoadKey);
+            CPMgLocalPrefs.DeleteKey(_loadedKey);
+            CPMgLocalPrefs.TriggerSaveToFile();
+        }
+
         private static void IncreaseCounter(string key)
         {
+            SetPreviousSessionAside();
             CPMgLocalPrefs.SetInt(key, CPMgLocalPrefs.GetInt(key, 0) + 1);
             CPMgLocalPrefs.TriggerSaveToFile();
         }
