@@ -7,8 +7,13 @@ using Xunit;
 /// The drawing GUI (GUI_Reactions_New) on sprite widgets seen through a GUI camera 1 unit = 76.8 px, at the
 /// left of the screen; the drawing's main camera looks at x = 100, where a section waits for the scenario.
 /// </summary>
-public class DrawingGuiTests
+public class DrawingGuiTests : System.IDisposable
 {
+    // The voice download that the game starts goes to the storage stand-in.
+    readonly Storage _storage = new Storage();
+
+    public void Dispose() { _storage.Dispose(); }
+
     static ContourAnalyzisSettings settings;
     static Camera guiCam;
 

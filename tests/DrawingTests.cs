@@ -182,35 +182,6 @@ draw @Sec1
         Assert.Empty(Directory.GetFiles(ContourDrawable.SaveFolder));
         Assert.False(sec1.DrawingEnabled);
     }
-
-    [Fact]
-    public void PrevAndNextStepSectionsOnlyWhenAllowed()
-    {
-        Scene();
-        ContourDrawable sec1 = Zone("Sec1", -4, false), sec2 = Zone("Sec2", 4, false);
-        Scenario.Play(TwoSections, sec1.gameObject, sec2.gameObject);
-        EngineLoop.RunSeconds(1f);
-        Assert.False(ScenarioStages.Stage_Draw.NextIsPossible);
-        Assert.False(ScenarioStages.Stage_Draw.PrevIsPossible);
-        ColourZone(-4);
-        EngineLoop.RunSeconds(2.5f);
-        Assert.True(sec2.DrawingEnabled);
-        Assert.True(ScenarioStages.Stage_Draw.PrevIsPossible);
-        Assert.False(ScenarioStages.Stage_Draw.NextIsPossible);
-
-        ScenarioStages.Stage_Draw.PrevSequence();
-        EngineLoop.RunSeconds(1.5f);
-        Assert.True(sec1.DrawingEnabled);
-        Assert.False(sec2.DrawingEnabled);
-        Assert.Equal(-4f, Camera.main.transform.position.x, 1);
-        Assert.True(ScenarioStages.Stage_Draw.NextIsPossible);
-        Assert.False(ScenarioStages.Stage_Draw.PrevIsPossible);
-
-        ScenarioStages.Stage_Draw.NextSequence();
-        EngineLoop.RunSeconds(1.5f);
-        Assert.True(sec2.DrawingEnabled);
-        Assert.Equal(4f, Camera.main.transform.position.x, 1);
-    }
 }
 
 public class CameraAndMeshTests

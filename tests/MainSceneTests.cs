@@ -5,8 +5,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The logo scene's tap and the main scene: choosing drawing or dancing, the characters, the cap of the free game.</summary>
-public class MainSceneTests
+public class MainSceneTests : System.IDisposable
 {
+    // The voice download that the game starts goes to the storage stand-in.
+    readonly Storage _storage = new Storage();
+
+    public void Dispose() { _storage.Dispose(); }
+
     [Fact]
     public void TapOnTheLogoHandsOverToTheMainSceneButNotInItsFirstTwoSeconds()
     {

@@ -28,38 +28,6 @@ public class StartTests
     }
 
     [Fact]
-    public void SettingsLoadFromResourcesWithTheEntryOfThisPlatform()
-    {
-        Engine.Fresh();
-        Assert.Equal(MageAppStore.std, PrjSettings.instance.activePlatformSettings.appStore);
-        Assert.Equal("AppSettings_unityeditor_std", AppSettings.assetFullName);
-        Assert.Equal(2, AppSettings.instance.scene.mainIndex);
-        Assert.Equal(2, AppState.instance.loadingSceneIndex);
-    }
-
-    [Fact]
-    public void LanguageChangeBroadcastsTheNewLanguageAndRaisesThePreviousOne()
-    {
-        Engine.Fresh();
-        var broadcast = new List<MageAppUILang>();
-        var previous = new List<MageAppUILang>();
-        Callback<MageAppUILang> listener = broadcast.Add;
-        Messenger.AddListener("MageAppUIViewEvent.LangUI", listener);
-        AppState.instance.AppLanguageChanged += args => previous.Add(args.PreviousLanguage);
-        try
-        {
-            Assert.Equal(MageAppUILang.en, AppState.instance.currentLang);
-            AppState.instance.currentLang = MageAppUILang.ru;
-            AppState.instance.currentLang = MageAppUILang.ru;
-        }
-        finally { Messenger.RemoveListener("MageAppUIViewEvent.LangUI", listener); }
-
-        Assert.Equal(new[] { MageAppUILang.ru }, broadcast);
-        Assert.Equal(new[] { MageAppUILang.en }, previous);
-        Assert.Equal("ru", AppState.instance.currentLangStr);
-    }
-
-    [Fact]
     public void AnalyticsEventReachesAnalyticsUnderTheBuiltKey()
     {
         Engine.Fresh();

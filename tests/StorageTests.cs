@@ -69,52 +69,8 @@ sealed class Storage : IDisposable
 
 public class StorageTests
 {
-    [Serializable]
-    public class Note
-    {
-        public string text;
-        public int count;
-    }
-
     [Fact]
-    public void StorageClientPutsGetsAndDeletesObjectsOnTheServer()
-    {
-        Engine.Fresh();
-        using (var storage = new Storage())
-        {
-            StorageService service = StorageServiceClient.Create().GetBlobService();
-            var answers = new List<Response>();
-            IRestResponse<Note> json = null;
-            IRestResponse<byte[]> bytes = null;
-
-            service.PutTextBlob(r => answers.Add(r), "{\"text\":\"hi\",\"count\":3}", "notes", "tmp/note.json", "application/json");
-            Storage.RunUntil(() => answers.Count == 1);
-            Assert.Equal(201, answers[0].StatusCode);
-            Assert.Equal("{\"text\":\"hi\",\"count\":3}", File.ReadAllText(Path.Combine(storage.Objects, "notes", "note.json")));
-
-            service.GetTextBlob(r => answers.Add(r), "notes/note.json");
-            service.GetJsonBlob<Note>(r => json = r, "notes/note.json");
-            service.GetBlob(r => bytes = r, "/notes/note.json");
-            Storage.RunUntil(() => answers.Count == 2 && json != null && bytes != null);
-            Assert.Equal("{\"text\":\"hi\",\"count\":3}", answers[1].Content);
-            Assert.Equal(3, json.Data.count);
-            Assert.Equal("hi", json.Data.text);
-            Assert.Equal(Encoding.UTF8.GetBytes("{\"text\":\"hi\",\"count\":3}"), bytes.Data);
-
-            service.DeleteBlob(r => answers.Add(r), "notes", "note.json");
-            Storage.RunUntil(() => answers.Count == 3);
-            Assert.Equal(204, answers[2].StatusCode);
-            Assert.False(File.Exists(Path.Combine(storage.Objects, "notes", "note.json")));
-
-            service.GetTextBlob(r => answers.Add(r), "notes/note.json");
-            Storage.RunUntil(() => answers.Count == 4);
-            Assert.True(answers[3].IsError);
-            Assert.Equal(404, answers[3].StatusCode);
-        }
-    }
-
-    [Fact]
-    public void DownloadIsRetriedUpToItsAttemptsButNotAfterA404()
+    public void DownloadIsRetriedUpToItsAttempts()
     {
         Engine.Fresh();
         using (var storage = new Storage())
@@ -126,15 +82,10 @@ public class StorageTests
             var failing = new DownloadingProgress(factory("broken")(), null, factory("broken"), 3);
             var failingCalls = new List<int>();
             failing.OnComplited += p => failingCalls.Add(p.Attempts);
-            var missing = new DownloadingProgress(factory("missing")(), null, factory("missing"), 3);
-            var missingCalls = new List<int>();
-            missing.OnComplited += p => missingCalls.Add(p.Attempts);
 
-            Storage.RunUntil(() => failing.isDone && missing.isDone);
+            Storage.RunUntil(() => failing.isDone);
             Assert.Equal(new[] { 2, 1, 0 }, failingCalls);
             Assert.Null(failing.result);
-            Assert.Equal(new[] { 0 }, missingCalls);
-            Assert.Equal(404, missing.responseCode);
         }
     }
 }

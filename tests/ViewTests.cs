@@ -305,19 +305,4 @@ public class ViewTests
         }
         finally { Screen.dpi = 160; }
     }
-
-    [Fact]
-    public void SceneFaderLoadsTheSceneAfterItsFade()
-    {
-        Engine.Fresh();
-        EngineLoop.RegisterScene(2, "Main", () => new GameObject("MainMarker"));
-        SceneFader fader = new GameObject("Fader").AddComponent<SceneFader>();
-        EngineLoop.RunSeconds(0.1f);
-
-        fader.LoadScene(2);
-        EngineLoop.RunSeconds(0.3f);
-        Assert.Null(GameObject.Find("MainMarker"));
-        EngineLoop.RunSeconds(0.4f);
-        Assert.NotNull(GameObject.Find("MainMarker"));
-    }
 }

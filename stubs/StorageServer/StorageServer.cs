@@ -1,6 +1,6 @@
 // Stand-in for the object-storage server (OVH Object Storage, OpenStack Swift): a small HTTP server on
-// 127.0.0.1, on a free port, serving a folder by path. GET gives a stored file (404 when there is
-// none), PUT stores the body under the path (201), DELETE removes the file (204, or 404).
+// 127.0.0.1, on a free port, serving a folder by path: GET gives a stored file (404 when there is
+// none), as the game only reads from its storage.
 // The folder beside this file (data/) holds what the game's storage has; it is copied to the
 // output as StorageServer/data.
 using System;
@@ -55,28 +55,11 @@ public sealed class StorageServer : IDisposable
             response.StatusCode = 400;
             return;
         }
-        switch (context.Request.HttpMethod)
-        {
-            case "GET":
-                if (!File.Exists(file)) { response.StatusCode = 404; return; }
-                byte[] body = File.ReadAllBytes(file);
-                response.ContentLength64 = body.Length;
-                response.OutputStream.Write(body, 0, body.Length);
-                return;
-            case "PUT":
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                using (FileStream stored = File.Create(file)) context.Request.InputStream.CopyTo(stored);
-                response.StatusCode = 201;
-                return;
-            case "DELETE":
-                if (!File.Exists(file)) { response.StatusCode = 404; return; }
-                File.Delete(file);
-                response.StatusCode = 204;
-                return;
-            default:
-                response.StatusCode = 405;
-                return;
-        }
+        if (context.Request.HttpMethod != "GET") { response.StatusCode = 405; return; }
+        if (!File.Exists(file)) { response.StatusCode = 404; return; }
+        byte[] body = File.ReadAllBytes(file);
+        response.ContentLength64 = body.Length;
+        response.OutputStream.Write(body, 0, body.Length);
     }
 
     public void Dispose()
