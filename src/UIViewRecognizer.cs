@@ -124,10 +124,6 @@ public class UIViewRecognizer : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (Messenger.eventTable.ContainsKey("MageAppUIViewEvent.CloseUIView"))
-		{
-			Messenger.RemoveListener<MageAppUIViewMode>("MageAppUIViewEvent.CloseUIView", OnCloseUIView);
-		}
 		_appState = null;
 		_exitView = null;
 		_obj = null;
