@@ -6,16 +6,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AnimationCullingType { }
+    public enum PlayMode { StopSameLayer = 0 }
 
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     public class AnimationState
@@ -26,12 +24,9 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0 ? speed / length : 0; } set { speed = value * length; } }
         public WrapMode wrapMode { get; set; }
         public bool enabled { get { return playing; } set { playing = value; } }
         public float weight { get; set; } = 1f;
-        public int layer { get; set; }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -49,8 +44,6 @@ namespace UnityEngine
         public bool isPlaying { get { return _states.Any(s => s.playing); } }
         public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.playing; }
         public AnimationState this[string name] { get { return GetState(name); } }
-        public int GetClipCount() { return _states.Count; }
-        public AnimationClip GetClip(string name) { return GetState(name)?.clip; }
         public IEnumerator GetEnumerator() { return _states.ToList().GetEnumerator(); }
         AnimationState GetState(string name) { return _states.FirstOrDefault(s => s.name == name); }
 
@@ -72,14 +65,8 @@ namespace UnityEngine
             _states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
             if (!m_Animations.Contains(clip)) m_Animations = m_Animations.Concat(new[] { clip }).ToArray();
         }
-        public void RemoveClip(string clipName)
-        {
-            _states.RemoveAll(s => s.name == clipName);
-            m_Animations = m_Animations.Where(c => c != null && c.name != clipName).ToArray();
-        }
 
         public bool Play() { return _clip != null && Play(_clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
@@ -90,12 +77,8 @@ namespace UnityEngine
             s.playing = true;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void Stop() { foreach (AnimationState s in _states) { s.playing = false; s.time = 0; } }
         public void Stop(string name) { AnimationState s = GetState(name); if (s != null) { s.playing = false; s.time = 0; } }
-        public void Rewind() { foreach (AnimationState s in _states) s.time = 0; }
-        public void Rewind(string name) { AnimationState s = GetState(name); if (s != null) s.time = 0; }
         public void Sample() { }
 
         void OnEnable() { if (playAutomatically && _clip != null && !isPlaying) Play(); }
@@ -117,8 +100,8 @@ namespace UnityEngine
         }
     }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum AnimatorUpdateMode { }
+    public enum AnimatorCullingMode { }
     public class Avatar : Object { }
 
     public class Animator : Behaviour
@@ -139,8 +122,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         [SerializeField] Material m_Material;
         bool _ownMaterial;
         /// <summary>The renderer's own copy of its material, made on first use (a default material if it has none).</summary>

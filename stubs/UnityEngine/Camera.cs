@@ -4,15 +4,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum CameraType { Game = 1, SceneView = 2, Preview = 4, VR = 8, Reflection = 16 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
+    public enum CameraType { Game = 1 }
 
     public class RenderTexture : Object { }
 
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public float depth;
         public int cullingMask = -1;
         public float nearClipPlane = 0.3f;
@@ -26,11 +25,8 @@ namespace UnityEngine
         /// <summary>The enabled camera tagged "MainCamera".</summary>
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().OrderBy(c => c.depth).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { Rect p = pixelRect; return p.height > 0 ? p.width / p.height : 1f; } }
 
         /// <summary>World units per screen pixel.</summary>
@@ -49,9 +45,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             return new Vector3(local.x / UnitsPerPixel + r.x + r.width / 2f, local.y / UnitsPerPixel + r.y + r.height / 2f, local.z);
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 p) { Rect r = pixelRect; return ScreenToWorldPoint(new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z)); }
-        public Vector3 WorldToViewportPoint(Vector3 p) { Rect r = pixelRect; Vector3 s = WorldToScreenPoint(p); return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
 
         /// <summary>A ray from the near plane along the camera's forward axis, through the screen point.</summary>
         public Ray ScreenPointToRay(Vector3 p)

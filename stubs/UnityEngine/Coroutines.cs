@@ -19,7 +19,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -27,15 +26,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _seconds;
-        float _until = -1;
-        public WaitForSecondsRealtime(float time) { _seconds = time; }
-        internal void Begin() { _until = Time.realtimeSinceStartup + _seconds; }
-        public override bool keepWaiting { get { if (_until < 0) Begin(); return Time.realtimeSinceStartup < _until; } }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -56,9 +46,6 @@ namespace UnityEngine
     {
         internal Func<bool> doneWhen = () => true;
         public bool isDone { get { return doneWhen(); } }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         Action<AsyncOperation> _completed;
         /// <summary>Called at once when the operation is already done, else when it completes (InvokeCompleted).</summary>
         public event Action<AsyncOperation> completed { add { if (isDone) value(this); else _completed += value; } remove { _completed -= value; } }

@@ -23,7 +23,7 @@ namespace UnityEngine
             public int lastFrame = -1;
             public bool lastInEndPhase;
         }
-        class Invocation { public MonoBehaviour owner; public string method; public float at; public float repeat; }
+        class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly List<SceneEntry> _scenes = new List<SceneEntry>();
@@ -317,7 +317,6 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { r.stack.Push(nested); continue; }
                 if (y is WaitForSeconds ws) r.resumeAt = Time.time + ws.seconds;
-                else if (y is WaitForSecondsRealtime wr) { r.waitingOn = wr; wr.Begin(); }
                 else if (y is WaitForEndOfFrame) r.endOfFrame = true;
                 else if (y is Coroutine || y is CustomYieldInstruction || y is AsyncOperation) r.waitingOn = y;
                 else r.resumeAt = 0;
@@ -327,12 +326,10 @@ namespace UnityEngine
             _routines.Remove(r);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            _invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+            _invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method) { _invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return _invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method)); }
 
         static void RunInvokes()
         {
@@ -340,8 +337,8 @@ namespace UnityEngine
             {
                 if (i.at > Time.time || !_invokes.Contains(i)) continue;
                 if (i.owner._destroyed) { _invokes.Remove(i); continue; }
-                if (i.repeat > 0) i.at += i.repeat; else _invokes.Remove(i);
-                if (i.owner.gameObject.activeInHierarchy || i.repeat <= 0) InvokeMethod(i.owner, i.method, null);
+                _invokes.Remove(i);
+                InvokeMethod(i.owner, i.method, null);
             }
         }
 

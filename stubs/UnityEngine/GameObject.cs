@@ -2,12 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
     {
@@ -15,7 +13,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _dontDestroy;
         internal bool _isAsset;
-        internal int _sceneHandle;
         readonly Transform _transform;
 
         public GameObject() : this("New Game Object") { }
@@ -25,7 +22,6 @@ namespace UnityEngine
             this.name = name;
             tag = "Untagged";
             _isAsset = EngineLoop.creatingAssets > 0;
-            _sceneHandle = EngineLoop.activeSceneHandle;
             _transform = new Transform();
             _transform.Attach(this);
             this.components.Add(_transform);
@@ -37,7 +33,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
@@ -49,7 +44,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public Scene scene { get { return new Scene(transform.root.gameObject._dontDestroy ? -1 : _sceneHandle); } }
 
         public void SetActive(bool value)
         {
@@ -66,8 +60,7 @@ namespace UnityEngine
             c.Attach(this);
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && typeof(Component).IsAssignableFrom(t) && GetComponent(t) == null) AddComponent(t);
+                if (req.m_Type0 != null && typeof(Component).IsAssignableFrom(req.m_Type0) && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (activeInHierarchy) EngineLoop.Activated(c);
             return c;
         }
@@ -76,14 +69,11 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c)); }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var result = new List<Component>();
@@ -105,7 +95,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -116,15 +105,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour && !c._destroyed) received |= EngineLoop.SendMessageTo(c, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform) child.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         public static GameObject Find(string name)
@@ -145,8 +125,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return EngineLoop.SceneObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();

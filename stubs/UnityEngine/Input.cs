@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input: the device state the host feeds (mouse position and buttons,
+// Stand-in for the Unity engine's Input: the device state the host feeds (mouse position,
 // touches by finger id, keys held), read by the game as Unity gives it for one frame: button and key
 // edges, touch phases, the default axes and buttons of Unity's input manager.
 using System.Collections.Generic;
@@ -7,11 +7,11 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum TouchType { Direct, Indirect, Stylus }
+    public enum TouchType { Direct, Stylus = 2 }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Return = 13, Escape = 27, Space = 32,
         A = 97, D = 100, S = 115, W = 119,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
     }
@@ -40,13 +40,11 @@ namespace UnityEngine
 
         // What the host has set; it becomes this frame's input when the frame begins.
         static Vector3 _fedMouse;
-        static readonly bool[] _fedButtons = new bool[3];
         static readonly SortedDictionary<int, Vector2> _fedTouches = new SortedDictionary<int, Vector2>();
         static readonly HashSet<KeyCode> _fedKeys = new HashSet<KeyCode>();
 
         // This frame's input and the last frame's, for the edges.
         static Vector3 _mouse;
-        static readonly bool[] _buttons = new bool[3], _lastButtons = new bool[3];
         static HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _lastKeys = new HashSet<KeyCode>();
         static Touch[] _touches = new Touch[0];
         static readonly Dictionary<int, Vector2> _lastTouches = new Dictionary<int, Vector2>();
@@ -57,7 +55,6 @@ namespace UnityEngine
 
         // The host's side: the state of the device from the next frame on.
         public static void SetMousePosition(Vector3 position) { _fedMouse = position; }
-        public static void SetMouseButton(int button, bool held) { _fedButtons[button] = held; }
         /// <summary>A finger on the screen at the position (it began if it was not there last frame).</summary>
         public static void SetTouch(int fingerId, Vector2 position) { _fedTouches[fingerId] = position; }
         /// <summary>The finger is lifted: its touch ends at its last position next frame.</summary>
@@ -68,7 +65,6 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             _mouse = _fedMouse;
-            for (int i = 0; i < 3; i++) { _lastButtons[i] = _buttons[i]; _buttons[i] = _fedButtons[i]; }
             _lastKeys = _keys;
             _keys = new HashSet<KeyCode>(_fedKeys);
 
@@ -96,7 +92,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             _fedMouse = _mouse = Vector3.zero;
-            for (int i = 0; i < 3; i++) _fedButtons[i] = _buttons[i] = _lastButtons[i] = false;
             _fedTouches.Clear(); _lastTouches.Clear(); _fedKeys.Clear(); _keys.Clear(); _lastKeys.Clear();
             _touches = new Touch[0];
             multiTouchEnabled = simulateMouseWithTouches = true;
@@ -120,26 +115,25 @@ namespace UnityEngine
         public static bool GetMouseButton(int button)
         {
             Touch t;
-            return _buttons[button] || button == 0 && SimulatedFrom(_touches, out t) && t.phase != TouchPhase.Ended;
+            return button == 0 && SimulatedFrom(_touches, out t) && t.phase != TouchPhase.Ended;
         }
 
         public static bool GetMouseButtonDown(int button)
         {
             Touch t;
-            return _buttons[button] && !_lastButtons[button] || button == 0 && SimulatedFrom(_touches, out t) && t.phase == TouchPhase.Began;
+            return button == 0 && SimulatedFrom(_touches, out t) && t.phase == TouchPhase.Began;
         }
 
         public static bool GetMouseButtonUp(int button)
         {
             Touch t;
-            return !_buttons[button] && _lastButtons[button] || button == 0 && SimulatedFrom(_touches, out t) && t.phase == TouchPhase.Ended;
+            return button == 0 && SimulatedFrom(_touches, out t) && t.phase == TouchPhase.Ended;
         }
 
-        /// <summary>This frame's key and button presses and releases are spent: nothing else sees them.</summary>
+        /// <summary>This frame's key presses and releases are spent: nothing else sees them.</summary>
         public static void ResetInputAxes()
         {
             _lastKeys = new HashSet<KeyCode>(_keys);
-            for (int i = 0; i < 3; i++) _lastButtons[i] = _buttons[i];
         }
 
         public static bool GetKey(KeyCode key) { return _keys.Contains(key); }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum MeshTopology { Triangles = 0 }
 
     public class Mesh : Object
     {
@@ -28,7 +28,5 @@ namespace UnityEngine
 
     public struct BoneWeight
     {
-        public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-        public float weight0, weight1, weight2, weight3;
     }
 }

@@ -8,7 +8,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { NotEditable = 8, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -49,7 +49,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if (IsNull(obj)) return;
@@ -64,7 +63,6 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -83,24 +81,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            return (T)Clone(original, parent, worldPositionStays, null);
+            return (T)Clone(original, parent, worldPositionStays);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
-        }
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
-        }
+        public static Object Instantiate(Object original) { return Clone(original, null, false); }
 
-        static Object Clone(Object original, Transform parent, bool worldPositionStays, Action<Transform> place)
+        static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
@@ -131,7 +116,6 @@ namespace UnityEngine
                     t.localRotation = source.transform.localRotation;
                     t.localScale = source.transform.localScale;
                 }
-                place?.Invoke(t);
             }
             finally { EngineLoop.EndDeferAwake(); }
             return original is GameObject ? clone : map[original];

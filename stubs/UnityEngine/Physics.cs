@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         /// <summary>The world-space box the collider fills: a point at the object for a collider of no shape.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -104,7 +103,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Vector2 point { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D

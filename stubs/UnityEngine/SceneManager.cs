@@ -12,17 +12,7 @@ namespace UnityEngine.SceneManagement
         readonly int _handle;
         internal Scene(int handle) { _handle = handle; }
         public int buildIndex { get { return _handle; } }
-        public int handle { get { return _handle; } }
-        public string name { get { return _handle == -1 ? "DontDestroyOnLoad" : (_handle == EngineLoop.activeSceneHandle ? EngineLoop.activeSceneName : EngineLoop.SceneNames().ElementAtOrDefault(_handle)); } }
-        public bool isLoaded { get { return true; } }
-        public bool IsValid() { return true; }
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = _handle;
-            return EngineLoop.SceneObjects().Where(g => g.transform.parent == null && g.scene.handle == h).ToArray();
-        }
-        public static bool operator ==(Scene a, Scene b) { return a._handle == b._handle; }
-        public static bool operator !=(Scene a, Scene b) { return a._handle != b._handle; }
+        public string name { get { return _handle == EngineLoop.activeSceneHandle ? EngineLoop.activeSceneName : EngineLoop.SceneNames().ElementAtOrDefault(_handle); } }
         public override bool Equals(object o) { return o is Scene s && s._handle == _handle; }
         public override int GetHashCode() { return _handle; }
     }
@@ -30,15 +20,11 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount { get { return 1; } }
-        public static int sceneCountInBuildSettings { get { return EngineLoop.SceneNames().Count(); } }
 
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { EngineLoop.RequestScene(sceneBuildIndex, null, mode == LoadSceneMode.Additive); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineLoop.RequestScene(-1, sceneName, mode == LoadSceneMode.Additive); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { LoadScene(sceneBuildIndex); return new AsyncOperation(); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); return new AsyncOperation(); }
         public static Scene GetActiveScene() { return new Scene(EngineLoop.activeSceneHandle); }
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }

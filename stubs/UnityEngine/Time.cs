@@ -13,9 +13,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        public static float fixedTime { get { return time; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
         public static int renderedFrameCount { get { return frameCount; } }
