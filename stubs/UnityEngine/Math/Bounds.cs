@@ -38,12 +38,6 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
         public bool IntersectRay(Ray ray)
         {
             float distance;
@@ -71,9 +65,6 @@ namespace UnityEngine
             distance = tmin;
             return true;
         }
-
-        public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
         public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
         public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }

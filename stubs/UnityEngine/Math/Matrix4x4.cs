@@ -25,24 +25,6 @@ namespace UnityEngine
                     default: throw new IndexOutOfRangeException("Invalid matrix index!");
                 }
             }
-            set
-            {
-                switch (row + column * 4)
-                {
-                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-        }
-
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
-        public static Matrix4x4 identity
-        {
-            get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; }
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -65,70 +47,12 @@ namespace UnityEngine
             return m;
         }
 
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[,] a = new double[4, 8];
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++) a[r, c] = this[r, c];
-                    a[r, 4 + r] = 1.0;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++)
-                        if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                    if (Math.Abs(a[p, c]) < 1e-12) return zero;
-                    if (p != c)
-                        for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
-                    double d = a[c, c];
-                    for (int k = 0; k < 8; k++) a[c, k] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c || a[r, c] == 0.0) continue;
-                        double f = a[r, c];
-                        for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, 4 + c];
-                return m;
-            }
-        }
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++)
-                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-            return m;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            Vector3 r = MultiplyPoint3x4(p);
-            return w != 0f ? r / w : r;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
         }
 
         public bool Equals(Matrix4x4 other)
@@ -144,8 +68,6 @@ namespace UnityEngine
             for (int i = 0; i < 16; i++) h = h * 31 + this[i % 4, i / 4].GetHashCode();
             return h;
         }
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
         public override string ToString()
         {
