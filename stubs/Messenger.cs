@@ -36,16 +36,12 @@ public static class Messenger
     public static void AddListener(string eventType, Callback handler) { Add(eventType, handler); }
     public static void AddListener<T>(string eventType, Callback<T> handler) { Add(eventType, handler); }
     public static void AddListener<T, U>(string eventType, Callback<T, U> handler) { Add(eventType, handler); }
-    public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Add(eventType, handler); }
     public static void AddListener<T, U, V, W>(string eventType, Callback<T, U, V, W> handler) { Add(eventType, handler); }
-    public static void AddListener<T, U, V, W, X>(string eventType, Callback<T, U, V, W, X> handler) { Add(eventType, handler); }
 
     public static void RemoveListener(string eventType, Callback handler) { Remove(eventType, handler); }
     public static void RemoveListener<T>(string eventType, Callback<T> handler) { Remove(eventType, handler); }
     public static void RemoveListener<T, U>(string eventType, Callback<T, U> handler) { Remove(eventType, handler); }
-    public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Remove(eventType, handler); }
     public static void RemoveListener<T, U, V, W>(string eventType, Callback<T, U, V, W> handler) { Remove(eventType, handler); }
-    public static void RemoveListener<T, U, V, W, X>(string eventType, Callback<T, U, V, W, X> handler) { Remove(eventType, handler); }
 
     public static void Broadcast(string eventType)
     { Callback c = Listeners<Callback>(eventType); if (c != null) c(); }

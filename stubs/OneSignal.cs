@@ -35,7 +35,7 @@ namespace OneSignalPush
 
     public static class OneSignal
     {
-        public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+        public enum OSInFocusDisplayOption { Notification = 2 }
 
         public class UnityBuilder
         {

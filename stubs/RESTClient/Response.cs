@@ -34,7 +34,6 @@ namespace RESTClient
         long StatusCode { get; }
         string ErrorMessage { get; }
         string Url { get; }
-        string Content { get; }
         T Data { get; }
         /// <summary>Bytes received from the server (0 when nothing was downloaded).</summary>
         ulong Size { get; }

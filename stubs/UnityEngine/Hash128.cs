@@ -54,7 +54,5 @@ namespace UnityEngine
 
         public override bool Equals(object obj) { return obj is Hash128 && Equals((Hash128)obj); }
         public override int GetHashCode() { return (int)(m_u32_0 ^ (m_u32_1 * 31) ^ (m_u32_2 * 961) ^ (m_u32_3 * 29791)); }
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
     }
 }

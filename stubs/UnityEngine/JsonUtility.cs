@@ -38,13 +38,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-            if (string.IsNullOrEmpty(json)) return;
-            AssetReader.FillFromJson(objectToOverwrite, Parse(json));
-        }
-
         static JObject Parse(string json)
         {
             JToken token;

@@ -38,22 +38,15 @@ namespace UnityEngine
             string v; int r;
             return Values.TryGetValue(key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out r) ? r : defaultValue;
         }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v; float r;
-            return Values.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : defaultValue;
-        }
         public static string GetString(string key, string defaultValue = "")
         {
             string v;
             return Values.TryGetValue(key, out v) ? v : defaultValue;
         }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); Save(); }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             File.WriteAllLines(FilePath, Values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));

@@ -91,7 +91,6 @@ namespace UnityEngine
             return defaultValue;
         }
 
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             JToken token = Get(key);

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         /// <summary>Nothing is unloaded (a loaded asset stays cached, so a later Load gives the same object); done at once.</summary>
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object assetToUnload) { AssetReader.Unload(assetToUnload); }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
 

@@ -7,13 +7,6 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return CreateInstance(type, true); }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (Type t in asm.GetTypes())
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            return null;
-        }
 
         /// <summary>Creates the object; with messages, Awake and OnEnable run as for a new instance.</summary>
         internal static ScriptableObject CreateInstance(Type type, bool messages)
