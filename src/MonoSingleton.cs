@@ -1,21 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The scene's instance of T, found on first use.
+/// The base of a behaviour that a scene has one of.
 /// </summary>
 public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 {
-    static T _instance;
-
-    public static T instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<T>();
-            }
-            return _instance;
-        }
-    }
 }
