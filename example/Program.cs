@@ -31,7 +31,7 @@ static class Program
         if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_SYSTEM_LANGUAGE"), out language)) Application.systemLanguage = language;
         string[] screen = (Environment.GetEnvironmentVariable("GAME_SCREEN") ?? "").Split('x');
         int width, height;
-        if (screen.Length == 2 && int.TryParse(screen[0], out width) && int.TryParse(screen[1], out height)) Screen.SetResolution(width, height, true);
+        if (screen.Length == 2 && int.TryParse(screen[0], out width) && int.TryParse(screen[1], out height)) { Screen.width = width; Screen.height = height; }
         using var storage = new StorageServer(StorageServer.DataFolder);
         PointRemoteSettingsAt(storage.Url);
         Scenes.Register();
