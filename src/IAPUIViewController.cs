@@ -51,8 +51,8 @@ public class IAPUIViewController : MonoBehaviour
     /// </summary>
     string[] messagesLocalized = new string[5];
     /// <summary>
-    /// Indexes: 0 connecting, 1 connect failed, 2 no free space, 3 waiting, 4 purchase cancelled,
-    /// 5 updating purchases. Any id outside the array leaves the field blank.
+    /// Indexes: 0 connecting, 1 connect failed, 2 no free space, 3 waiting, 4 purchase cancelled.
+    /// Any id outside the array leaves the field blank.
     /// </summary>
     string[] _curTextMessages;
     /// <summary>
@@ -76,7 +76,8 @@ public class IAPUIViewController : MonoBehaviour
             // clear in call, to get rid of any trailing messages that may be in the textfield...
             _text.text = string.Empty;
 
-            // Out-of-range ids are accepted and simply leave the text empty.
+            // Out-of-range ids are accepted and simply leave the text empty; DoClose passes 5
+            // against a 5-entry array.
             if ((textMessageId >= 0) && (textMessageId < _curTextMessages.Length))
                 _text.text = _curTextMessages[textMessageId];
         }
@@ -273,8 +274,7 @@ public class IAPUIViewController : MonoBehaviour
             I2.Loc.ScriptLocalization.Get("rennovia/IAP_GP_CONNECTING_FAIL"),
             I2.Loc.ScriptLocalization.Get("rennovia/IAP_NO_FREE_SPACE"),
             I2.Loc.ScriptLocalization.Get("rennovia/IAP_WAITING"),
-            I2.Loc.ScriptLocalization.Get("rennovia/IAP_PURCHASE_CANCELLED"),
-            I2.Loc.ScriptLocalization.Get("rennovia/IAP_UPDATING")
+            I2.Loc.ScriptLocalization.Get("rennovia/IAP_PURCHASE_CANCELLED")
         };
 
         _curTextMessages = messagesLocalized;

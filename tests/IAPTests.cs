@@ -53,7 +53,7 @@ public class IAPTests
         Assert.Equal("PURCHASE CANCELED!\r\nThe billing service is unavailable on this device.", Text());
 
         Tap(4, 3);
-        Assert.Equal("Updating purchases...", Text());
+        Assert.Equal("", Text());
         EngineLoop.RunSeconds(4f);
         Assert.NotNull(GameObject.Find("IAPUIView"));
         EngineLoop.RunSeconds(1.5f);
