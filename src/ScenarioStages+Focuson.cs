@@ -17,15 +17,15 @@ public static partial class ScenarioStages
 		{
 			SuperCam2 cam = MonoBehaviourSingleton<SuperCam2>.Instance;
 			// Small-screen values are set too, so one command serves both screen sizes.
-			cam.animDuration = FindFloatArg(args, "time", ScenarioPlayer_Focuson.time);
-			cam.objectSpace = FindFloatArg(args, "size", ScenarioPlayer_Focuson.size);
-			cam.objectSpaceSmall = FindFloatArg(args, "size_small", ScenarioPlayer_Focuson.size_small);
+			cam.animDuration = FindFloatArg(args, "time", 0.5f);
+			cam.objectSpace = FindFloatArg(args, "size", 1f);
+			cam.objectSpaceSmall = FindFloatArg(args, "size_small", 1f);
 			cam.useUiSpace = !ArgsContain(args, "noint");
 			cam.dontCheckChildInObjects = ArgsContain(args, "nochild");
-			cam.horizontalPos = FindFloatArg(args, "hpos", ScenarioPlayer_Focuson.hpos);
-			cam.horizontalPosSmall = FindFloatArg(args, "hpos_small", ScenarioPlayer_Focuson.hpos_small);
-			cam.verticalPos = FindFloatArg(args, "vpos", ScenarioPlayer_Focuson.vpos);
-			cam.verticalPosSmall = FindFloatArg(args, "vpos_small", ScenarioPlayer_Focuson.vpos_small);
+			cam.horizontalPos = FindFloatArg(args, "hpos");
+			cam.horizontalPosSmall = FindFloatArg(args, "hpos_small");
+			cam.verticalPos = FindFloatArg(args, "vpos");
+			cam.verticalPosSmall = FindFloatArg(args, "vpos_small");
 			bool async = ArgsContain(args, "async");
 
 			cam.objectsForFocus.Clear();

@@ -35,7 +35,7 @@ public class TouchEffect : MonoBehaviour
         {
             if (_touchGO)
             {
-                Vector3 pz = gameObject.GetComponent<Camera>().ScreenToWorldPoint(InputMT.mousePosition);
+                Vector3 pz = gameObject.GetComponent<Camera>().ScreenToWorldPoint(Input.mousePosition);
                 pz = new Vector3(pz.x, pz.y, 5f);
                 _touchGO.transform.position = pz;
             }
@@ -49,7 +49,6 @@ public class TouchEffect : MonoBehaviour
         {
             // Destruction waits 0.5 s so the effect lingers after release.
             StartCoroutine(DestroyTouchGO(_touchGO, 0.5f));
-            _touchGO = null;
         }
     }
 
@@ -61,7 +60,7 @@ public class TouchEffect : MonoBehaviour
         gameObject.GetComponent<Camera>().depth = Camera.main.depth + 10f;
         Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("TransparentFX"));
 
-        Vector3 pz = gameObject.GetComponent<Camera>().ScreenToWorldPoint(InputMT.mousePosition);
+        Vector3 pz = gameObject.GetComponent<Camera>().ScreenToWorldPoint(Input.mousePosition);
         pz = new Vector3(pz.x, pz.y, 5f);
         effectTouch.transform.position = pz;
 

@@ -385,11 +385,11 @@ public static class TriSerializer {
   /// </summary>
   public static int[] Read( byte[] bytes, ref int bIndex )
   {
-    int total = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
+    int total = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
     bIndex += 2;
     // This field is the writer's delta count, not the distinct vertex count. indices gets three
     // more slots for the entries that have no delta.
-    int vr_count = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
+    int vr_count = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
     bIndex += 2;
     int bits = bytes[bIndex++];
     
@@ -402,7 +402,7 @@ public static class TriSerializer {
       }
     else
       {
-	id_min = 1 - ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
+	id_min = 1 - (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
 	bIndex += 2;
       }
     
@@ -412,7 +412,7 @@ public static class TriSerializer {
     if (!useEscape)
     {
       // Present only when the escape flag is clear.
-      simpleFrom = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
+      simpleFrom = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
       bIndex += 2;
     }
 

@@ -135,7 +135,7 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 			return;
 		}
 		// -1 means nothing has been saved yet; any saved total from the last session is sent once
-		// and reset to -1.
+		// and reset to 0.
 		int switches = PlayerPrefs.GetInt("LangSwitches", -1);
 		if (switches != -1)
 		{
@@ -146,7 +146,7 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 					switches.ToString()
 				}
 			});
-			PlayerPrefs.SetInt("LangSwitches", -1);
+			PlayerPrefs.SetInt("LangSwitches", 0);
 		}
 		// Per-language counts are sent only for supported languages with a non-zero count, then
 		// zeroed so they are not sent twice.

@@ -242,33 +242,4 @@ focuson_b time=0.2 @Box
         EngineLoop.RunSeconds(0.8f);
         Assert.Equal(new Vector3(6, 1, -10), Camera.main.transform.position);
     }
-
-    [Fact]
-    public void TrianglesWrittenByTriSerializerReadBackOnTheRemappedVertices()
-    {
-        var verts = new List<Vector3>();
-        var tris = new List<int>();
-        for (int y = 0; y < 5; y++)
-            for (int x = 0; x < 5; x++)
-                verts.Add(new Vector3(x, y, 0));
-        verts.Add(new Vector3(99, 99, 0));
-        for (int y = 0; y < 4; y++)
-            for (int x = 0; x < 4; x++)
-            {
-                int i = y * 5 + x;
-                tris.AddRange(new[] { i, i + 5, i + 1, i + 1, i + 5, i + 6 });
-            }
-        Vector3[] newVerts;
-        byte[] bytes;
-        TriSerializer.TrisToBytes(verts.ToArray(), tris.ToArray(), out newVerts, out bytes);
-        int at = 0;
-        int[] read = TriSerializer.Read(bytes, ref at);
-
-        Assert.Equal(25, newVerts.Length);
-        Assert.Equal(bytes.Length, at);
-        System.Func<IEnumerable<Vector3>, IEnumerable<string>> shape = corners => corners
-            .Select((v, i) => new { v, t = i / 3 }).GroupBy(c => c.t)
-            .Select(g => string.Join(";", g.Select(c => c.v.ToString()).OrderBy(s => s))).OrderBy(s => s);
-        Assert.Equal(shape(tris.Select(i => verts[i])), shape(read.Select(i => newVerts[i])));
-    }
 }

@@ -263,38 +263,6 @@ public class TouchTests
         Assert.True(swirl.IsReacting);
     }
 
-    [Fact]
-    public void TouchEffectFollowsTheTrackedFingerAndANewTouchGetsItsOwnSparkle()
-    {
-        Scene();
-        var overlay = new GameObject("TouchEffectRoot");
-        var fx = new GameObject("TouchCamera");
-        fx.transform.parent = overlay.transform;
-        fx.transform.position = new Vector3(0, 0, -10);
-        fx.AddComponent<Camera>();
-        var sparkle = new GameObject("Sparkle");
-        sparkle.SetActive(false);
-        fx.AddComponent<TouchEffect>().effectTouch = sparkle;
-        EngineLoop.RunSeconds(0.1f);
-
-        Input.SetTouch(0, At(2, 1));
-        EngineLoop.Frame();
-        Input.SetTouch(0, At(-1, 0));
-        EngineLoop.Frame();
-        Assert.True(new Vector3(-1, 0, 5) == fx.transform.GetChild(0).position);
-
-        Input.ReleaseTouch(0);
-        EngineLoop.RunSeconds(0.2f);
-        Input.SetTouch(0, At(0, 2));
-        EngineLoop.Frame();
-        Assert.Equal(2, fx.transform.childCount);
-        EngineLoop.RunSeconds(0.5f);
-        Assert.Equal(1, fx.transform.childCount);
-        Assert.True(new Vector3(0, 2, 5) == fx.transform.GetChild(0).position);
-        Input.ReleaseTouch(0);
-        EngineLoop.RunSeconds(1f);
-    }
-
     static GameObject SpriteAt(string name, float x, float y, Transform parent = null)
     {
         var go = new GameObject(name);

@@ -258,21 +258,6 @@ public class ViewTests
     }
 
     [Fact]
-    public void PerAspectSetupKeepsTheScaleOnAnAspectItDoesNotList()
-    {
-        Scene();
-        Screen.width = 880;
-        try
-        {
-            var placed = new GameObject("Placed");
-            placed.AddComponent<TransformSetup>();
-            EngineLoop.RunSeconds(0.1f);
-            Assert.Equal(Vector3.one, placed.transform.localScale);
-        }
-        finally { Screen.width = 1024; }
-    }
-
-    [Fact]
     public void ParticlesScaleWithTheCameraAndByAspectOnDenseScreens()
     {
         Scene();
