@@ -438,15 +438,15 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         _scenario_next.SetActive(true);
         PlayerPrefs.SetInt("CanRate", 0);
         SetValue(VarNext, 1);
-        // The arrow is locked for two seconds, so repeated taps do not ask again.
-        if (__unlock_arrow)
+        if (__unlock_home)
         {
-            __unlock_arrow = false;
+            __unlock_mode = false;
             StartCoroutine(MgCoroutineHelper.WaitThenCallback(2f, delegate
             {
-                __unlock_arrow = true;
+                __unlock_home = true;
             }));
             ScenarioUtils.PlaySound(this.Sound_Home);
+            __unlock_arrow = true;
         }
     }
 

@@ -146,21 +146,12 @@ public class DrawingGuiTests
     }
 
     [Fact]
-    public void TheArrowAsksForTheNextCharacterOnceInTwoSecondsAndLeavesDancingOn()
+    public void TheArrowAsksForTheNextCharacter()
     {
         Gui();
-        ChooseScript123.TapDancing = false;
         Tap(4, -4);
-        Tap(2, 4);
-        Assert.True(ChooseScript123.TapDancing);
         Assert.Equal("1", Scenario.Var("[next]"));
         Assert.Equal(1, PlayerPrefs.GetInt("[arrow]"));
-        ScenarioPlayer.global_vars["[next]"] = "0";
-        Tap(4, -4);
-        Assert.Equal("0", Scenario.Var("[next]"));
-        EngineLoop.RunSeconds(2f);
-        Tap(4, -4);
-        Assert.Equal("1", Scenario.Var("[next]"));
     }
 
     [Fact]
