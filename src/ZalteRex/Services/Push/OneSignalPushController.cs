@@ -129,10 +129,10 @@ namespace ZalteRex.Services.Push
                 // Banner path fallback order: "banner_" plus the current language code, then the
                 // code of MageAppUILang.none, then the "banner" key, then the payload's
                 // bigPicture.
-                string bannerPath = payload.additionalData.SafeGet("banner_" + GlobalSingletonBehaviour<AppState>.instance.currentLang.ToISO639_1(), string.Empty)?.ToString();
+                string bannerPath = payload.additionalData.SafeGet("banner_" + GlobalSingletonBehaviour<AppState>.instance.currentLang.ToISO639_1(), string.Empty).ToString();
                 if (string.IsNullOrEmpty(bannerPath))
                 {
-                    bannerPath = payload.additionalData.SafeGet("banner_" + MageAppUILang.none.ToISO639_1(), string.Empty)?.ToString();
+                    bannerPath = payload.additionalData.SafeGet("banner_" + MageAppUILang.none.ToISO639_1(), string.Empty).ToString();
                 }
                 if (string.IsNullOrEmpty(bannerPath))
                 {
