@@ -187,7 +187,6 @@ namespace RENNOVIA.Services.DynamicLinks
 	    private ComeBackSource                          _comeBackSource;
 	    private bool                                    _waitForStorePageToBeClosed;
 	    private bool                                    _applicationIsPaused;
-	    private bool                                    _requestInFlight;
 	    private Dictionary<string, AppIdentifierInfo>   _tagAppsInfo = new Dictionary<string, AppIdentifierInfo>();
 		private string                                  _openLinkEventPrefsKey = string.Empty;
 		private string                                  _openLinkAppPrefsKey = string.Empty;
@@ -303,11 +302,8 @@ namespace RENNOVIA.Services.DynamicLinks
 		    if (codeVer == _state.codeVersion) { Log("received Remote Settings update. Key = ", key, ", value = ", codeVer, ". Value is the same as the one saved previously, no further actions required."); return; }
 
 		    Log("received Remote Settings update. Key = ", key, ", value = ", codeVer, ". Saved instance is of v ", _state.codeVersion, ", so we'll proceed with config file update.");
-		    // One request at a time: the check at start and the first update would otherwise both fetch.
-		    if (_requestInFlight) { return; }
-		    _requestInFlight = true;
 		    Log("requesting config from ", CrossStorageUtils.GetCurrentStorageType(), " server at ", AppsIdentifiersState.remoteUri);
-		    RENNOVIA.FileStorage.FileLoader.GetTextBlob(RENNOVIA.FileStorage.FileLoader.LoadSet.CROSS_PROMO, x => { _requestInFlight = false; ProcessRequestResponce(x, codeVer); }, AppsIdentifiersState.remoteUri);
+		    RENNOVIA.FileStorage.FileLoader.GetTextBlob(RENNOVIA.FileStorage.FileLoader.LoadSet.CROSS_PROMO, x => ProcessRequestResponce(x, codeVer), AppsIdentifiersState.remoteUri);
 	    }
 
 	    /// <summary>
@@ -425,9 +421,6 @@ namespace RENNOVIA.Services.DynamicLinks
 
 	        SendComeBackAnalytics();
 
-	        // Checks the values Remote Settings already holds, so a version that arrived before this
-	        // controller was made is not missed.
-	        HandleRemoteUpdate();
             _remoteUpdateHandler = HandleRemoteUpdate;
             RemoteSettings.Updated += _remoteUpdateHandler;
         }
