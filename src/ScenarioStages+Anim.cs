@@ -58,8 +58,8 @@ public static partial class ScenarioStages
 			}
 			
 			this.anim_name = ArgAt(args, 0);
-			// "L=n" sets the number of passes, 1 by default; 0 and negative values give one pass,
-			// as the countdown in Update only decrements while positive.
+			// "L=n" sets the number of passes, 1 by default; negative values become 0, and then
+			// the loop countdown never reaches 0 in Update.
 			this.loops = Mathf.Max(FindIntArg(args, "L", 1), 0);
 			this.speed_arg = FindArg(args, "S");
 			this.time_arg = FindArg(args, "T");

@@ -133,8 +133,8 @@ public static partial class ScenarioStages
 			}
 			else
 			{
-				// With no numeric first argument the body runs once; 0 also ends after one pass and a
-				// negative value repeats for ever, because the countdown only decrements while positive.
+				// With no numeric first argument the body runs once; 0 or a negative value also
+				// ends after one pass, because the countdown only decrements while positive.
 				loop_count = IntArgAt(args, 0, 1);
 
 				// Если было задано новое имя нити сценария, то необходимо создать новую нить

@@ -463,9 +463,9 @@ namespace RENNOVIA.Services.CrossPromotion
     {
       if (Application.internetReachability != NetworkReachability.NotReachable)
       {
-        // When online, waits a second for the remote settings and then as long as a config
-        // download runs, so the promo lists come from the newest config (a shorter wait would read
-        // the saved one for the whole session).
+        // Wait at most about one second for remote config when online; if the controller finishes
+        // updating sooner, the wait still lasts until the one-second mark, so init always takes at
+        // least that long with a network.
         float maxWaitTime = Time.time + 1.0f; // in case remote config timeouts, init script will wait anyway for some time
         yield return new WaitWhile(() => CrossPromoStateController.instance.waitingForUpdate || (Time.time < maxWaitTime));
       }
