@@ -236,9 +236,9 @@ public class CrossPromoTests : IDisposable
         Assert.True(Caching.IsVersionCached("mainmenu.unity3d", Hash128.Parse("5d41402abc4b2a76b9719d911017c592")));
 
         // The remote settings move the app to the config of 1.0.1: the same menu bundle and a new one.
-        string next = Path.Combine(_storage.Objects, "shell/std/colors/1.0.1/release/config.json");
+        string next = Path.Combine(_storage.Objects, "shell/std/game/1.0.1/release/config.json");
         Directory.CreateDirectory(Path.GetDirectoryName(next));
-        File.WriteAllText(next, File.ReadAllText(Path.Combine(_storage.Objects, "shell/std/colors/1.0.0/release/config.json"))
+        File.WriteAllText(next, File.ReadAllText(Path.Combine(_storage.Objects, "shell/std/game/1.0.0/release/config.json"))
             .Replace("}\n  ]", "},\n    { \"Name\": \"extra.unity3d\", \"Subpath\": \"menus\", \"Hash\": \"0123456789abcdef0123456789abcdef\", \"CRC\": 0 }\n  ]"));
         var settings = JObject.Parse(File.ReadAllText(RemoteSettings.filePath));
         settings[new RennoviaAnalyticsKey("shell", "compatibleVersion").SetStore().ToString()] = "1.0.1";

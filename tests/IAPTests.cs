@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>The lock on product "numbers", the store window and the full-version window, on a 1024x768 screen.</summary>
 public class IAPTests
 {
-    const string PaidAppPage = "market://details?id=com.bridetia.colorsfull";
+    const string PaidAppPage = "market://details?id=com.bridetia.gamefull";
 
     /// <summary>The view scene with the lock on "numbers" at (-3, -2); the store window's buttons open at
     /// Purchase (-2, 0), Restore (2, 0), Close (4, 3); the full-version window's at GetFullVersion (0, 0), Close (4, 3).</summary>
