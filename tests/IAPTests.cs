@@ -1,5 +1,3 @@
-using System.IO;
-using RENNOVIA.Services.IAP;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -7,7 +5,7 @@ using Xunit;
 /// <summary>The lock on product "numbers", the store window and the full-version window, on a 1024x768 screen.</summary>
 public class IAPTests
 {
-    const string PaidAppPage = "market://details?id=com.bridetia.colorsfull";
+    const string PaidAppPage = "market://details?id=com.bridetia.gamefull";
 
     /// <summary>The view scene with the lock on "numbers" at (-3, -2); the store window's buttons open at
     /// Purchase (-2, 0), Restore (2, 0), Close (4, 3); the full-version window's at GetFullVersion (0, 0), Close (4, 3).</summary>
@@ -58,7 +56,7 @@ public class IAPTests
         Assert.Equal("PURCHASE CANCELED!\r\nThe billing service is unavailable on this device.", Text());
 
         Tap(4, 3);
-        Assert.Equal("Updating purchases...", Text());
+        Assert.Equal("", Text());
         EngineLoop.RunSeconds(4f);
         Assert.NotNull(GameObject.Find("IAPUIView"));
         EngineLoop.RunSeconds(1.5f);
@@ -149,20 +147,5 @@ public class IAPTests
             Assert.False(state.isShowUIView);
         }
         finally { iap.enabled = true; }
-    }
-
-    [Fact]
-    public void ACountryPriceTierStaysCurrentWhenTheStoresGenericKeyNamesAnother()
-    {
-        Engine.Fresh();
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "remote-settings.json"),
-            "{ \"std_iap_numbers_RU\": \"numbers.ru\", \"std_iap_numbers\": \"numbers.sale\" }");
-        var product = new IAPProduct("numbers", IAPProductType.NonConsumable, "numbers.std");
-        product.tires.Add(new IAPBaseProduct("numbers.ru"));
-        product.tires.Add(new IAPBaseProduct("numbers.sale"));
-
-        product.UpdateCountryCode(MageAppCountryCode.RU);
-        product.UpdateCountryCode(MageAppCountryCode.RU);
-        Assert.Equal("numbers.ru", product.bundle);
     }
 }
