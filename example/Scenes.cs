@@ -125,11 +125,12 @@ static class Scenes
     public static readonly Vector3 VoiceSliderPosition = new Vector3(-5f, 1.25f, 0f);
 
     /// <summary>
-    /// The load menu shown at the start until the download of the voices (AudioBundle, which the game makes
-    /// itself) is over, the music switch and the music and voice sliders.
+    /// The voices of the device's language (AudioBundle, made once a run: it is kept across scene loads), the load
+    /// menu shown at the start until their download is over, the music switch and the music and voice sliders.
     /// </summary>
     static void BuildVoices()
     {
+        if (Object.FindObjectOfType<AudioBundle>() == null) new GameObject("AudioBundle").AddComponent<AudioBundle>();
         var container = new GameObject("UIContainer_New");
         GameObject menu = Object.Instantiate(Resources.Load<GameObject>("UI/LoadMenu"), container.transform);
         var init = new GameObject("LoadMenuInitialize").AddComponent<LoadMenuInitialize>();
