@@ -147,7 +147,7 @@ public static partial class ScenarioStages
 			// The controller reset runs before playback so the animation starts from the object's
 			// current pose.
 			ResetController();			
-			if (!stop)
+			if (!stop || defined_mode)
 				PlayWithSpeed();
 			
 			// При флаге async или stop команда завершается сразу, не дожидаясь анимации
@@ -270,10 +270,9 @@ public static partial class ScenarioStages
 			if (this.all_anims_finished && Time.time >= interloop_time)
 			{
 				ResetController();
-				if (this.loops > 0)
-					this.loops--;
-				// Passes are counted down here; with L=1 the first pass ends the stage.
-				if (this.loops == 0)
+				// Passes are counted down here; with L=1 the first pass ends the stage, and with L=0
+				// it loops for ever.
+				if (this.loops > 0 && --this.loops == 0)
 				{
 					this.is_finished = true;
 					return;

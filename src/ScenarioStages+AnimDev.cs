@@ -53,9 +53,9 @@ public static partial class ScenarioStages
 		
 		public override void Update()
 		{
-			// With null args Init returns early and anim stays null, so this call fails.
-			anim.Update();
-			this.is_finished = anim.is_finished;
+			// With null args Init returns early and anim stays null: there is nothing to play.
+			anim?.Update();
+			this.is_finished = anim == null || anim.is_finished;
 		}
 	}
 }

@@ -114,6 +114,7 @@ public static partial class ScenarioStages
 						animator.rootPosition = other_animator.rootPosition;
 						animator.rootRotation = other_animator.rootRotation;
 						animator.speed = other_animator.speed;
+						animator.runtimeAnimatorController = other_animator.runtimeAnimatorController;
 					}				
 				}
 				

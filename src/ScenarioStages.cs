@@ -522,8 +522,9 @@ public static partial class ScenarioStages
 				}
 			}
 			// Objects without a transform, such as assets, are passed through without group
-			// expansion.
-			yield return ObjOrTfmTo<T>(obj, tfm);
+			// expansion, and only when they are a T.
+			if (tfm != null || obj is T)
+				yield return ObjOrTfmTo<T>(obj, tfm);
 		}
 		
 		private T ObjOrTfmTo<T>(UnityEngine.Object obj, Transform tfm) where T : class

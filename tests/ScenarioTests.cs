@@ -183,6 +183,31 @@ setactive 0 @Group
         Assert.True(group.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void ACommandOnAnAssetSkipsIt()
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        var beep = new AudioClip { name = "Beep", length = 1f };
+        Scenario.Play("setactive 0 @Beep\n[after] := 1", beep);
+        EngineLoop.Frame();
+        Assert.Equal("1", Scenario.Var("[after]"));
+    }
+
+    [Fact]
+    public void CloneWithAnimationsTakesTheTargetsAnimatorController()
+    {
+        Engine.Fresh();
+        var puppet = new GameObject("Puppet");
+        var spot = new GameObject("Spot");
+        var controller = new RuntimeAnimatorController();
+        spot.AddComponent<Animator>().runtimeAnimatorController = controller;
+        Scenario.Play("clone A @Puppet\n  {copy} := @Spot", puppet, spot);
+        EngineLoop.Frame();
+        var copy = (GameObject)ScenarioPlayer.global_obj_vars["{copy}"];
+        Assert.Same(controller, copy.GetComponent<Animator>().runtimeAnimatorController);
+    }
+
     static GameObject Dog()
     {
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -229,6 +254,38 @@ animdev Jump async @Dog
         Assert.Equal(0.5f, dog.GetComponent<Animation>()["Jump"].speed, 3);
         // The screen is 4:3, so animdev plays the _ipad clip.
         Assert.True(dog.GetComponent<Animation>().IsPlaying("Jump_ipad"));
+    }
+
+    [Fact]
+    public void AnimWithNoPassCountLeftLoopsForEver()
+    {
+        Engine.Fresh();
+        ScenarioPlayer.global_vars.Clear();
+        GameObject dog = Dog();
+        Scenario.Play("anim Jump L=0 @Dog\n[a] := 1", dog);
+        EngineLoop.RunSeconds(5f);
+        Assert.Null(Scenario.Var("[a]"));
+        Assert.True(dog.GetComponent<Animation>().IsPlaying("Jump"));
+    }
+
+    [Fact]
+    public void AnimStopWithAWrapModePlaysTheAnimation()
+    {
+        Engine.Fresh();
+        GameObject dog = Dog();
+        Scenario.Play("anim Jump stop loop @Dog", dog);
+        EngineLoop.Frame();
+        Assert.True(dog.GetComponent<Animation>().IsPlaying("Jump"));
+    }
+
+    [Fact]
+    public void AnimdevWithoutArgumentsEnds()
+    {
+        Engine.Fresh();
+        ScenarioStages.Stage stage = ScenarioStages.Stage_AnimDev.Create(null, new ScenarioEntry());
+        stage.Init("animdev", null);
+        stage.Update();
+        Assert.True(stage.is_finished);
     }
 
     [Fact]

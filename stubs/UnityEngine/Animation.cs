@@ -116,7 +116,10 @@ namespace UnityEngine
         public Vector3 rootPosition { get; set; }
         public Quaternion rootRotation { get; set; } = Quaternion.identity;
         public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
     }
+
+    public class RuntimeAnimatorController : Object { }
 
     public class Renderer : Component
     {
