@@ -277,18 +277,21 @@ public static partial class ScenarioStages
 			DrawEntry entry = new DrawEntry(GatherObjects<GameObject>(), abs_size);
 
 			// A real section saves the global settings before scaling them, so RevertGlobalChanges
-			// can restore them; each new section saves again.
+			// can restore them; they are saved once, so a later section does not take scaled ones.
 			if (!end && !entry.is_empty)
 			{
-				ZoneFadeDuration = settings.ZoneFadeDuration;
-				DelayBeforeAccept = settings.DelayBeforeAccept;
-				MarkerScale = settings.MarkerScale;
-				EraserScale = settings.EraserScale;
-				NonstopCompletenessCalculations = settings.NonstopCompletenessCalculations;
-				SufficientCompleteness = settings.SufficientCompleteness;
-				MarkerBrushPresetID = settings.MarkerBrushPresetID;
-				EraserBrushPresetID = settings.EraserBrushPresetID;
-				PaintMode = settings.PaintMode;
+				if (!were_global_changes)
+				{
+					ZoneFadeDuration = settings.ZoneFadeDuration;
+					DelayBeforeAccept = settings.DelayBeforeAccept;
+					MarkerScale = settings.MarkerScale;
+					EraserScale = settings.EraserScale;
+					NonstopCompletenessCalculations = settings.NonstopCompletenessCalculations;
+					SufficientCompleteness = settings.SufficientCompleteness;
+					MarkerBrushPresetID = settings.MarkerBrushPresetID;
+					EraserBrushPresetID = settings.EraserBrushPresetID;
+					PaintMode = settings.PaintMode;
+				}
 
 				// Scales multiply the saved values: marker 2 with a base of 0.5 gives 1.
 				settings.MarkerScale = MarkerScale * marker_scale;
@@ -414,6 +417,7 @@ public static partial class ScenarioStages
 			{
 				auto_draw_entry.End(true, 0);
 				this.is_finished = true;
+				currently_drawing = false;
 				return;
 			}
 
@@ -834,7 +838,9 @@ public static partial class ScenarioStages
 				for (int i = 0; i < drawables.Count; i++)
 				{
 					ContourDrawable drawable = drawables[i];
-					// End also touches inactive drawables, but a null drawable throws here.
+					// End also touches inactive drawables; destroyed ones are skipped.
+					if (drawable == null)
+						continue;
 					drawable.DrawingEnabled = false;
 					drawable.FadeDirection = fade_direction;
 					Looker looker = drawable.GetComponent<Looker>();

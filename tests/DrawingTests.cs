@@ -173,6 +173,23 @@ draw @Sec1
     }
 
     [Fact]
+    public void BegunAndAutoSectionsPutTheMarkerScaleBackAndLeaveNothingForNext()
+    {
+        Scene();
+        ContourDrawable sec1 = Zone("Sec1", -4), sec2 = Zone("Sec2", 4);
+        Scenario.Play(@"
+draw 2 2 begin @Sec1
+draw 3 3 begin @Sec2
+draw end @Sec1
+draw auto @Sec2
+", sec1.gameObject, sec2.gameObject);
+        EngineLoop.Frame();
+        Assert.Equal(1f, settings.MarkerScale);
+        ScenarioStages.Stage_Draw.NextSequence();
+        Assert.False(ScenarioStages.Stage_Draw.NextIsPossible);
+    }
+
+    [Fact]
     public void AnUnfinishedPaintingIsDroppedByClearTmpSaves()
     {
         ContourDrawable sec1 = Started()[0];
