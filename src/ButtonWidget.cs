@@ -190,6 +190,10 @@ public class ButtonWidget : BaseBehavior
         if(widgetSettings.isAudioEffect)
             MgAudioHelper.Click();
         
+        // A tap while the scale still walks back after the last one starts from the rest scale,
+        // so the capture below does not keep the mid-walk scale.
+        if(_isWidgetTouch && widgetSettings.widget)
+            widgetSettings.widget.transform.localScale = _initialScale;
         _isWidgetTouch = true;
         _isWidgetTouchComplete = false;
         ++__countTouchInProcess;

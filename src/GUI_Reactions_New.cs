@@ -443,7 +443,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
             __unlock_mode = false;
             StartCoroutine(MgCoroutineHelper.WaitThenCallback(2f, delegate
             {
-                __unlock_home = true;
+                __unlock_mode = true;
             }));
             ScenarioUtils.PlaySound(this.Sound_Home);
             __unlock_arrow = true;
@@ -465,7 +465,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         {
             trigger_random_color_allowed = -1;
             SelectColor(last_selected_noneraser);
-            if (random_selector_is_active) 
+            if (random_color_swirl != null && random_selector_is_active) 
             {
                 random_color_swirl.TriggerReaction();
             }
@@ -654,10 +654,10 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
             // The delta is capped at maximumDeltaTime so a frame hitch does not snap the sizes.
             // Example: 12 * 0.016 = 0.192 of the remaining distance per frame.
             var deltaTimeMin = Mathf.Min(Time.deltaTime, Time.maximumDeltaTime);
-            // In random mode, the randomly chosen pencil is enlarged as well as the selector. This
-            // code expects color_wobble_active to be set by Start.
+            // In random mode, the randomly chosen pencil is enlarged as well as the selector. Until
+            // a pencil is selected (Start selects none without a random selector) none is enlarged.
             var ix = random_color_id_active;
-            if ( color_wobble_active.name.EndsWith("random") == false)
+            if (color_wobble_active == null || color_wobble_active.name.EndsWith("random") == false)
             {
                 ix = -1;
             }

@@ -390,9 +390,8 @@ public class HScrollProxyWidget : MonoBehaviour
             if (dir == 0 && Mathf.Abs(r.deltaTranslationCm) > threshold)
                 dir = r.deltaTranslation.x >= 0f ? 1 : -1;
 
-            // Longer moves get more time, clamped to [minTime, maxTime]. A negative dir lowers the
-            // sum, so the clamp gives leftward moves minTime.
-            float awTime = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * dir, settings.moving.minTime, settings.moving.maxTime);
+            // Longer moves get more time, in either direction, clamped to [minTime, maxTime].
+            float awTime = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * Mathf.Abs(dir), settings.moving.minTime, settings.moving.maxTime);
 
             // Snaps to a whole item: the nearest item index plus dir, times the full item pitch.
             // At x = -700 with _itemWFull 640 and dir = -1, item -1 becomes -2 and the target is
@@ -555,7 +554,8 @@ public class HScrollProxyWidget : MonoBehaviour
 
     private float _Pow(float t)
     {
-        return Mathf.Pow(t, settings.moving.power);
+        // PowerInOut's last step may pass t = 1, giving a t just below 0 here, read as 0.
+        return Mathf.Pow(Mathf.Max(t, 0f), settings.moving.power);
     }
 
     private Vector3 MovingPow(Vector3 start, Vector3 move, float time)
@@ -616,13 +616,12 @@ public class HScrollProxyWidget : MonoBehaviour
     }
 
     /// <summary>
-    /// Valid only for t in [0, 1]; Acos of a larger t gives NaN. Easing curves are still sampled
-    /// with t up to about 1 + one frame step, and _AsyncMove's end checks are what guard the
-    /// overshoot.
+    /// Acos is defined only up to t = 1, so a larger t reads as 1: easing curves are still sampled
+    /// with t up to about 1 + one frame step, and _AsyncMove's end checks guard the overshoot.
     /// </summary>
     private float _Circ(float t)
     {
-        return 1f - Mathf.Sin(Mathf.Acos(t));
+        return 1f - Mathf.Sin(Mathf.Acos(Mathf.Min(t, 1f)));
     }
 
     private Vector3 MovingCircIn(Vector3 start, Vector3 move, float time)

@@ -49,6 +49,7 @@ public class TouchEffect : MonoBehaviour
         {
             // Destruction waits 0.5 s so the effect lingers after release.
             StartCoroutine(DestroyTouchGO(_touchGO, 0.5f));
+            _touchGO = null;
         }
     }
 

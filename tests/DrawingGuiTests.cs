@@ -31,7 +31,7 @@ public class DrawingGuiTests : System.IDisposable
         return go;
     }
 
-    static GUI_Reactions_New Gui()
+    static GUI_Reactions_New Gui(bool random = true)
     {
         Engine.Fresh();
         ScenarioPlayer.global_vars.Clear();
@@ -49,7 +49,7 @@ public class DrawingGuiTests : System.IDisposable
         Widget(gui.transform, "p1:color=255,0,0", -4, -4);
         Widget(gui.transform, "p2:color=0,230,0", -3, -4);
         Widget(gui.transform, "p3:color=eraser", -2, -4);
-        Widget(gui.transform, "p4:color=random", -1, -4).AddComponent<WidgetSwirlReaction>();
+        if (random) Widget(gui.transform, "p4:color=random", -1, -4).AddComponent<WidgetSwirlReaction>();
         Widget(gui.transform, "b:prev", -6, 0, true);
         Widget(gui.transform, "b:next", 6, 0, true);
         Widget(gui.transform, "b:arrow", 4, -4);
@@ -104,6 +104,19 @@ public class DrawingGuiTests : System.IDisposable
         Drawing();
         Assert.Equal(255, settings.MarkerColor.a);
         Assert.Contains(settings.MarkerColor, new[] { new Color32(255, 0, 0, 255), new Color32(0, 230, 0, 255) });
+    }
+
+    [Fact]
+    public void WithoutARandomPencilNothingFailsBeforeOrAfterAPencilIsChosen()
+    {
+        string log = Engine.Output(() =>
+        {
+            Gui(random: false);
+            Tap(-4, -4);
+            Drawing();
+        });
+        Assert.Equal(new Color32(255, 0, 0, 255), settings.MarkerColor);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
@@ -165,6 +178,17 @@ public class DrawingGuiTests : System.IDisposable
         Tap(4, -4);
         Assert.Equal("1", Scenario.Var("[next]"));
         Assert.Equal(1, PlayerPrefs.GetInt("[arrow]"));
+    }
+
+    [Fact]
+    public void DancingCanBeChosenAgainTwoSecondsAfterTheArrow()
+    {
+        Gui();
+        ChooseScript123.TapDancing = false;
+        Tap(4, -4);
+        EngineLoop.RunSeconds(2.1f);
+        Tap(2, 4);
+        Assert.True(ChooseScript123.TapDancing);
     }
 
     [Fact]

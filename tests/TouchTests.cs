@@ -84,6 +84,47 @@ public class TouchTests
     }
 
     [Fact]
+    public void APressModeTapWhileTheScaleWalksBackLeavesTheButtonAtItsRestScale()
+    {
+        Scene();
+        GameObject go = Box("Button", 3, -2);
+        ButtonWidget.ButtonWidgetSettings settings = go.AddComponent<GenericButton>().widgetSettings;
+        settings.useMouseDown = true;
+        settings.afterTouchSkipFrames = 30;
+        settings.touchEffect.extraScale = new Vector3(1.2f, 1.2f, 1f);
+        EngineLoop.RunSeconds(0.1f);
+
+        Touch(At(3, -2), At(3, -2));
+        EngineLoop.RunSeconds(0.5f);
+        Touch(At(3, -2), At(3, -2));
+        EngineLoop.RunSeconds(1.5f);
+        Assert.Equal(Vector3.one, go.transform.localScale);
+    }
+
+    [Fact]
+    public void ATouchSoonAfterTheLastKeepsItsOwnTouchEffect()
+    {
+        Scene();
+        var fx = new GameObject("TouchCamera");
+        fx.transform.parent = new GameObject("TouchEffectRoot").transform;
+        fx.AddComponent<Camera>();
+        var sparkle = new GameObject("Sparkle");
+        sparkle.SetActive(false);
+        fx.AddComponent<TouchEffect>().effectTouch = sparkle;
+        EngineLoop.RunSeconds(0.1f);
+
+        Touch(At(2, 1), At(2, 1));
+        EngineLoop.RunSeconds(0.2f);
+        Input.SetTouch(0, At(0, 2));
+        EngineLoop.Frame();
+        GameObject effect = fx.transform.GetChild(fx.transform.childCount - 1).gameObject;
+        EngineLoop.RunSeconds(0.5f);
+        Assert.False(effect == null);
+        Input.ReleaseTouch(0);
+        EngineLoop.RunSeconds(1f);
+    }
+
+    [Fact]
     public void ANewFingerTakesOverOnlyOnAColliderAndTheReleasedButtonIsNotClicked()
     {
         Scene();
@@ -161,6 +202,26 @@ public class TouchTests
     }
 
     [Fact]
+    public void InUnityTrackingModeTheKeySelectionStaysWhileTheCursorRestsOffTheMenu()
+    {
+        Scene();
+        var menu = new GameObject("Menu");
+        GameObject first = Box("A", -3, 0, menu.transform);
+        first.AddComponent<InputMTButton>();
+        InputMTMenu nav = menu.AddComponent<InputMTMenu>();
+        nav.FistItem = first;
+        InputMT.trackingMode = InputMT.TrackingMode.Unity;
+        try
+        {
+            // Past the navigation delay that another test's key may have left.
+            EngineLoop.RunSeconds(1f);
+            Key(KeyCode.RightArrow);
+            Assert.Same(first, nav.Selected);
+        }
+        finally { InputMT.trackingMode = InputMT.TrackingMode.Last; }
+    }
+
+    [Fact]
     public void PanSwipeTapAndLongPressMoveTheCarouselByTheirItems()
     {
         Scene();
@@ -219,6 +280,31 @@ public class TouchTests
             Assert.Equal(800f, carousel.transform.localPosition.x);
         }
         finally { Messenger.RemoveListener("mg_uiSPTapActiveItem", onCentre); }
+    }
+
+    [Fact]
+    public void ACircInMoveWhoseLastStepPassesItsEndNeverPutsTheCarouselAtNaN()
+    {
+        Scene();
+        var carousel = new GameObject("Carousel").AddComponent<HScrollProxyWidget>();
+        carousel.settings = new HScrollProxyWidget.HScrollSettings
+        {
+            itemWidth = 400,
+            moving = new HScrollProxyWidget.MovingData { type = HScrollProxyWidget.TypeMoving.CircIn },
+            tapObjects = new HScrollProxyWidget.TapData(),
+            boundFrameData = new HScrollProxyWidget.BoundFrameData
+            {
+                toPanFrame = new Dictionary<MageAppAspectRatio, Bounds>(),
+                toTapFrame = new Dictionary<MageAppAspectRatio, Bounds>(),
+            },
+        };
+        EngineLoop.RunSeconds(0.1f);
+
+        carousel.MoveItems(1, 0.45f);
+        var xs = new List<float>();
+        for (int i = 0; i < 40; i++) { EngineLoop.Frame(); xs.Add(carousel.transform.localPosition.x); }
+        Assert.DoesNotContain(xs, float.IsNaN);
+        Assert.Equal(400f, xs[39]);
     }
 
     [Fact]

@@ -167,6 +167,7 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 	private static ButtonState _mouseButton1;
 	private static ButtonState _mouseButton2;
 	private static Vector3 _mousePosition;
+	private static Vector3 last_real_mouse;
 
 	private const float AxisSign_Threshold = 0.1f;
 
@@ -193,8 +194,9 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 		// Any held real mouse button takes priority over touches and drops the tracked touch.
 		bool real_mouse = Input.GetMouseButton(0) | Input.GetMouseButton(1) | Input.GetMouseButton(2);
 		if (real_mouse | force_mouse) {
-			_mousePosition = Input.mousePosition;
-			mouse_updated = true;
+			// In Unity mode a still cursor with no button held leaves the key selection alone.
+			mouse_updated = real_mouse || last_real_mouse != Input.mousePosition;
+			last_real_mouse = _mousePosition = Input.mousePosition;
 
 			_mouseButton0.Read(0);
 			_mouseButton1.Read(1);
@@ -474,7 +476,7 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 
 		//Do raycast regadless menu, because either there could be non-menu objects which also has to receive hover event
 		//or if mouse is over menu then it could highlight item.
-		if (force_mouse || mouse_updated)
+		if (mouse_updated)
 			hit_obj = Raycast(mousePosition);
 		// A raycast hit overrides key selection whenever the pointer moved or a real mouse is in
 		// use.
