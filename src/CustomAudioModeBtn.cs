@@ -170,7 +170,9 @@ public class CustomAudioModeBtn : MonoBehaviour {
 						MgCoroutineHelper.WaitThenCallback(
 							delay,
 							delegate() {
-								_audio.Play();
+								// A tap that turned the music off during the delay keeps it off.
+								if (_mode == 1)
+									_audio.Play();
 							}
 						)
 					);  

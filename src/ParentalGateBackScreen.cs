@@ -4,7 +4,7 @@ using UnityEngine;
 /// Tints the backdrop from app settings, but only when its material has a _Color property.
 /// </summary>
 [DisallowMultipleComponent]
-[RequireComponent(typeof(Material))]
+[RequireComponent(typeof(Renderer))]
 public class ParentalGateBackScreen : MonoBehaviour {
     void Awake() {
         Renderer rend = GetComponent<Renderer>();

@@ -68,10 +68,10 @@ GL.End();
 GL.PopMatrix();
 }
  if(time > flash_duration){
-  // Values above 1 repeat the fade, but flash_time_start is not reset, so the repeats draw
-  // nothing.
+  // Values above 1 repeat the fade, each repeat from its own start time.
   if (direction > 1){
 	direction--;
+	flash_time_start = Time.time;
   } else if (direction > 0){
     direction = 0;
   } else  {
@@ -86,6 +86,8 @@ if(dir != 0){
 direction = dir;
 dir = 0;
 flash_time_start = Time.time;
+// A fade still running gives way to the new one, so only one loop draws.
+StopAllCoroutines();
 StartCoroutine(FadeUpdate());
 }
 }
