@@ -131,6 +131,113 @@ public class CrossPromoTests : IDisposable
     }
 
     [Fact]
+    public void ABundleThatIsTriedAgainKeepsItsPlace()
+    {
+        byte[] sunny = File.ReadAllBytes(Bundle("sunny", "ico"));
+        File.WriteAllText(Bundle("sunny", "ico"), "not a bundle");
+        Start(3, ("CountCrossPromo", 1), (CPRemoteSettings.bundleRequestDelayKey, 1));
+        var log = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Run(() => log.ToString().Contains("reason=emptyContent"));
+            File.WriteAllBytes(Bundle("sunny", "ico"), sunny);
+            Storage.RunUntil(() => GameObject.Find("sunny-ico-en") != null);
+            EngineLoop.RunSeconds(1f);
+        }
+        finally { Console.SetOut(old); }
+        // The one place waits for the bundle tried again; moony is not loaded beside it.
+        Assert.Equal(1, Icons());
+        Assert.Equal("sunny", CrossManager.instance.GetIconCopyByIndex(0).appTag);
+    }
+
+    [Fact]
+    public void ALanguageClearedAndRunAgainLoadsEachIconOnce()
+    {
+        Start();
+        CrossLoader loader = null;
+        Engine.Output(() =>
+        {
+            Run(() => (loader = CrossManager.instance.GetComponent<CrossLoader>()) != null);
+            loader.ClearLangData(MageAppUILang.en);
+            // A place more than the two listed apps.
+            loader.RunDownloader(MageAppUILang.en, 3);
+            Storage.RunUntil(() => GameObject.Find("moony-banner-en") != null);
+            EngineLoop.RunSeconds(1f);
+        });
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PromoIconOriginal>().Length);
+    }
+
+    [Fact]
+    public void AFailureThatArrivesAfterItsLanguageIsClearedLetsTheLanguageRunAgain()
+    {
+        File.Delete(Bundle("sunny", "ico"));
+        Start();
+        CrossLoader loader = null;
+        bool failed = false;
+        Engine.Output(() =>
+        {
+            Run(() => (loader = CrossManager.instance.GetComponent<CrossLoader>()) != null && loader.IsLoaderRunning(MageAppUILang.en));
+            loader.ClearLangData(MageAppUILang.en);
+            // Heard after the loader's own handler of the same request.
+            CrossManager.instance.bundleManager.GetPrefabAsync("std-prefab-sunny-ico-1-2-en", null, args => failed = true);
+            Storage.RunUntil(() => failed);
+            loader.RunDownloader(MageAppUILang.en, 2);
+            Storage.RunUntil(() => Icons() == 1);
+        });
+        Assert.Equal("moony", CrossManager.instance.GetIconCopyByIndex(0).appTag);
+    }
+
+    [Fact]
+    public void AnIconCountsAsPlayingOnlyWhileItsSequencePlays()
+    {
+        Start();
+        Engine.Output(() => Run(() => Icons() == 2));
+        List<PromoIconCopy> shown = CrossManager.instance.GetIconCopiesForCurrentLanguage();
+        Assert.False(PromoAnimationBehaviour.isAnyIconAnimationPlaying);
+        shown[0].animationController.PlayAnimationSequence();
+        EngineLoop.Frame();
+        Assert.True(PromoAnimationBehaviour.isAnyIconAnimationPlaying);
+        shown[0].animationController.StopAnimationSequence();
+        Assert.False(PromoAnimationBehaviour.isAnyIconAnimationPlaying);
+    }
+
+    [Fact]
+    public void AClipWhoseAnimationIsDestroyedWhilePlayingStopsPlaying()
+    {
+        Engine.Fresh();
+        var go = new GameObject("Clip");
+        var anim = go.AddComponent<Animation>();
+        anim.AddClip(new AnimationClip { length = 5f }, "intro");
+        var clip = new PromoAnimationClip(anim, "intro");
+        go.AddComponent<AdaptToScreenSize>().StartCoroutine(clip.PlayAsync());
+        EngineLoop.Frame();
+        UnityEngine.Object.Destroy(anim);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.False(clip.isPlaying);
+    }
+
+    [Fact]
+    public void ABannerContainerScaledInTheSceneIsSizedByItsParentsScaleAlone()
+    {
+        Engine.Fresh();
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var banner = new GameObject("Banner");
+        banner.transform.localScale = new Vector3(2, 2, 2);
+        var container = new GameObject("Container");
+        container.transform.SetParent(banner.transform, false);
+        container.transform.localScale = new Vector3(3, 3, 3);
+        var behaviour = banner.AddComponent<DefaultBannerBehaviour>();
+        behaviour.containerTr = container.transform;
+        behaviour.closeComp = banner.AddComponent<CloseUIView>();
+        behaviour.lockScreenResizer = new GameObject("Lock").AddComponent<AdaptToScreenSize>();
+        EngineLoop.Frame();
+        // In landscape the banner's world scale is the camera's size over 768.
+        Assert.Equal(Camera.main.orthographicSize / 768, container.transform.lossyScale.x, 5);
+    }
+
+    [Fact]
     public void RemovingAllActiveIconsDestroysTheShownCopiesAndKeepsTheOriginals()
     {
         Start();

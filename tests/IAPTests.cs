@@ -1,3 +1,5 @@
+using System.IO;
+using RENNOVIA.Services.IAP;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -147,5 +149,20 @@ public class IAPTests
             Assert.False(state.isShowUIView);
         }
         finally { iap.enabled = true; }
+    }
+
+    [Fact]
+    public void ACountryPriceTierStaysCurrentWhenTheStoresGenericKeyNamesAnother()
+    {
+        Engine.Fresh();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "remote-settings.json"),
+            "{ \"std_iap_numbers_RU\": \"numbers.ru\", \"std_iap_numbers\": \"numbers.sale\" }");
+        var product = new IAPProduct("numbers", IAPProductType.NonConsumable, "numbers.std");
+        product.tires.Add(new IAPBaseProduct("numbers.ru"));
+        product.tires.Add(new IAPBaseProduct("numbers.sale"));
+
+        product.UpdateCountryCode(MageAppCountryCode.RU);
+        product.UpdateCountryCode(MageAppCountryCode.RU);
+        Assert.Equal("numbers.ru", product.bundle);
     }
 }

@@ -70,6 +70,13 @@ sealed class Storage : IDisposable
 public class StorageTests
 {
     [Fact]
+    public void AUrlOfSeveralPathSegmentsPartsEachByOneSlash()
+    {
+        Assert.Equal("http://127.0.0.1/v1/AUTH_game/U3D?format=json",
+            UrlHelper.BuildQuery("http://127.0.0.1/", "?format=json", "v1", "AUTH_game/", "U3D"));
+    }
+
+    [Fact]
     public void DownloadIsRetriedUpToItsAttempts()
     {
         Engine.Fresh();

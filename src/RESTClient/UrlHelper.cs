@@ -49,14 +49,12 @@ namespace RESTClient
 
             foreach (var path in paths)
             {
-                if (!path.EndsWith("/"))
+                // Each segment is parted from what comes before it by one slash.
+                if (url[url.Length - 1] != '/')
                 {
-                    url.Append(path);
+                    url.Append("/");
                 }
-                else
-                {
-                    url.Append(path + "/");
-                }
+                url.Append(path);
             }
 
             // queryString is appended last and unchanged, so it must carry its own leading "?".

@@ -194,9 +194,10 @@ namespace RENNOVIA.Services.CrossPromotion
             }
 
             _bundles[eventArgs.bundleName].state = BundleState.RepeatedDownload;
-            // Failure handlers are cleared by this call, so requesters must ask again after a
-            // failed first attempt; success handlers stay registered.
-            SendFailureEventsToSubscribers(eventArgs.bundleName, willbeReloaded: false);
+            // The loader tries again, so the failure is not final. Failure handlers are cleared by
+            // this call, so requesters must ask again after a failed first attempt; success
+            // handlers stay registered.
+            SendFailureEventsToSubscribers(eventArgs.bundleName, willbeReloaded: true);
         }
 
         private void AddCallbacks(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler)

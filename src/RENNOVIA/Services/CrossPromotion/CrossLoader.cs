@@ -8,13 +8,14 @@ namespace RENNOVIA.Services.CrossPromotion
 {
     /// <summary>
     /// Loads promo icons one at a time per language until the slot count is reached, then fetches
-    /// each icon's banner. Per-language state lives in two maps: a busy flag and the count of slots
-    /// used.
+    /// each icon's banner. Per-language state lives in three maps: the running coroutine, a busy
+    /// flag and the count of slots used.
     /// </summary>
     public class CrossLoader : MonoBehaviour
     {
         private readonly Dictionary<MageAppUILang, bool> _requestedLangsLoaderState = new Dictionary<MageAppUILang, bool>();
         private readonly Dictionary<MageAppUILang, int> _requestedLangsPlacesState = new Dictionary<MageAppUILang, int>();
+        private readonly Dictionary<MageAppUILang, Coroutine> _requestedLangsLoaders = new Dictionary<MageAppUILang, Coroutine>();
         public delegate void IconDownloadEventHandler(PromoIconOriginal iconCtrlComp);
         public event IconDownloadEventHandler DownloadedIconEvent;
 
@@ -31,7 +32,7 @@ namespace RENNOVIA.Services.CrossPromotion
             // ClearLangData removes them.
             _requestedLangsLoaderState.Add(lang, false);
             _requestedLangsPlacesState.Add(lang, 0);
-            StartCoroutine(LoadAllPromosConsequentially(lang, numberOfPlaces));
+            _requestedLangsLoaders[lang] = StartCoroutine(LoadAllPromosConsequentially(lang, numberOfPlaces));
         }
 
         public bool IsLoaderRunning(MageAppUILang lang)
@@ -43,11 +44,17 @@ namespace RENNOVIA.Services.CrossPromotion
         }
 
         /// <summary>
-        /// Removing the entries makes a running coroutine for this language stop at its next check,
-        /// and lets RunDownloader start it again.
+        /// Stops the language's running coroutine and removes its entries, which lets RunDownloader
+        /// start it again.
         /// </summary>
         public void ClearLangData(MageAppUILang lang)
         {
+            if (_requestedLangsLoaders.ContainsKey(lang))
+            {
+                StopCoroutine(_requestedLangsLoaders[lang]);
+                _requestedLangsLoaders.Remove(lang);
+            }
+
             if (_requestedLangsLoaderState.ContainsKey(lang))
             {
                 _requestedLangsLoaderState.Remove(lang);
@@ -137,6 +144,8 @@ namespace RENNOVIA.Services.CrossPromotion
         private void OnIconFailedDownload(PromoPrefabLoadEventArgs args)
         {
             var lang = StringUtils.GetLangFromBundleName(args.bundleName);
+            // Nothing is left to update once ClearLangData has removed the language.
+            if (!_requestedLangsLoaderState.ContainsKey(lang)) return;
             // completed == true means that the bundle loaded successfully
             if (!args.completed)
             {

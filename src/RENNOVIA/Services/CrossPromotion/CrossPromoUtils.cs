@@ -137,7 +137,7 @@ namespace RENNOVIA.Services.CrossPromotion
             _animation.Play(_clipName);
             // The null check ends the wait if the Animation is destroyed during playback, instead
             // of the call throwing.
-            yield return new WaitUntil(() => _animation != null && !_animation.isPlaying);
+            yield return new WaitUntil(() => _animation == null || !_animation.isPlaying);
             isPlaying = false;
         }
     }

@@ -95,7 +95,7 @@ public class DefaultBannerBehaviour: MonoBehaviour {
         // _lossyScale has to be captured before AdaptToScreenSize, which divides by it. Calling it
         // earlier would divide by zero.
         _localPos = containerTr.localPosition;
-        _lossyScale = containerTr.lossyScale;
+        _lossyScale = containerTr.parent.lossyScale;
         AdaptToScreenSize();
         containerTr.gameObject.SetActive (true);
     }

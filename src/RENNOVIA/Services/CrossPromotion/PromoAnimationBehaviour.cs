@@ -103,17 +103,8 @@ namespace RENNOVIA.Services.CrossPromotion
                 _settings = new PromoAnimationSettings();
             }
 
-            // Counts this icon as playing before GetAnimationComponent runs. If setup ends
-            // Disabled, the count is taken back; otherwise it stays raised until a sequence
-            // finishes or the object is destroyed while in Play.
-            RegisterAnimationPlayback(true);
-
+            // The icon is counted as playing only once a sequence plays.
             GetAnimationComponent();
-
-            if (_state == State.Disabled)
-            {
-                RegisterAnimationPlayback(false);
-            }
         }
 
         public void ResetToFirstFrameAsync(Action callback = null)
@@ -294,8 +285,8 @@ namespace RENNOVIA.Services.CrossPromotion
             }
 
             // Both the counter and the state must be restored after PlayAsync. StopAllCoroutines
-            // can cut this coroutine short and skip that step; StopAnimationRun resets the state
-            // but not the counter.
+            // can cut this coroutine short and skip that step; StopAnimationRun then restores
+            // both.
             RegisterAnimationPlayback(true);
             _state = State.Play;
 
@@ -480,6 +471,9 @@ namespace RENNOVIA.Services.CrossPromotion
             if (_settings.useBckg)
                 _bckgAnimation.Stop();
 
+            // The stopped coroutines never reach their release of the shared counter.
+            if (_state == State.Play)
+                RegisterAnimationPlayback(false);
             _state = State.Stop;
         }
 
@@ -549,6 +543,7 @@ namespace RENNOVIA.Services.CrossPromotion
         /// </summary>
         IEnumerator PlayAnimationSequenceAsync()
         {
+            RegisterAnimationPlayback(true);
             _state = State.Play;
 
             if (!_firstAnimationSequencePlaybackStarted)

@@ -141,10 +141,10 @@ namespace RENNOVIA.Services.IAP
 
 		private bool UpdateCurrentTire(string newBundle)
 		{
-			// Exact ordinal, case-sensitive bundle match. Returns false when no tier matches or
-			// the match is already current, so the caller tries its next key.
+			// Exact ordinal, case-sensitive bundle match. Returns false only when no tier matches,
+			// so the caller tries its next key; a match that is already current stays current.
 			IAPBaseProduct iAPBaseProduct = this.tires.Find((IAPBaseProduct obj) => 0 == string.CompareOrdinal(newBundle, obj.bundle));
-			if (iAPBaseProduct != null && iAPBaseProduct != this.currentTire)
+			if (iAPBaseProduct != null)
 			{
 				this._currentTire = iAPBaseProduct;
 				return true;
