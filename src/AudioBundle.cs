@@ -111,6 +111,11 @@ public class AudioBundle : MonoBehaviourSingleton<AudioBundle>
 
 	private void OnLoadComplete(DownloadingProgress downloadingProgress)
 	{
+		// A download of an earlier language that ends after a newer one was asked for is dropped.
+		if (downloadingProgress != _downloadingProgress)
+		{
+			return;
+		}
 		if (downloadingProgress.result == null)
 		{
 			Debug.Log(downloadingProgress.responseCode);

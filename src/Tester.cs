@@ -23,10 +23,15 @@ public class Tester : MonoBehaviour
         else
         {
             Debug.Log("Bundle information was not loaded.");
-            // The handler stays subscribed, so every later config update logs the lists and starts
-            // all downloads again.
+            // The handler stays subscribed until this is destroyed, so every later config update
+            // logs the lists and starts all downloads again.
             RENNOVIA.Services.Shell.ShellManager.OnUpdated += ListAllBundles;
         }
+    }
+
+    void OnDestroy()
+    {
+        RENNOVIA.Services.Shell.ShellManager.OnUpdated -= ListAllBundles;
     }
 
     void ListAllBundles()

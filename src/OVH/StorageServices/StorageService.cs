@@ -207,7 +207,7 @@ namespace OVH.StorageServices
             {
                 path = path.Remove(0, 1);
             }
-            if (path[path.Length - 1] == '/')
+            if (path.Length > 0 && path[path.Length - 1] == '/')
             {
                 path = path.Remove(path.Length - 1, 1);
             }

@@ -191,9 +191,8 @@ namespace RENNOVIA.Services.CrossPromotion
                 }
 
                 // All spaces are removed, including inner ones, so "my key=x y" becomes "mykey"
-                // and "xy". A key repeated in the string makes Add throw, and nothing here catches
-                // it.
-                result.Add(parts[0].Replace(" ", string.Empty), parts[1].Replace(" ", string.Empty));
+                // and "xy". A key repeated in the string keeps its last value.
+                result[parts[0].Replace(" ", string.Empty)] = parts[1].Replace(" ", string.Empty);
             }
 
             return result;

@@ -268,7 +268,7 @@ namespace RENNOVIA.Services.CrossPromotion
             _bundles[bundleName].state = BundleState.Available;
 
             PreparePrefabForUse(bundleName, prefabObj);
-            // Every queued success handler receives the same instance; the handler list is then
+            // Every queued success handler receives the same instance; the handler list is
             // emptied.
             SendSuccessEventToSubscribers(bundleName, prefabObj);
         }
@@ -358,7 +358,7 @@ namespace RENNOVIA.Services.CrossPromotion
         }
 
         /// <summary>
-        /// Pending handlers for one bundle. Each list is cleared after it runs, so each handler
+        /// Pending handlers for one bundle. Each list is cleared when it runs, so each handler
         /// fires at most once per outcome.
         /// </summary>
         private class PrefabRequestCallbacks
@@ -398,16 +398,17 @@ namespace RENNOVIA.Services.CrossPromotion
 
             public void PerformSuccessCallbacks(GameObject prefabObj)
             {
-                // A handler that adds or removes callbacks for the same bundle while this runs
-                // changes the list during enumeration and makes foreach throw.
-                foreach (var callback in _success)
+                // The handlers run from a copy and the list is emptied first, so a handler that
+                // asks for the same bundle again adds to the emptied list.
+                var callbacks = new List<Action<PromoPrefabLoadEventArgs>>(_success);
+                _success.Clear();
+                foreach (var callback in callbacks)
                 {
                     if (callback != null)
                     {
                         callback(new PromoPrefabLoadEventArgs(_bundleName, true, prefabObj));
                     }
                 }
-                _success.Clear();
             }
 
             public void PerformFailureCallbacks(bool willbeReloaded)

@@ -134,9 +134,12 @@ namespace RENNOVIA.Services.CrossPromotion
             // finishes.
             DownloadedIconEvent(iconCtrlComp);
 
-            // This throws if ClearLangData removed the language while the download was running.
-            _requestedLangsPlacesState[lang] += 1;
-            _requestedLangsLoaderState[lang] = false;
+            // The language's entries are gone if ClearLangData removed it while the download ran.
+            if (_requestedLangsPlacesState.ContainsKey(lang))
+            {
+                _requestedLangsPlacesState[lang] += 1;
+                _requestedLangsLoaderState[lang] = false;
+            }
 
             LoadBanner(lang, appTag);
         }

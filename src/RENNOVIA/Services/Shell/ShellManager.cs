@@ -235,7 +235,8 @@ namespace RENNOVIA.Services.Shell
                 }
                 else
                 {
-                    list.AddRange(new_bundleInfos);
+                    // Only those the restored list lacks are added.
+                    list.AddRange(new_bundleInfos.FindAll(b => list.Contains(b) == false));
                 }
                 New = list;
                 SaveBundleInfoList(New, L_NEW);
