@@ -194,9 +194,10 @@ namespace RENNOVIA.Services.CrossPromotion
             }
 
             _bundles[eventArgs.bundleName].state = BundleState.RepeatedDownload;
-            // Failure handlers are cleared by this call, so requesters must ask again after a
-            // failed first attempt; success handlers stay registered.
-            SendFailureEventsToSubscribers(eventArgs.bundleName, willbeReloaded: false);
+            // The loader tries again, so the failure is not final. Failure handlers are cleared by
+            // this call, so requesters must ask again after a failed first attempt; success
+            // handlers stay registered.
+            SendFailureEventsToSubscribers(eventArgs.bundleName, willbeReloaded: true);
         }
 
         private void AddCallbacks(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler)
@@ -267,7 +268,7 @@ namespace RENNOVIA.Services.CrossPromotion
             _bundles[bundleName].state = BundleState.Available;
 
             PreparePrefabForUse(bundleName, prefabObj);
-            // Every queued success handler receives the same instance; the handler list is then
+            // Every queued success handler receives the same instance; the handler list is
             // emptied.
             SendSuccessEventToSubscribers(bundleName, prefabObj);
         }
@@ -357,7 +358,7 @@ namespace RENNOVIA.Services.CrossPromotion
         }
 
         /// <summary>
-        /// Pending handlers for one bundle. Each list is cleared after it runs, so each handler
+        /// Pending handlers for one bundle. Each list is cleared when it runs, so each handler
         /// fires at most once per outcome.
         /// </summary>
         private class PrefabRequestCallbacks
@@ -397,16 +398,17 @@ namespace RENNOVIA.Services.CrossPromotion
 
             public void PerformSuccessCallbacks(GameObject prefabObj)
             {
-                // A handler that adds or removes callbacks for the same bundle while this runs
-                // changes the list during enumeration and makes foreach throw.
-                foreach (var callback in _success)
+                // The handlers run from a copy and the list is emptied first, so a handler that
+                // asks for the same bundle again adds to the emptied list.
+                var callbacks = new List<Action<PromoPrefabLoadEventArgs>>(_success);
+                _success.Clear();
+                foreach (var callback in callbacks)
                 {
                     if (callback != null)
                     {
                         callback(new PromoPrefabLoadEventArgs(_bundleName, true, prefabObj));
                     }
                 }
-                _success.Clear();
             }
 
             public void PerformFailureCallbacks(bool willbeReloaded)
