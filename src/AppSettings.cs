@@ -377,10 +377,9 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer> {
                 if(_shortBundleIds == null)
                     __InitShortBundlesId();
 
-                // This mirrors fullVersionAppId, but with the opposite condition on the lite-full
-                // model. Freemium's short id is returned only when the model is on and freemium is
-                // active.
-                return _usingLiteFullModel && _activeAppType == MageAppType.freemium
+                // This mirrors fullVersionAppId: freemium's short id is returned only when the
+                // lite-full model is off and freemium is active.
+                return !_usingLiteFullModel && _activeAppType == MageAppType.freemium
                     ?   _shortBundleIds[MageAppType.freemium]
                     :   _shortBundleIds[MageAppType.paid];
             } 

@@ -44,9 +44,9 @@ public class Camera_FixIPhoneX : MonoBehaviour
 	{
 		_camPos = _mainCamera.transform.position;
 		_camSize = _mainCamera.orthographicSize;
-		// This enlarges the view by reservedHeight and moves the camera down by the same amount,
+		// This enlarges the view by reservedHeight and moves the camera up by the same amount,
 		// leaving an empty band at the top.
 		_mainCamera.orthographicSize = _camSize * (1f + reservedHeight);
-		_mainCamera.transform.position -= Vector3.up * reservedHeight * _camSize;
+		_mainCamera.transform.position += Vector3.up * reservedHeight * _camSize;
 	}
 }

@@ -104,11 +104,11 @@ public class FVTSwitchAppController : GlobalSingletonBehaviour<FVTSwitchAppContr
     }
     void OnApplicationPause(bool pauseStatus)
     {
-        // On resume this opens the full version directly, without the push-notification frame
-        // wait.
+        // On resume this opens the full version after the same frame wait as at start, so a push
+        // notification that brought the app back is checked first.
         if (!pauseStatus)
         {
-            DoOpenApp();
+            StartCoroutine(AsyncTrackApp(frameWaitAsync));
         }
     }
 }

@@ -271,12 +271,12 @@ public static class MgCommonUtils
 				if (camera.aspect < 1.0f)
 				{
 					// Only portrait screens narrower than 9:16 grow the size; at 0.5 with size
-					// 1024, the result is 0.5/0.5625*1024 ≈ 910. Other AspectOthers screens keep
+					// 1024, the result is 0.5625/0.5*1024 = 1152. Other AspectOthers screens keep
 					// the base size.
 					if (camera.aspect < 0.55f)
 					{
 						// 0.5625f = 9 / 16f
-						size = camera.aspect / 0.5625f * size;
+						size = 0.5625f / camera.aspect * size;
 					}
 				}
 				else
@@ -458,9 +458,9 @@ public static class MgCommonUtils
 	
 	public static string GetAppStoreUri(string appId, MageAppReferalsSource referalsSource)
 	{
-		// The referrer part is escaped once more as a whole, so the %3D and %26 already inside it
-		// become %253D and %2526.
-		string addReferrer = "&referrer=utm_source%3D" + Uri.EscapeDataString(referalsSource + "%26utm_medium%3DApp%26utm_campaign%3D" + AppSettings.instance.appInfo.appTag);
+		// Only the source and the tag are escaped, so the %3D and %26 separators between them stay
+		// as they are.
+		string addReferrer = "&referrer=utm_source%3D" + Uri.EscapeDataString(referalsSource.ToString()) + "%26utm_medium%3DApp%26utm_campaign%3D" + Uri.EscapeDataString(AppSettings.instance.appInfo.appTag);
 		
 		string uri = "market://details?id=" + appId + addReferrer;
 		return uri;

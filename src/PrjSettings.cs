@@ -45,8 +45,8 @@ public class PrjSettings : FullInspector.BaseScriptableObject<FullInspector.Full
     public static string GetAssetNameToActivePlatform(string assetName)
     {
         // Builds "name_platform_store" from the active platform's store, for example "levels" with
-        // platform and store strings "ios" and "std" gives "levels_ios_std". This throws if the
-        // active platform has no entry.
+        // platform and store strings "ios" and "std" gives "levels_ios_std". An active platform with
+        // no entry takes the default settings' store.
         var store = instance.activePlatformSettings.appStore;
         return assetName + "_" + MgUnityHelper.platform.ConvertToString() + "_" + store.ConvertToString();
     }
@@ -124,11 +124,10 @@ public class PrjSettings : FullInspector.BaseScriptableObject<FullInspector.Full
     {
         get
         {
-            // The dictionary indexer throws KeyNotFoundException when the current platform has no
-            // entry. It also throws NullReferenceException if the dictionary was never
-            // deserialized, as in the CreateInstance fallback.
+            // A platform with no entry, or no dictionary at all as in the CreateInstance fallback,
+            // gets the default settings.
             var platform = MgUnityHelper.platform;
-            return _platformSettings[platform];
+            return _platformSettings.SafeGet(platform, _defaultSettings);
         }
 
         private set

@@ -21,6 +21,7 @@ public static class ScreenshotManagerEx
 				});
 				Thread.Sleep(500);
 			}
+			androidJavaClass.Dispose();
 		}
 	}
 }

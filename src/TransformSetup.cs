@@ -15,7 +15,7 @@ public class TransformSetup : BaseBehavior<FullSerializerSerializer> {
 	public Dictionary<MageAppAspectRatio, Vector3> dictionaryPosition{
 		get{
 			// Each getter creates its dictionary on demand and always holds an AspectOthers entry,
-			// zero by default.
+			// zero by default (one for the scale).
 			if (_dictionaryPosition == null) {
 				_dictionaryPosition = new Dictionary<MageAppAspectRatio, Vector3>();
 			}
@@ -40,7 +40,7 @@ public class TransformSetup : BaseBehavior<FullSerializerSerializer> {
 			}
 
 			if (!_dictionaryScale.ContainsKey(MageAppAspectRatio.AspectOthers)){
-				_dictionaryScale.Add(MageAppAspectRatio.AspectOthers, Vector3.zero);
+				_dictionaryScale.Add(MageAppAspectRatio.AspectOthers, Vector3.one);
 			}
 			return _dictionaryScale;
 		}
@@ -77,10 +77,7 @@ public class TransformSetup : BaseBehavior<FullSerializerSerializer> {
 			var vec = dictionaryPosition[aspect];
 			gameObject.transform.localPosition = new Vector3(vec.x, vec.y, vec.z);
 		}
-		// Reads the backing field directly, so this throws if the scale dictionary was never
-		// created through its getter.
-		if (_dictionaryScale.ContainsKey(aspect)){
-			// A zero default scale for AspectOthers collapses the object unless it is edited.
+		if (dictionaryScale.ContainsKey(aspect)){
 			var vec = dictionaryScale[aspect];
 			gameObject.transform.localScale = new Vector3(vec.x, vec.y, vec.z);
 		}

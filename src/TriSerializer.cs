@@ -169,10 +169,17 @@ public static class TriSerializer {
 	bits2 |= Hqm.Escape;
       }
     
+    // The counts below have 16 bits each; a longer list would be cut and read back wrong.
+    if (hq_all.Count > 0xFFFF || vq_all.Count > 0xFFFF)
+      {
+	throw new System.NotSupportedException
+	  ("16-bit count limit exceeded!");
+      }
+
     BitWriter w = new BitWriter(stream);
 	
-    // Header fields are whole bytes, low byte first: code count and delta count in 16 bits each,
-    // then the width byte with its flag.
+    // Header fields are whole bytes, low byte first, read back unsigned: code count and delta
+    // count in 16 bits each, then the width byte with its flag.
     w.Write(hq_all.Count, 16);
     w.Write(vq_all.Count, 16); // HQM extension.
     w.Write(bits2, 8); // HQM extension.
@@ -385,11 +392,11 @@ public static class TriSerializer {
   /// </summary>
   public static int[] Read( byte[] bytes, ref int bIndex )
   {
-    int total = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
+    int total = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
     bIndex += 2;
     // This field is the writer's delta count, not the distinct vertex count. indices gets three
     // more slots for the entries that have no delta.
-    int vr_count = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
+    int vr_count = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
     bIndex += 2;
     int bits = bytes[bIndex++];
     
@@ -402,7 +409,7 @@ public static class TriSerializer {
       }
     else
       {
-	id_min = 1 - (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
+	id_min = 1 - ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
 	bIndex += 2;
       }
     
@@ -412,7 +419,7 @@ public static class TriSerializer {
     if (!useEscape)
     {
       // Present only when the escape flag is clear.
-      simpleFrom = (((short)(bytes[bIndex+1] << 8)) | ((short)bytes[bIndex+0]));
+      simpleFrom = ((bytes[bIndex+1] << 8) | bytes[bIndex+0]);
       bIndex += 2;
     }
 

@@ -166,14 +166,14 @@ public class YAdsController : MonoBehaviour
 
 
             currentActivityObject.Call("showBannerAD", "TOP");
+            // Set only once the Java call returned; later calls then return early until a close
+            // message arrives.
+            IsShowBanner = true;
         }
         catch (Exception e)
         {
             Debug.Log(":::::  Banner未显示 ");
         }
-        // This is set after the try/catch, so it becomes true even if the Java call threw. Later
-        // calls then return early until a close message arrives.
-        IsShowBanner = true;
       
 
     }
@@ -241,12 +241,12 @@ public class YAdsController : MonoBehaviour
 
 
     /// <summary>
-    /// Random.Range(0, 100) returns an int from 0 to 99. Rate 100 always passes, rate 50 passes 51
-    /// in 100, rate 0 passes 1 in 100, and negative rates never pass.
+    /// Random.Range(0, 100) returns an int from 0 to 99. Rate 100 always passes, rate 50 passes 50
+    /// in 100, and rate 0 or below never passes.
     /// </summary>
     public static bool Rate(int rate)
     {
-        if (rate >= UnityEngine.Random.Range(0, 100)) return true;
+        if (rate > UnityEngine.Random.Range(0, 100)) return true;
 
         return false;
     }

@@ -213,4 +213,48 @@ focuson_b time=0.2 @Box
         EngineLoop.RunSeconds(0.8f);
         Assert.Equal(new Vector3(6, 1, -10), Camera.main.transform.position);
     }
+
+    [Fact]
+    public void ATallPortraitScreenGrowsTheUISizeAndAWideOneKeepsTheTopEdgeWhileTheCameraAnimates()
+    {
+        Engine.Fresh();
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        Screen.width = 512;
+        Screen.height = 1024;
+        try
+        {
+            MgCommonUtils.ResetAspect();
+            Assert.Equal(1152f, MgCommonUtils.CalcCamSizeToUIView(Camera.main), 2);
+            Screen.width = 1600;
+            Screen.height = 768;
+            var anim = cam.AddComponent<Animation>();
+            anim.clip = new AnimationClip { name = "Fly", length = 1f };
+            anim.Play();
+            cam.AddComponent<Camera_FixIPhoneX>();
+            EngineLoop.RunSeconds(0.1f);
+            Camera main = Camera.main;
+            Assert.Equal(-5f, main.transform.position.y - main.orthographicSize, 3);
+            Assert.True(main.transform.position.y + main.orthographicSize > 5.2f);
+        }
+        finally { Screen.width = 1024; Screen.height = 768; MgCommonUtils.ResetAspect(); }
+    }
+
+    [Fact]
+    public void TriSerializerReadsBackMoreThan32767TrianglesAndRefusesMoreThan65535()
+    {
+        // A strip of n triangles on n + 2 vertices, numbered out of order so the edge table hashes well.
+        System.Func<int, int[]> strip = n => Enumerable.Range(0, n).SelectMany(i => i % 2 == 0 ? new[] { i, i + 1, i + 2 } : new[] { i + 1, i, i + 2 })
+            .Select(v => (int)(v * 2654435761L % (n + 2))).ToArray();
+        Vector3[] newVerts;
+        byte[] bytes;
+        int[] tris = strip(40000);
+        TriSerializer.TrisToBytes(new Vector3[40002], tris, out newVerts, out bytes);
+        int at = 0;
+        int[] read = TriSerializer.Read(bytes, ref at);
+
+        Assert.Equal(tris.Length, read.Length);
+        Assert.Equal(bytes.Length, at);
+        Assert.Throws<System.NotSupportedException>(() => TriSerializer.TrisToBytes(new Vector3[70002], strip(70000), out newVerts, out bytes));
+    }
 }

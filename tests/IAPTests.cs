@@ -121,6 +121,13 @@ public class IAPTests
     }
 
     [Fact]
+    public void TheFullVersionsShortIdIsTheOneItsAppIdEndsWith()
+    {
+        AppSettings.AppInformation info = AppSettings.instance.appInfo;
+        Assert.EndsWith("." + info.fullVersionShortBundleId, info.fullVersionAppId);
+    }
+
+    [Fact]
     public void WithoutInAppPurchasesTheLockOpensTheFullVersionWindowWhoseButtonBehindTheGateOpensThePaidAppsPage()
     {
         AppSettings.IAPSettings iap = AppSettings.instance.iap;

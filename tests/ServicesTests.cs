@@ -42,8 +42,6 @@ public class ServicesTests
     public void AdsCallsOffAndroidLeaveTheGameRunning()
     {
         Engine.Fresh();
-        // Another test's drawing GUI may have shown the banner in this process: none is shown at a start.
-        typeof(YAdsController).GetField("IsShowBanner", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         var ads = new GameObject("AndroidCallUnity").AddComponent<YAdsController>();
         string log = Engine.Output(() =>
         {

@@ -28,6 +28,15 @@ public class StartTests
     }
 
     [Fact]
+    public void SettingsWithNoEntryForTheEditorTakeTheDefaultStore()
+    {
+        var settings = ScriptableObject.CreateInstance<PrjSettings>();
+        typeof(PrjSettings).GetField("_platformSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(settings, new Dictionary<MageAppPlatform, PrjSettings.PrjPlatformSettings> { { MageAppPlatform.android, new PrjSettings.PrjPlatformSettings { appStore = MageAppStore.google } } });
+        Assert.Equal(MageAppStore.std, settings.activePlatformSettings.appStore);
+    }
+
+    [Fact]
     public void AnalyticsEventReachesAnalyticsUnderTheBuiltKey()
     {
         Engine.Fresh();

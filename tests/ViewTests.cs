@@ -269,6 +269,22 @@ public class ViewTests
     }
 
     [Fact]
+    public void PerAspectSetupKeepsTheScaleOnAnAspectItDoesNotListAndStillTurnsTheObject()
+    {
+        Scene();
+        Screen.width = 880;
+        try
+        {
+            var placed = new GameObject("Placed");
+            placed.AddComponent<TransformSetup>().dictionaryRotation[MageAppAspectRatio.AspectOthers] = new Vector3(0, 0, 90);
+            EngineLoop.RunSeconds(0.1f);
+            Assert.Equal(Vector3.one, placed.transform.localScale);
+            Assert.Equal(90f, placed.transform.localEulerAngles.z, 3);
+        }
+        finally { Screen.width = 1024; }
+    }
+
+    [Fact]
     public void ParticlesScaleWithTheCameraAndByAspectOnDenseScreens()
     {
         Scene();

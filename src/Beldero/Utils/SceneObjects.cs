@@ -65,9 +65,11 @@ using System.Collections.Generic;
                 for (var i = 0; i < found.Length; ++i)
                 {
                     GameObject tr = found[i];
+                    if (tr == null)
+                        continue;
 
-                    // Same hide-flag rule as Components, so both include_inactive paths stay
-                    // consistent.
+                    // Same null and hide-flag rules as Components, so both include_inactive paths
+                    // stay consistent.
                     if ((tr.hideFlags & NonSceneHideFlags) != 0)
                         continue;
 
