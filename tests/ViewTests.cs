@@ -272,16 +272,13 @@ public class ViewTests
     public void PerAspectSetupKeepsTheScaleOnAnAspectItDoesNotListAndStillTurnsTheObject()
     {
         Scene();
-        Screen.width = 880;
-        try
-        {
-            var placed = new GameObject("Placed");
-            placed.AddComponent<TransformSetup>().dictionaryRotation[MageAppAspectRatio.AspectOthers] = new Vector3(0, 0, 90);
-            EngineLoop.RunSeconds(0.1f);
-            Assert.Equal(Vector3.one, placed.transform.localScale);
-            Assert.Equal(90f, placed.transform.localEulerAngles.z, 3);
-        }
-        finally { Screen.width = 1024; }
+        // A camera 880 px wide: an aspect of 1.15, none of the listed ones.
+        Camera.main.rect = new Rect(0, 0, 880f / 1024f, 1);
+        var placed = new GameObject("Placed");
+        placed.AddComponent<TransformSetup>().dictionaryRotation[MageAppAspectRatio.AspectOthers] = new Vector3(0, 0, 90);
+        EngineLoop.RunSeconds(0.1f);
+        Assert.Equal(Vector3.one, placed.transform.localScale);
+        Assert.Equal(90f, placed.transform.localEulerAngles.z, 3);
     }
 
     [Fact]
