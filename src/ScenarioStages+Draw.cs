@@ -277,21 +277,21 @@ public static partial class ScenarioStages
 			DrawEntry entry = new DrawEntry(GatherObjects<GameObject>(), abs_size);
 
 			// A real section saves the global settings before scaling them, so RevertGlobalChanges
-			// can restore them; they are saved once, so a later section does not take scaled ones.
+			// can restore them; an earlier section's scaled values are reverted first, so they are
+			// not saved as originals.
 			if (!end && !entry.is_empty)
 			{
-				if (!were_global_changes)
-				{
-					ZoneFadeDuration = settings.ZoneFadeDuration;
-					DelayBeforeAccept = settings.DelayBeforeAccept;
-					MarkerScale = settings.MarkerScale;
-					EraserScale = settings.EraserScale;
-					NonstopCompletenessCalculations = settings.NonstopCompletenessCalculations;
-					SufficientCompleteness = settings.SufficientCompleteness;
-					MarkerBrushPresetID = settings.MarkerBrushPresetID;
-					EraserBrushPresetID = settings.EraserBrushPresetID;
-					PaintMode = settings.PaintMode;
-				}
+				if (were_global_changes)
+					RevertGlobalChanges();
+				ZoneFadeDuration = settings.ZoneFadeDuration;
+				DelayBeforeAccept = settings.DelayBeforeAccept;
+				MarkerScale = settings.MarkerScale;
+				EraserScale = settings.EraserScale;
+				NonstopCompletenessCalculations = settings.NonstopCompletenessCalculations;
+				SufficientCompleteness = settings.SufficientCompleteness;
+				MarkerBrushPresetID = settings.MarkerBrushPresetID;
+				EraserBrushPresetID = settings.EraserBrushPresetID;
+				PaintMode = settings.PaintMode;
 
 				// Scales multiply the saved values: marker 2 with a base of 0.5 gives 1.
 				settings.MarkerScale = MarkerScale * marker_scale;
