@@ -58,8 +58,8 @@ public static partial class ScenarioStages
 	static dlgT _GetStaticDelegate<dlgT>(Type t, string name) where dlgT : class
 	{
 		const System.Reflection.BindingFlags
-			nonPublic_static = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-		MethodInfo mi = t.GetMethod(name, nonPublic_static);
+			static_flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+		MethodInfo mi = t.GetMethod(name, static_flags);
 		if (mi == null)
 			return null;
 		return Delegate.CreateDelegate(typeof(dlgT), mi, false) as dlgT;
