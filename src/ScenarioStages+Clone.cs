@@ -57,17 +57,17 @@ public static partial class ScenarioStages
 			}
 
 			// На каждый объект создаем клоны
-			GameObject adata = this.MainObject<GameObject>();
+			GameObject original = this.MainObject<GameObject>();
 			for (int i = 0; i < dest_gos.Count; i++)
 			{
 				GameObject go = dest_gos[i];
 				string xpr = dest_entry_xpr[i];
 				
-				GameObject cloned = GameObject.Instantiate(adata);
+				GameObject cloned = GameObject.Instantiate(original);
 				if (sname)
 					cloned.name = go.name;
 				else
-					cloned.name = adata.name;
+					cloned.name = original.name;
 				
 				if (stag)
 					cloned.tag = go.tag;

@@ -14,18 +14,18 @@ public static partial class ScenarioStages
 		
 		public override void Init(string cmd_name, string[] args)
 		{
-			foreach (GameObject comp in GatherObjects<GameObject>())
+			foreach (GameObject go in GatherObjects<GameObject>())
 			{
 				foreach (var arg in args)
 				{
 					// The argument is both a component name and a type name; Type.GetType needs a
 					// name it can resolve, such as an assembly-qualified one, otherwise nothing is
 					// added.
-					if (comp.GetComponent(arg) == null)
+					if (go.GetComponent(arg) == null)
 					{
 						Type t = Type.GetType(arg, false, false);
 						if (t != null)
-							comp.gameObject.AddComponent(t);
+							go.AddComponent(t);
 					}
 				}
 			}
@@ -43,11 +43,11 @@ public static partial class ScenarioStages
 		
 		public override void Init(string cmd_name, string[] args)
 		{
-			foreach (GameObject comp in GatherObjects<GameObject>())
+			foreach (GameObject go in GatherObjects<GameObject>())
 			{
 				foreach (var arg in args)
 				{
-					Component target = comp.GetComponent(arg);
+					Component target = go.GetComponent(arg);
 					if (target != null)
 						Component.Destroy(target);
 				}
@@ -71,11 +71,11 @@ public static partial class ScenarioStages
 			// false.
 			bool enable = cmd_name.EndsWith("enable");
 			
-			foreach (GameObject comp in GatherObjects<GameObject>())
+			foreach (GameObject go in GatherObjects<GameObject>())
 			{
 				foreach (var arg in args)
 				{
-					Component target = comp.GetComponent(arg);
+					Component target = go.GetComponent(arg);
 					if (target != null)
 						target.SetComponentEnabled(enable);
 				}

@@ -31,7 +31,7 @@ public static partial class ScenarioStages
 
 		private Vector3 cached_camera_pos;
 		private float cached_camera_size;
-		private float time_since_index_change;
+		private float index_change_time;
 		private Vector3 target_pos;
 		private Vector3 starting_pos;
 		private float target_size;
@@ -361,7 +361,7 @@ public static partial class ScenarioStages
 
 					cached_camera_pos = Camera.main.transform.position;
 					cached_camera_size = Camera.main.orthographicSize;
-					time_since_index_change = Time.time;
+					index_change_time = Time.time;
 					starting_pos = cached_camera_pos;
 					starting_size = cached_camera_size;
 					target_pos = cached_camera_pos;
@@ -451,7 +451,7 @@ public static partial class ScenarioStages
 			if (SequenceIndex != cached_index)
 			{
 				cached_index = SequenceIndex;
-				time_since_index_change = Time.time;
+				index_change_time = Time.time;
 				starting_pos = cam_pos;
 				starting_size = cam_size;
 
@@ -487,7 +487,7 @@ public static partial class ScenarioStages
 
 			// Плавное перемещение камеры
 			target_pos.z = cam_pos.z;
-			float t = Time.time - time_since_index_change;
+			float t = Time.time - index_change_time;
 			// Blend of the Hermite spline over CameraRelaxationTime; t=0 is the start pose and t=1
 			// the target.
 			t = Mathf.Clamp01(t / settings.CameraRelaxationTime);

@@ -61,22 +61,22 @@ public static partial class ScenarioStages
 			
 			// Groups are not expanded here because the filter applies to the group component
 			// itself.
-			foreach (GameObjectGroup go in GatherObjects<GameObjectGroup>(use_group: false))
+			foreach (GameObjectGroup group in GatherObjects<GameObjectGroup>(use_group: false))
 			{
 				if (name != null)
-					go.FilterName = name;
+					group.FilterName = name;
 				if (tag != null)
-					go.FilterTag = tag;
+					group.FilterTag = tag;
 				if (layers != null)
-					go.FilterLayers = layers.Value;
+					group.FilterLayers = layers.Value;
 				if (children != null)
-					go.FilterChildren = children.Value;
+					group.FilterChildren = children.Value;
 				if (inverse != null)
-					go.FilterInverse = inverse.Value;
+					group.FilterInverse = inverse.Value;
 				if (regex != null)
-					go.FilterRegex = regex.Value;
+					group.FilterRegex = regex.Value;
 				if (path != null)
-					go.FilterPath = path.Value;
+					group.FilterPath = path.Value;
 			}
 			
 			this.is_finished = true;

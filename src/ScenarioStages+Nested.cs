@@ -400,9 +400,9 @@ public static partial class ScenarioStages
 				// For assignments only the right-hand side is substituted, so the variable name on
 				// the left is never replaced by its own value.
 				delim = delim + 2;
-				string v = source_data.Substring(0, delim);
-				string name = source_data.Substring(delim);
-				source_data = v + PremodifyData(name, es);
+				string target = source_data.Substring(0, delim);
+				string value = source_data.Substring(delim);
+				source_data = target + PremodifyData(value, es);
 			}
 			else 
 				source_data = PremodifyData(source_data, es);
