@@ -164,15 +164,14 @@ public static partial class ScenarioStages
 				float ct = ScenarioPlayer.SyncTime;
 				// Speed is set so that all passes end at endtime: 2 loops with 4 seconds left give
 				// 0.5. The small lower bound avoids division by zero once endtime has passed.
-				spd = (float)(Mathf.Max(this.loops, 1) / Mathf.Max(this.endtime - ct, 1.4e-43f));
+				spd = Mathf.Max(this.loops, 1) / Mathf.Max(this.endtime - ct, 1.4e-43f);
 				absolute_time = true;
 			}
 			else if (!string.IsNullOrEmpty(this.time_arg))
 			{
 				// "T=2" means a pass lasts 2 seconds, so speed is 0.5 in absolute time; the global
 				// anim speed is not applied here.
-				float time = 1f / this.ParseFloatDefault(this.time_arg, 1);
-				spd = time;
+				spd = 1f / this.ParseFloatDefault(this.time_arg, 1);
 				absolute_time = true;
 			}
 			else
@@ -198,7 +197,7 @@ public static partial class ScenarioStages
 
 				// Вычисляем максимальную длительность анимации в группе анимаций (с учетом скорости воспроизведения)
 				if (absolute_time)
-					max_length = Mathf.Max(max_length, Mathf.Abs((float)(1f / spd)));
+					max_length = Mathf.Max(max_length, Mathf.Abs(1f / spd));
 				else
 					max_length = Mathf.Max(max_length, anim.length / Mathf.Abs(spd));
 			}
