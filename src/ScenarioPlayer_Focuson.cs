@@ -1,8 +1,7 @@
 public static class ScenarioPlayer_Focuson
 {
     /// <summary>
-    /// const values are copied into callers at compile time, so dependent code must be rebuilt
-    /// after a change.
+    /// The defaults of the focuson commands' options.
     /// </summary>
     public const float time = 0.5f;
 

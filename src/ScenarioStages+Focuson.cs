@@ -17,9 +17,9 @@ public static partial class ScenarioStages
 		{
 			SuperCam2 cam = MonoBehaviourSingleton<SuperCam2>.Instance;
 			// Small-screen values are set too, so one command serves both screen sizes.
-			cam.animDuration = FindFloatArg(args, "time", 0.5f);
-			cam.objectSpace = FindFloatArg(args, "size", 1f);
-			cam.objectSpaceSmall = FindFloatArg(args, "size_small", 1f);
+			cam.animDuration = FindFloatArg(args, "time", ScenarioPlayer_Focuson.time);
+			cam.objectSpace = FindFloatArg(args, "size", ScenarioPlayer_Focuson.size);
+			cam.objectSpaceSmall = FindFloatArg(args, "size_small", ScenarioPlayer_Focuson.size_small);
 			cam.useUiSpace = !ArgsContain(args, "noint");
 			cam.dontCheckChildInObjects = ArgsContain(args, "nochild");
 			cam.horizontalPos = FindFloatArg(args, "hpos");
@@ -72,8 +72,8 @@ public static partial class ScenarioStages
 				return;
 			}
 
-			cam.animDuration = FindFloatArg(args, "time", 0.5f);
-			cam.objectSpace = FindFloatArg(args, "size", 1f);
+			cam.animDuration = FindFloatArg(args, "time", ScenarioPlayer_Focuson.time);
+			cam.objectSpace = FindFloatArg(args, "size", ScenarioPlayer_Focuson.size);
 			cam.useUiSpace = !ArgsContain(args, "noint");
 			cam.dontCheckChildInObjects = ArgsContain(args, "nochild");
 			cam.horizontalPos = FindFloatArg(args, "hpos");
@@ -123,8 +123,8 @@ public static partial class ScenarioStages
 				return;
 			}
 
-			cam.animDuration = FindFloatArg(args, "time", 0.5f);
-			cam.objectSpaceSmall = FindFloatArg(args, "size", 1f);
+			cam.animDuration = FindFloatArg(args, "time", ScenarioPlayer_Focuson.time);
+			cam.objectSpaceSmall = FindFloatArg(args, "size", ScenarioPlayer_Focuson.size_small);
 			cam.useUiSpace = !ArgsContain(args, "noint");
 			cam.dontCheckChildInObjects = ArgsContain(args, "nochild");
 			cam.horizontalPosSmall = FindFloatArg(args, "hpos");
