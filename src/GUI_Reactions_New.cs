@@ -517,22 +517,19 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 			SplitStr(ref cmdString, "=");
 			var wobble = widget_under_mouse.GetComponent<WidgetWobbleReaction>();
 
-			// The case labels are ComputeStringHash values of the command names. Each case
-			// compares the string again, so a different command with the same hash does nothing. A
-			// new command needs its own hash label plus that string check.
-			switch (ComputeStringHash(cmdString))
+			switch (cmdString)
 			{
-				case 3536372366u:
+				case "home":
 				{
-					if (cmdString == "home" && __unlock_home)
+					if (__unlock_home)
 					{
 						HomeButton();
 					}
 					break;
 				}
-				case 1625775759u:
+				case "dancing":
 				{
-					if (!(cmdString == "dancing" && __unlock_mode))
+					if (!__unlock_mode)
 					{
 						break;
 					}
@@ -545,9 +542,9 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 						ChooseScript123.TapDancing = true;
 					break;
 				}
-				case 3260637381u:
+				case "drawing":
 				{
-					if (!(cmdString == "drawing" && __unlock_mode))
+					if (!__unlock_mode)
 					{
 						break;
 					}
@@ -560,25 +557,24 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 					ChooseScript123.TapDrawing = true;
 					break;
 				}
-				case 2663290958u:
-                    if (cmdString == "camera")
+				case "camera":
                     {
                         Debug.LogError("游戏结束GUI_Reactions_New脚本");
                         ScreenshotManager.SaveScreenshot("TestScreenshot", "MyScreenshots");
                     }
                     break;
-				case 2220107398u:
-                    if (cmdString == "arrow" && __unlock_arrow)
+				case "arrow":
+                    if (__unlock_arrow)
                     {
                         ButtonArrow();
                     }
                     break;
 				//LIKE AUTO WIN
-				case 1644825396u:
+				case "camera2":
                     {
                         // Auto-completes every living, enabled contour and removes the fade and
                         // accept delays for the rest of the session.
-                        if (cmdString == "camera2" && settings != null)
+                        if (settings != null)
                         {
                             var contours = SceneObjects.Components<ContourDrawable>();
                             foreach (var draw in contours)
@@ -590,8 +586,8 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
                         }
                         break;
                     }
-				case 1555467752u:
-				{ if (cmdString == "next" && stage_nextALlowed && Time.time > this.ArrowRefractoryTime_Next)
+				case "next":
+				{ if (stage_nextALlowed && Time.time > this.ArrowRefractoryTime_Next)
 				{
 						_isCanPlayVoicePencil = false;
 						ScenarioUtils.PlaySound(this.Sound_PrevNext);
@@ -603,8 +599,8 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
                     }
 					break;
 				}
-				case 467038368u:
-                    if (cmdString == "number" && stage_nextALlowed && Time.time > this.ArrowRefractoryTime_Next)
+				case "number":
+                    if (stage_nextALlowed && Time.time > this.ArrowRefractoryTime_Next)
                     {
                         ScenarioUtils.PlaySound(this.Sound_PrevNext);
                         this.ArrowRefractoryTime_Next = Time.time + this.ArrowRefractoryTime;
@@ -612,9 +608,9 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
 						ScenarioStages.Stage_Draw.NextSequence();
                     }
                     break;
-				case 3475961776u:
+				case "prev":
 				{
-						if (cmdString == "prev" && stage_prevALlowed && Time.time > this.ArrowRefractoryTime_Next)
+						if (stage_prevALlowed && Time.time > this.ArrowRefractoryTime_Next)
 						{
 						_isCanPlayVoicePencil = false;
 						ScenarioUtils.PlaySound(this.Sound_PrevNext);
@@ -624,8 +620,8 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
                     }
 					break;
 				}
-				case 1031692888u:
-                    if (cmdString == "color" && settings != null)
+				case "color":
+                    if (settings != null)
                     {
                         SelectColor(wobble);
                     }
@@ -1052,19 +1048,5 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
             Messenger.RemoveListener<string>("ClickPers", GetPers);
         }
         ScreenshotManager.OnScreenshotTaken -= ScreenshotTaken;
-    }
-
-    uint ComputeStringHash(string s)
-    {
-        uint hash = 0;
-        if (s != null)
-        {
-            hash = 2166136261;
-            // FNV-1a over the UTF-16 code units: start at 2166136261, XOR each char, multiply by
-            // 16777619 and keep the low 32 bits. A null string hashes to 0 and so matches no case
-            // below.
-            for (int i = 0; i < s.Length; ++i) { hash = (uint)((s[i] ^ hash) * 16777619); }
-        }
-        return hash;
     }
 }
