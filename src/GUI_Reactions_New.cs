@@ -183,12 +183,12 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         {
             if (PlayerPrefs.GetInt("IsVoice", 1) == 1)
             {
-                SetValue("[vol]", 1);
+                SetValue(_scnVoiceVolume, 1);
                 Audio.VoiceVolume = 1;
             }
             else
             {
-                SetValue("[vol]", 0);
+                SetValue(_scnVoiceVolume, 0);
                 Audio.VoiceVolume = 0;
             }
 
@@ -314,7 +314,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
     void HomeButton()
     {
         // Goes home directly when [ura] is below 2 and the stored [endpers] equals 10.
-        if (GetValue("[ura]") < 2 && PlayerPrefs.GetInt(VarNumPersDraw) == 10)
+        if (GetValue(VarNum) < 2 && PlayerPrefs.GetInt(VarNumPersDraw) == 10)
         {
             HomeNow();
             return;
@@ -332,7 +332,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
     const string VarNum = "[ura]";
     public void ButtonArrow()
     {
-        if (GetValue(VarNum) < 2 && PlayerPrefs.GetInt("[endpers]") == 10)
+        if (GetValue(VarNum) < 2 && PlayerPrefs.GetInt(VarNumPersDraw) == 10)
         {
             ArrowNow(); 
             return;
@@ -429,7 +429,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         Debug.Log(":::::ArrowNow");
         // The interstitial is shown and [arrow] is set unless all 10 characters are finished, or
         // MyVarPref is positive.
-        if (PlayerPrefs.GetInt("[endpers]") != 10 || PlayerPrefs.GetInt("MyVarPref")>0)
+        if (PlayerPrefs.GetInt(VarNumPersDraw) != 10 || PlayerPrefs.GetInt("MyVarPref")>0)
         {
             PlayerPrefs.SetInt("[arrow]", 1);
             YAdsController.ShowInsert(1, "插屏_通关");

@@ -32,7 +32,7 @@ public class GalleryHint : MonoBehaviour
 	{
 		// The saved index of the character to draw picks the child to point at; with no saved
 		// value it reads 0.
-		NumPersRealDraw = PlayerPrefs.GetInt("[endpers]");
+		NumPersRealDraw = PlayerPrefs.GetInt(VarNumPersDraw);
 		// From index 9 on, the hint is never shown.
 		if (NumPersRealDraw >= 9)
 		{
