@@ -946,52 +946,45 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
                     // 166|92|41
                     if (r == 166 && g == 92 && b == 41)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("BROWN");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("BROWN");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
                     // 255|50|170
                     if (r == 255 && g == 50 && b == 170)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("PINK");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("PINK");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
 
                     // 255|0|0
                     if (r == 255 && g == 0 && b == 0)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("RED");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("RED");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
                     // 253|246|18
                     if (r == 253 && g == 246 && b == 18)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("YELLOW");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("YELLOW");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
                     // 0|230|0
                     if (r == 0 && g == 230 && b == 0)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("GREEN");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("GREEN");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
                     // 0|125|255
                     if (r == 0 && g == 125 && b == 255)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("BLUE");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("BLUE");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
                     // 178|0|178
                     if (r == 178 && g == 0 && b == 178)
                     {
-                        var audio2 = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("VIOLET");
-                        var str = Audio.GroupName_Voice;
-                        Audio.PlaySound(audio2, 1f, 1f, false, false, null, str);
+                        var clip = MonoBehaviourSingleton<AudioBundle>.Instance.GetAudioClip("VIOLET");
+                        Audio.PlaySound(clip, 1f, 1f, false, false, null, Audio.GroupName_Voice);
                     }
 
 
