@@ -720,21 +720,20 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
         // The flag array is sized on the first call. random_colors must not change length after
         // that.
         if (random_color_used == null) random_color_used = new bool[n];
-        int count_free = 0;
-        // Despite its name, count_free counts the entries already used.
-        for (int i = 0; i < n; ++i) if (random_color_used[i]) ++count_free;
+        int count_used = 0;
+        for (int i = 0; i < n; ++i) if (random_color_used[i]) ++count_used;
         // When all are used, every flag is cleared except the last pick. random_color_id is
         // already at least 0 here, because the flags can only fill up through earlier picks.
-        if (count_free == n)
+        if (count_used == n)
         {
             for (int i = 0; i < n; ++i) random_color_used[i] = false;
             random_color_used[random_color_id] = true;
-            count_free = 1;
+            count_used = 1;
         }
-        var count_free_inverse = n - count_free;
+        var count_free = n - count_used;
         // counter is the position among the unused entries. Example: with n = 5 and 2 used,
         // Range(0, 3) gives 0..2 and picks the first, second or third unused entry.
-        int chosen = 0, counter = UnityEngine.Random.Range(0, count_free_inverse);
+        int chosen = 0, counter = UnityEngine.Random.Range(0, count_free);
         for (int i = 0; i < n; ++i)
         {
             if (random_color_used[i]) continue;
