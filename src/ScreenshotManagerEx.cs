@@ -9,13 +9,13 @@ public static class ScreenshotManagerEx
 	/// </summary>
 	public static void SaveExisting_ThreadSleep(string filePath)
 	{
-		bool flag = false;
+		bool scanned = false;
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.ryanwebb.androidscreenshot.MainActivity");
-			while (!flag)
+			while (!scanned)
 			{
-				flag = androidJavaClass.CallStatic<bool>("scanMedia", new object[]
+				scanned = androidJavaClass.CallStatic<bool>("scanMedia", new object[]
 				{
 					filePath
 				});
