@@ -924,7 +924,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton<GUI_Reactions_New>
             // A voiced audio object under the main camera whose name is not a pencil, colour or
             // button clip blocks the colour name for this one selection. This keeps the colour
             // names from playing over other speech.
-            var childs = (Camera.main).gameObject.GetComponentsInChildren<Transform>();
+            var childs = Camera.main.gameObject.GetComponentsInChildren<Transform>();
             foreach (var child in childs)
             {
 				if (child.gameObject.name.Contains("Audio") && !child.gameObject.name.Contains("pencil") && !child.gameObject.name.Contains("pensil") && !child.gameObject.name.Contains("BROWN") && !child.gameObject.name.Contains("PINK") && !child.gameObject.name.Contains("RED") && !child.gameObject.name.Contains("YELLOW") && !child.gameObject.name.Contains("GREEN") && !child.gameObject.name.Contains("BLUE") && !child.gameObject.name.Contains("VIOLET") && !child.gameObject.name.Contains("button"))

@@ -276,7 +276,7 @@ public static class TriSerializer {
 	
 	while (count >= n && i < maxI)
 	  {
-	    data[i] = (((int)buffer & m) + id_min) + data[i-1];
+	    data[i] = ((buffer & m) + id_min) + data[i-1];
 	    buffer >>= n;
 	    count -= n;
 	    i++;

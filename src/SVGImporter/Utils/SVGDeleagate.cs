@@ -19,7 +19,7 @@ namespace SVGImporter.Utils {
             if (invocationList == null || invocationList.Length == 0)
                 return false;
             for (int index = 0; index < invocationList.Length; ++index) {
-                if (invocationList[index].Equals((object)compare))
+                if (invocationList[index].Equals(compare))
                     return true;
             }
             return false;
@@ -35,7 +35,7 @@ namespace SVGImporter.Utils {
             if (invocationList == null || invocationList.Length == 0)
                 return false;
             for (var index = 0; index < invocationList.Length; ++index) {
-                if (invocationList[index].Equals((object)compare))
+                if (invocationList[index].Equals(compare))
                     return true;
             }
             return false;
@@ -48,7 +48,7 @@ namespace SVGImporter.Utils {
             if (invocationList == null || invocationList.Length == 0)
                 return false;
             for (int index = 0; index < invocationList.Length; ++index) {
-                if (invocationList[index].Equals((object)compare))
+                if (invocationList[index].Equals(compare))
                     return true;
             }
             return false;
@@ -61,7 +61,7 @@ namespace SVGImporter.Utils {
             if (invocationList == null || invocationList.Length == 0)
                 return false;
             for (int index = 0; index < invocationList.Length; ++index) {
-                if (invocationList[index].Equals((object)compare))
+                if (invocationList[index].Equals(compare))
                     return true;
             }
             return false;
@@ -74,7 +74,7 @@ namespace SVGImporter.Utils {
             if (invocationList == null || invocationList.Length == 0)
                 return false;
             for (int index = 0; index < invocationList.Length; ++index) {
-                if (invocationList[index].Equals((object)compare))
+                if (invocationList[index].Equals(compare))
                     return true;
             }
             return false;
