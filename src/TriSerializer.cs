@@ -8,7 +8,6 @@ using UnityEngine;
 /// deltas, with one 2-bit code per triangle. Read rebuilds the index list from the bytes.
 /// </summary>
 public static class TriSerializer {
-  [System.Diagnostics.DebuggerHidden]
   public static IEnumerable<int[]> GetSubmeshes( Mesh mesh )
   {
     int i;
