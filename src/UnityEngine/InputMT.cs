@@ -350,14 +350,14 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 		any_key_prev = AnyKey;
 
 
-		var result = new { menu = default(InputMTMenu) };
+		InputMTMenu menu = null;
 		// Ascending sort puts the highest Priority last. Only the last menu gets focus. Destroyed
 		// menus are removed from the end until a live one is found; dead entries lower in the list
 		// stay.
 		menus.Sort((InputMTMenu menuA, InputMTMenu menuB) => { return menuA.Priority.CompareTo(menuB.Priority); });
 		while (menus.Count != 0) {
-			result = new { menu = menus[menus.Count - 1] };
-			if (result.menu)
+			menu = menus[menus.Count - 1];
+			if (menu)
 				break;
 			menus.RemoveAt(menus.Count - 1);
 		}
@@ -365,15 +365,15 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 
 		// While no direction is held, the first repeat waits max(RepeatDelay, RepeatTime, 0.05)
 		// seconds. Later repeats use max(RepeatTime, 0.05).
-		if (moveX == 0 && moveY == 0 && result.menu) {
-			key_repeat_period = Mathf.Max(result.menu.RepeatDelay,
-				Mathf.Max(result.menu.RepeatTime, min_navigation_delay));
+		if (moveX == 0 && moveY == 0 && menu) {
+			key_repeat_period = Mathf.Max(menu.RepeatDelay,
+				Mathf.Max(menu.RepeatTime, min_navigation_delay));
 		}
 
-		if (result.menu) {
+		if (menu) {
 			//Turn Menu on and off when takes focus.
-			if (last_menu != result.menu) {
-				result.menu.OnActivation();
+			if (last_menu != menu) {
+				menu.OnActivation();
 			}
 
 			float time = Time.realtimeSinceStartup;
@@ -394,8 +394,8 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 
 			//Repeat key hold
 			if ((moveX != 0 || moveY != 0) &&
-				result.menu.RepeatTime > 0 && time > last_navigation_time + key_repeat_period) {
-				key_repeat_period = Mathf.Max(result.menu.RepeatTime, (min_navigation_delay));
+				menu.RepeatTime > 0 && time > last_navigation_time + key_repeat_period) {
+				key_repeat_period = Mathf.Max(menu.RepeatTime, (min_navigation_delay));
 
 				last_navigation_time = time;
 				press1X = moveX != 0;
@@ -408,71 +408,71 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 				Bounds total_bounds = default(Bounds);
 				bool bounds_init = false;
 
-				result.menu.Process((InputMTButton btn) => {
+				menu.Process((InputMTButton btn) => {
 					//Selectable could not be deactivated, but Interactable could.
 					if (btn.Selectable) {
 						btn.UpdateBounds(ref total_bounds, ref bounds_init);
 					} else //Not Selectable Buttons Checker
 					  {
-						CheckButton(result.menu, btn);
+						CheckButton(menu, btn);
 					}
 				});
 
 
 				if ((press1X || press1Y) && bounds_init && !drag_obj) {
 					//Find new target element and navigate.
-					var prev_sel = MoveSelection(result.menu, total_bounds,
+					var prev_sel = MoveSelection(menu, total_bounds,
 						press1X, press1Y);
-					var cur_sel = result.menu.Selected;
+					var cur_sel = menu.Selected;
 					if (press1X) {
-						TrySendMessage(result.menu.Selected, "OnMouseNavigate" + (moveX >= 0 ? "Right" : "Left") + "MT");
+						TrySendMessage(menu.Selected, "OnMouseNavigate" + (moveX >= 0 ? "Right" : "Left") + "MT");
 					}
 
 					if (press1Y) {
-						TrySendMessage(result.menu.Selected, "OnMouseNavigate" + (moveY >= 0 ? "Up" : "Down") + "MT");
+						TrySendMessage(menu.Selected, "OnMouseNavigate" + (moveY >= 0 ? "Up" : "Down") + "MT");
 					}
 
 					// The new selection is applied only if the navigate messages left the
 					// selection unchanged.
-					if (prev_sel && result.menu.Selected == cur_sel) {
+					if (prev_sel && menu.Selected == cur_sel) {
 						//Apply new selection unless messages changed it.
-						result.menu.Selected = prev_sel;
+						menu.Selected = prev_sel;
 					}
 
 					//Cursor
-					if (result.menu.Selected && result.menu.EmulateMouse) {
+					if (menu.Selected && menu.EmulateMouse) {
 						//Move cursor to new position
-						var btn = result.menu.Selected.GetComponent<InputMTButton>();
-						var rect = btn ? btn.bounds : InputMTButton.CalcBounds(result.menu.Selected);
+						var btn = menu.Selected.GetComponent<InputMTButton>();
+						var rect = btn ? btn.bounds : InputMTButton.CalcBounds(menu.Selected);
 						MousePosFromBounds(rect);
 
 						//Simulate click on actionable elements
 						if (btn && btn.ReactToSelection) {
 							//No native way to do this, so messages are sent manually
 							_mouseButton0.Press();
-							TrySendMessage(result.menu.Selected, "OnMouseDownMT");
-							TrySendMessage(result.menu.Selected, "OnMouseUpAsButtonMT");
-							TrySendMessage(result.menu.Selected, "OnMouseUpMT");
+							TrySendMessage(menu.Selected, "OnMouseDownMT");
+							TrySendMessage(menu.Selected, "OnMouseUpAsButtonMT");
+							TrySendMessage(menu.Selected, "OnMouseUpMT");
 						}
 					}
 				}
 
 
-				if (result.menu.Selected) {
+				if (menu.Selected) {
 					//Interactable Button Checker
-					var btn = result.menu.Selected.GetComponent<InputMTButton>();
+					var btn = menu.Selected.GetComponent<InputMTButton>();
 					if (btn) {
-						CheckButton(result.menu, btn, result.menu.ButtonName);
+						CheckButton(menu, btn, menu.ButtonName);
 					}
 				}
 			}
 		}
 
-		last_menu = result.menu;
+		last_menu = menu;
 
 
 		//디디 Touch stuff 디디
-		GameObject hit_obj = result.menu ? result.menu.Selected : prev_hit_obj;
+		GameObject hit_obj = menu ? menu.Selected : prev_hit_obj;
 
 		//Do raycast regadless menu, because either there could be non-menu objects which also has to receive hover event
 		//or if mouse is over menu then it could highlight item.
@@ -480,8 +480,8 @@ public class InputMT: MonoBehaviourSingleton<InputMT>
 			hit_obj = Raycast(mousePosition);
 		// A raycast hit overrides key selection whenever the pointer moved or a real mouse is in
 		// use.
-		if (result.menu)
-			result.menu.Selected = hit_obj;
+		if (menu)
+			menu.Selected = hit_obj;
 
 		//Events.
 
