@@ -140,7 +140,7 @@ public class CustomAudioModeBtn : MonoBehaviour {
 			{
 				string str = "_fvtAuto_" + audioObj.name;
 
-				audioObj = GameObject.Instantiate(audioObj) as GameObject;
+				audioObj = GameObject.Instantiate(audioObj);
 				audioObj.name = str;
 				DontDestroyOnLoad(audioObj);
 				_audio = audioObj.GetComponent<AudioSource>();

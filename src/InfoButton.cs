@@ -82,7 +82,7 @@ public class InfoButton : ButtonWidget
         GameObject prefabUIView = Resources.Load(uri) as GameObject;
         if (prefabUIView == null) return false;
         
-        GameObject uiView = (GameObject) GameObject.Instantiate(prefabUIView);
+        GameObject uiView = GameObject.Instantiate(prefabUIView);
         GlobalSingletonBehaviour<AppState>.instance.uiViewMode |= infoSettings.infoUIViewMode;
         uiView.name = prefabUIView.name;
         

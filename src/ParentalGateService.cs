@@ -59,7 +59,7 @@ public class ParentalGateService : IParentalGateService {
         }
 
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = cam.transform.position + Vector3.forward;
             _uiView.transform.localScale = Vector3.Scale(MgCommonUtils.ScaleUnitToPoint(cam) * (Vector3.right + Vector3.up) + Vector3.forward, _uiView.transform.localScale);
             // Assumes the prefab carries a BaseParentalGateController; without one this line
@@ -85,7 +85,7 @@ public class ParentalGateService : IParentalGateService {
             _uiView = Resources.Load<GameObject>(safeUri);
         }
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = positionUIView;
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
         }
@@ -107,7 +107,7 @@ public class ParentalGateService : IParentalGateService {
             _uiView = Resources.Load<GameObject>(safeUri);
         }
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = positionUIView;
             _uiView.transform.localScale = localScaleUIView;
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -134,7 +134,7 @@ public class ParentalGateService : IParentalGateService {
         }
 
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = cam.transform.position + Vector3.forward;
             _uiView.transform.localScale = Vector3.Scale(MgCommonUtils.ScaleUnitToPoint(cam) * (Vector3.right + Vector3.up) + Vector3.forward, _uiView.transform.localScale);
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -164,7 +164,7 @@ public class ParentalGateService : IParentalGateService {
         }
 
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = cam.transform.position + Vector3.forward;
             _uiView.transform.localScale = Vector3.Scale(MgCommonUtils.ScaleUnitToPoint(cam) * (Vector3.right + Vector3.up) + Vector3.forward, _uiView.transform.localScale);
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -193,7 +193,7 @@ public class ParentalGateService : IParentalGateService {
             _uiView = Resources.Load<GameObject>(safeUri);
         }
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.position = positionUIView;
             _uiView.transform.localScale = localScaleUIView;
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -224,7 +224,7 @@ public class ParentalGateService : IParentalGateService {
             _uiView = Resources.Load<GameObject>(safeUri);
         }
         if (_uiView != null) {
-            _uiView = GameObject.Instantiate(_uiView) as GameObject;
+            _uiView = GameObject.Instantiate(_uiView);
             _uiView.transform.parent = parentUIView.transform;
             // World position is set after parenting, so the view sits at world (0,0,-1) whatever
             // the parent's position.

@@ -43,7 +43,7 @@ public class ScaleParticlesToCamera : MonoBehaviour
 		// A delay lets particle children created in the first frames get scaled as well.
 		if (this.delayInFrames > 0)
 		{
-			base.StartCoroutine(CoroutineHandler.WaitForANumberOfFrames(this.delayInFrames, new Action(this.ScaleIfNeeded)));
+			base.StartCoroutine(CoroutineHandler.WaitForANumberOfFrames(this.delayInFrames, this.ScaleIfNeeded));
 		}
 		else
 		{

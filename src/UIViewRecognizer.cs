@@ -83,7 +83,7 @@ public class UIViewRecognizer : MonoBehaviour
 		// the exit form inside the active UI container, or goes home.
 		if (Input.GetKeyUp(KeyCode.Escape))
 		{
-			if ((bool)GameObject.Find("exitForm(Clone)"))
+			if (GameObject.Find("exitForm(Clone)"))
 			{
 				return;
 			}
