@@ -55,10 +55,10 @@ public class CloseUIView : ButtonWidget
   /// </summary>
   protected override bool DoBreakTouch()
   {
-    bool flag = base.DoBreakTouch();
-    if (flag)
+    bool refused = base.DoBreakTouch();
+    if (refused)
       Messenger.Broadcast("MageAppUIViewEvent.breakCloseUIView", UIViewMode);
-    return flag;
+    return refused;
   }
 
   protected override void DoTouch()

@@ -138,10 +138,10 @@ public class CustomAudioModeBtn : MonoBehaviour {
 			GameObject audioObj = Resources.Load(uriAudioObject) as GameObject;
 			if (audioObj != null)
 			{
-				string str = "_fvtAuto_" + audioObj.name;
+				string objectName = "_fvtAuto_" + audioObj.name;
 
 				audioObj = GameObject.Instantiate(audioObj);
-				audioObj.name = str;
+				audioObj.name = objectName;
 				DontDestroyOnLoad(audioObj);
 				_audio = audioObj.GetComponent<AudioSource>();
 			}

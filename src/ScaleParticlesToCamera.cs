@@ -22,19 +22,18 @@ public class ScaleParticlesToCamera : MonoBehaviour
 		{
 			return;
 		}
-		ParticleSystem[] componentsInChildren = base.GetComponentsInChildren<ParticleSystem>();
-		if (componentsInChildren == null || componentsInChildren.Length == 0)
+		ParticleSystem[] particleSystems = base.GetComponentsInChildren<ParticleSystem>();
+		if (particleSystems == null || particleSystems.Length == 0)
 		{
 			return;
 		}
 		// Ratio of the current camera to the reference; e.g. 384 / 768 halves every child particle
 		// size.
-		float num = this.baseCamComp.orthographicSize / this.baseOrthoSize;
-		ParticleSystem[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		float scale = this.baseCamComp.orthographicSize / this.baseOrthoSize;
+		for (int i = 0; i < particleSystems.Length; i++)
 		{
-			ParticleSystem particleSystem = array[i];
-			particleSystem.startSize *= num;
+			ParticleSystem particleSystem = particleSystems[i];
+			particleSystem.startSize *= scale;
 		}
 	}
 

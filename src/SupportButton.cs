@@ -57,19 +57,19 @@ public class SupportButton : BaseOpenUrlButton
 
         if(string.IsNullOrEmpty(_body))
         {
-            string name = Environment.NewLine;
+            string lineBreak = Environment.NewLine;
             // Each detail line ends with ';' before the line break.
-            string newline = ';' + name;
+            string newline = ';' + lineBreak;
             string milestone = "--------------------------------------";
             AppSettings.AppInformation appInfo = AppSettings.instance.appInfo;
             string appVersion = string.Empty;
 			appVersion = Application.version;
             StringBuilder line = new StringBuilder();
 
-            line.Append(milestone + name);
+            line.Append(milestone + lineBreak);
             if(GlobalSingletonBehaviour<AppState>.instance.currentLang == MageAppUILang.ru)
-                line.Append("ТЕХНИЧЕСКАЯ ИНФОРМАЦИЯ ДЛЯ СЛУЖБЫ ПОДДЕРЖКИ:" + name);
-            else line.Append("TECHNICAL INFORMATION FOR SUPPORT:" + name);
+                line.Append("ТЕХНИЧЕСКАЯ ИНФОРМАЦИЯ ДЛЯ СЛУЖБЫ ПОДДЕРЖКИ:" + lineBreak);
+            else line.Append("TECHNICAL INFORMATION FOR SUPPORT:" + lineBreak);
             line.Append(" - BUNDLE: " + BundleInfoBindings.bundleIdentifier + newline);
             line.Append(" - INTERNAL_NAME: " + appInfo.bundleIdentifier + " ("+appVersion + ")" + newline);
             line.Append(" - OS: " + SystemInfo.operatingSystem).Append("; " + SystemInfo.deviceModel + newline);
@@ -79,8 +79,8 @@ public class SupportButton : BaseOpenUrlButton
             line.Append(" - UNITY_VER: " + Application.unityVersion + newline);
             line.Append(milestone);
             if(GlobalSingletonBehaviour<AppState>.instance.currentLang == MageAppUILang.ru)
-                line.Append(name + "ТЕКСТ СООБЩЕНИЯ:" + name + name);
-            else line.Append(name + "ENTER YOUR MESSAGE:" + name + name);
+                line.Append(lineBreak + "ТЕКСТ СООБЩЕНИЯ:" + lineBreak + lineBreak);
+            else line.Append(lineBreak + "ENTER YOUR MESSAGE:" + lineBreak + lineBreak);
             
             _body = line.ToString();
             _body = Uri.EscapeDataString(_body);

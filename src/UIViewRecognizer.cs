@@ -40,13 +40,13 @@ public class UIViewRecognizer : MonoBehaviour
 		_obj = GameObject.Find("UIContainer");
 		if (_obj != null)
 		{
-			CloseUIView componentInChildren = _obj.GetComponentInChildren<CloseUIView>();
-			if (componentInChildren == null)
+			CloseUIView closeButton = _obj.GetComponentInChildren<CloseUIView>();
+			if (closeButton == null)
 			{
 				return;
 			}
-			componentInChildren.Invoke("DoTouch", 0f);
-			_obj = componentInChildren.UIView;
+			closeButton.Invoke("DoTouch", 0f);
+			_obj = closeButton.UIView;
 		}
 		MgAudioHelper.Click();
 		// Marks a close as in progress so further Escape presses are ignored until the view goes
@@ -96,13 +96,13 @@ public class UIViewRecognizer : MonoBehaviour
 				}
 				return;
 			}
-			GameObject gameObject = GameObject.Find("UIContainer");
-			if (gameObject != null && gameObject.activeInHierarchy)
+			GameObject container = GameObject.Find("UIContainer");
+			if (container != null && container.activeInHierarchy)
 			{
-				GameObject gameObject2 = Object.Instantiate(exitView);
-				gameObject2.transform.parent = gameObject.transform;
-				gameObject2.transform.localPosition = Vector3.zero;
-				gameObject2.transform.localScale = Vector3.one;
+				GameObject exitForm = Object.Instantiate(exitView);
+				exitForm.transform.parent = container.transform;
+				exitForm.transform.localPosition = Vector3.zero;
+				exitForm.transform.localScale = Vector3.one;
 			}
 			else
 			{
