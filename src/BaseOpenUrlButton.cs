@@ -53,11 +53,9 @@ public class BaseOpenUrlButton : ButtonWidget
     
     protected override bool DoBreakTouch()
     {
-        bool result = (!ignoreLockWidget &&
+        return (!ignoreLockWidget &&
             GlobalSingletonBehaviour<AppState>.instance.lockWidgets) || 
             !widgetSettings.canExecute; 
-        
-        return result;
     }
     
     

@@ -21,7 +21,7 @@ ScenarioPlayer.global_vars[nameVar] = Convert.ToString(varValue);}
 
 int GetValue(string NameVar)
 {if (!ScenarioPlayer.global_vars.ContainsKey(NameVar)) {return 0;}
-int num = Convert.ToInt32(ScenarioPlayer.global_vars[NameVar]);return num;}
+return Convert.ToInt32(ScenarioPlayer.global_vars[NameVar]);}
 
 protected override void DoTouch() {
 base.DoTouch();

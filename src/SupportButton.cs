@@ -62,8 +62,7 @@ public class SupportButton : BaseOpenUrlButton
             string newline = ';' + lineBreak;
             string milestone = "--------------------------------------";
             AppSettings.AppInformation appInfo = AppSettings.instance.appInfo;
-            string appVersion = string.Empty;
-			appVersion = Application.version;
+            string appVersion = Application.version;
             StringBuilder line = new StringBuilder();
 
             line.Append(milestone + lineBreak);
