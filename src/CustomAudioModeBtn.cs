@@ -68,7 +68,7 @@ public class CustomAudioModeBtn : MonoBehaviour {
 	/// <returns>The touch.</returns>
 	public bool DependencyDoTouch()
 	{
-		DoLinckTouch();
+		DoLinkTouch();
 		return true;
 	}
 
@@ -97,7 +97,7 @@ public class CustomAudioModeBtn : MonoBehaviour {
 	/// <summary>
 	/// Callbacks for OnTouch
 	/// </summary>
-	private void DoLinckTouch()
+	private void DoLinkTouch()
 	{
 
 		// The mode flips even when no audio is ready, but it is saved only when audio is ready.
