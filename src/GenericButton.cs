@@ -1,46 +1,14 @@
 using System;
-using System.Diagnostics;
 
 public class GenericButton : ButtonWidget
 {
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private EventHandler<EventArgs> _selected;
-
-	/// <summary>
-	/// The add and remove handlers use compare-and-swap loops, so concurrent subscribers never lose
-	/// each other's handlers.
-	/// </summary>
-	public event EventHandler<EventArgs> Selected
-	{
-		add
-		{
-			EventHandler<EventArgs> eventHandler = this._selected;
-			EventHandler<EventArgs> eventHandler2;
-			do
-			{
-				eventHandler2 = eventHandler;
-				eventHandler = global::System.Threading.Interlocked.CompareExchange(ref this._selected, (EventHandler<EventArgs>)global::System.Delegate.Combine(eventHandler2, value), eventHandler);
-			}
-			while (eventHandler != eventHandler2);
-		}
-		remove
-		{
-			EventHandler<EventArgs> eventHandler = this._selected;
-			EventHandler<EventArgs> eventHandler2;
-			do
-			{
-				eventHandler2 = eventHandler;
-				eventHandler = global::System.Threading.Interlocked.CompareExchange(ref this._selected, (EventHandler<EventArgs>)global::System.Delegate.Remove(eventHandler2, value), eventHandler);
-			}
-			while (eventHandler != eventHandler2);
-		}
-	}
+	public event EventHandler<EventArgs> Selected;
 
 	protected void OnSelected(EventArgs e)
 	{
 		// Copies the handler into a local first, so an unsubscribe between the null check and the
 		// call cannot cause a null call.
-		EventHandler<EventArgs> eventHandler = this._selected;
+		EventHandler<EventArgs> eventHandler = this.Selected;
 		if (eventHandler != null)
 		{
 			eventHandler(this, e);
