@@ -128,7 +128,7 @@ namespace RENNOVIA.Services.CrossPromotion
             CrossUtils.SetParent(parent.transform, transform);
 
             CrossUtils.SetParent(args.prefab.transform, parent.transform);
-            var iconCtrlComp = (PromoIconOriginal)CrossUtils.SafeAddComponent<PromoIconOriginal>(parent);
+            var iconCtrlComp = CrossUtils.SafeAddComponent<PromoIconOriginal>(parent);
             iconCtrlComp.Init(appTag, lang, StringUtils.GetBundleRevisionFromBundleName(args.bundleName));
             // Fires with no null check, so a listener must be subscribed before the first icon
             // finishes.
@@ -181,7 +181,7 @@ namespace RENNOVIA.Services.CrossPromotion
             var parent = new GameObject(bannerObjName);
             CrossUtils.SetParent(parent.transform, transform);
             CrossUtils.SetParent(args.prefab.transform, parent.transform);
-            var bannerCtrlComp = (PromoBannerOriginal)CrossUtils.SafeAddComponent<PromoBannerOriginal>(parent);
+            var bannerCtrlComp = CrossUtils.SafeAddComponent<PromoBannerOriginal>(parent);
             bannerCtrlComp.appTag = appTag;
             bannerCtrlComp.bundleRevision = StringUtils.GetBundleRevisionFromBundleName(args.bundleName);
         }

@@ -266,7 +266,6 @@ namespace RENNOVIA.Services.CrossPromotion
 
     #region Internal logic
 
-    [DebuggerHidden]
     private IEnumerator WaitingForLanguage()
     {
       yield return new WaitForSeconds(_loadNewLangDelay);
@@ -496,7 +495,7 @@ namespace RENNOVIA.Services.CrossPromotion
       // Analytics saved by the previous session are sent once at start.
       CPBundleLoadingAnalytics.SendAnalyticsFromPreviousSession();
 
-      if ((Caching.cacheCount > 0))
+      if (Caching.cacheCount > 0)
       {
         // Deleting all cached bundles is possible only in debug builds and only when the remote
         // flag is set; otherwise the cache is kept and given an expiration delay instead.

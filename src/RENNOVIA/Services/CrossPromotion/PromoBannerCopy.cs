@@ -103,7 +103,7 @@ namespace RENNOVIA.Services.CrossPromotion
                     else
                     {
                         float dpi = SysUtilsProxy.dpi;
-                        fullSize.y -= 0.3f * dpi * (fullSize.y / (float)Screen.height);
+                        fullSize.y -= 0.3f * dpi * (fullSize.y / Screen.height);
                     }
                 }
 
