@@ -133,8 +133,7 @@ namespace RENNOVIA.Services.CrossPromotion
         {
             string value = GetString(key, string.Empty, logResult);
             // Both an absent key and a stored empty string yield the default.
-            DateTimeOffset result = (!string.IsNullOrEmpty(value)) ? value.ToUtcDateTime() : defaultValue;
-            return result;
+            return (!string.IsNullOrEmpty(value)) ? value.ToUtcDateTime() : defaultValue;
         }
 
         public static void SetCurrentTimeOffset(string key, bool logResult = false)

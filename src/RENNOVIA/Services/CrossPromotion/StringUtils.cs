@@ -73,8 +73,7 @@ namespace RENNOVIA.Services.CrossPromotion
             try
             {
                 // The parse ignores case, so "EN" and "en" give the same value.
-                MageAppUILang lang = (MageAppUILang) Enum.Parse(typeof(MageAppUILang), langString, true);
-                return lang;
+                return (MageAppUILang) Enum.Parse(typeof(MageAppUILang), langString, true);
             }
             catch (Exception)
             {
