@@ -170,7 +170,7 @@ namespace RENNOVIA.Services.CrossPromotion
                 closeBtn.Refresh(bnr_y, bnr_h);
 
                 // do we have remote test server? mark it if any
-                Transform markerTr = this.transform.Find("(tech)serverMarker");
+                Transform markerTr = this.transform.Find(CrossBundleManager.markerObjName);
                 if (markerTr != null)
                 {
                     // The marker mirrors the close button across x = 0, which puts it on the
