@@ -32,7 +32,7 @@ namespace RENNOVIA.Services.CrossPromotion {
         /// Fixed hash passed with every request, so the cache keeps one version per file name and a
         /// cached copy is found by file name alone.
         /// </summary>
-        readonly Hash128 _hashSet = new Hash128(1, 1, 1, 1);
+        readonly Hash128 _bundleHash = new Hash128(1, 1, 1, 1);
 
         // download parameters (url, bundle name)
         string _bundleName;
@@ -158,7 +158,7 @@ namespace RENNOVIA.Services.CrossPromotion {
                 );
             }
 
-            FileLoader.GetAssetBundle(FileLoader.LoadSet.CROSS_PROMO, OnAssetBundleDownloadComplete, _url, _hashSet, 0);
+            FileLoader.GetAssetBundle(FileLoader.LoadSet.CROSS_PROMO, OnAssetBundleDownloadComplete, _url, _bundleHash, 0);
         }
 
         void OnAssetBundleDownloadComplete(RESTClient.IRestResponse<AssetBundle> response) {
@@ -213,18 +213,18 @@ namespace RENNOVIA.Services.CrossPromotion {
                 // Example: 2,097,152 bytes in 4 s gives 2048 KB, 512 KB/sec, which falls in the
                 // "(256, 512]" bucket.
                 double downloadData = (double)response.Size / 1024; //in kilobytes
-                double dowloadSpeed = downloadData / downloadTime; // (KB/sec)
+                double speed = downloadData / downloadTime; // (KB/sec)
 
                 Log("server download finished successfully! Bundle size = ",
                     downloadData,
                     " KB; download time = ",
                     downloadTime,
                     " sec; download speed = ",
-                    dowloadSpeed,
+                    speed,
                     " KB/sec. Url = ",
                     response.Url);
 
-                downloadSpeed = GetDownloadSpeedRange(dowloadSpeed);
+                downloadSpeed = GetDownloadSpeedRange(speed);
             }
 
             LoadCompletedSuccessfully(storageType, downloadSpeed, bundle);

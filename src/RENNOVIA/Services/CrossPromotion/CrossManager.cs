@@ -474,19 +474,19 @@ namespace RENNOVIA.Services.CrossPromotion
       // WaitingForLanguage coroutine already waiting.
       if (RemoteSettings.HasKey(CPRemoteSettings.langLoadingDelaysKey))
       {
-        Dictionary<string, string> dic = CPRemoteSettings.ParseRemoteSettingsString(CPRemoteSettings.langLoadingDelaysKey);
-        if (dic.ContainsKey("load"))
+        Dictionary<string, string> delays = CPRemoteSettings.ParseRemoteSettingsString(CPRemoteSettings.langLoadingDelaysKey);
+        if (delays.ContainsKey("load"))
         {
-          var num = 0;
-          if (int.TryParse(dic["load"], out num))
-            _loadNewLangDelay = num;
+          var delay = 0;
+          if (int.TryParse(delays["load"], out delay))
+            _loadNewLangDelay = delay;
         }
 
-        if (dic.ContainsKey("delete"))
+        if (delays.ContainsKey("delete"))
         {
-          var num = 0;
-          if (int.TryParse(dic["delete"], out num))
-            _unloadUnusedPromoDelay = num;
+          var delay = 0;
+          if (int.TryParse(delays["delete"], out delay))
+            _unloadUnusedPromoDelay = delay;
         }
       }
 

@@ -64,12 +64,12 @@ namespace RENNOVIA.Services.CrossPromotion
         /// </summary>
         public static string BuildRemoteUri(string appTag = "")
         {
-            string debugFolder = RENNOVIA.FileStorage.Client.AppConfigContainer + "/release/";
+            string releaseFolder = RENNOVIA.FileStorage.Client.AppConfigContainer + "/release/";
             if (!string.IsNullOrEmpty(appTag))
             {
-                return debugFolder + appTag + "/" + _assetNameWithExtension;
+                return releaseFolder + appTag + "/" + _assetNameWithExtension;
             }
-            return debugFolder + _assetNameWithExtension;
+            return releaseFolder + _assetNameWithExtension;
         }
 
         private static string __localUri;
@@ -143,10 +143,10 @@ namespace RENNOVIA.Services.CrossPromotion
 
         public bool SaveToFile()
         {
-            string localFile = Application.persistentDataPath + "/" + _nestedFolder ;
-            if (!Directory.Exists(localFile))
+            string localFolder = Application.persistentDataPath + "/" + _nestedFolder ;
+            if (!Directory.Exists(localFolder))
             {
-                Directory.CreateDirectory(localFile);
+                Directory.CreateDirectory(localFolder);
             }
             return base.SaveToFile(localUri);
         }
