@@ -107,7 +107,7 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 		_timer = Time.realtimeSinceStartup;
 		_timerLang = GlobalSingletonBehaviour<AppState>.instance.currentLang;
 		_switchesCounter++;
-		PlayerPrefs.SetInt("LangSwitches", _switchesCounter);
+		PlayerPrefs.SetInt(_PLAYER_PREFS_KEY, _switchesCounter);
 		string key = "LangSwitches_" + GlobalSingletonBehaviour<AppState>.instance.currentLangStr;
 		PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key, 0) + 1);
 		PlayerPrefs.Save();
@@ -136,7 +136,7 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 		}
 		// -1 means nothing has been saved yet; any saved total from the last session is sent once
 		// and reset to 0.
-		int switches = PlayerPrefs.GetInt("LangSwitches", -1);
+		int switches = PlayerPrefs.GetInt(_PLAYER_PREFS_KEY, -1);
 		if (switches != -1)
 		{
 			Analytics.CustomEvent("rennovia.cp.langSwitches", new Dictionary<string, object>
@@ -146,7 +146,7 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 					switches.ToString()
 				}
 			});
-			PlayerPrefs.SetInt("LangSwitches", 0);
+			PlayerPrefs.SetInt(_PLAYER_PREFS_KEY, 0);
 		}
 		// Per-language counts are sent only for supported languages with a non-zero count, then
 		// zeroed so they are not sent twice.

@@ -16,8 +16,7 @@ namespace ZalteRex.Services.Push
         private static string _eventPushName;
 
         /// <summary>
-        /// PlayerPrefs key that remembers the last app type sent as a tag. Start repeats this
-        /// literal, so both must change together.
+        /// PlayerPrefs key that remembers the last app type sent as a tag.
         /// </summary>
         public const string tagAppTypeKey = "rennovia_push_tag_apptype";
 
@@ -129,10 +128,10 @@ namespace ZalteRex.Services.Push
                 // Banner path fallback order: "banner_" plus the current language code, then the
                 // code of MageAppUILang.none, then the "banner" key, then the payload's
                 // bigPicture.
-                string bannerPath = payload.additionalData.SafeGet("banner_" + GlobalSingletonBehaviour<AppState>.instance.currentLang.ToISO639_1(), string.Empty).ToString();
+                string bannerPath = payload.additionalData.SafeGet(prefixBannerKey + GlobalSingletonBehaviour<AppState>.instance.currentLang.ToISO639_1(), string.Empty).ToString();
                 if (string.IsNullOrEmpty(bannerPath))
                 {
-                    bannerPath = payload.additionalData.SafeGet("banner_" + MageAppUILang.none.ToISO639_1(), string.Empty).ToString();
+                    bannerPath = payload.additionalData.SafeGet(prefixBannerKey + MageAppUILang.none.ToISO639_1(), string.Empty).ToString();
                 }
                 if (string.IsNullOrEmpty(bannerPath))
                 {
@@ -285,10 +284,10 @@ namespace ZalteRex.Services.Push
                 __pushInit = true;
                 // The app type tag is sent only when none is stored or the stored value differs.
                 // The new value is stored before sending.
-                bool send = !PlayerPrefs.HasKey("rennovia_push_tag_apptype") || PlayerPrefs.GetString("rennovia_push_tag_apptype", string.Empty) != AppSettings.instance.appInfo.activeAppTypeStr;
+                bool send = !PlayerPrefs.HasKey(tagAppTypeKey) || PlayerPrefs.GetString(tagAppTypeKey, string.Empty) != AppSettings.instance.appInfo.activeAppTypeStr;
                 if (send)
                 {
-                    PlayerPrefs.SetString("rennovia_push_tag_apptype", AppSettings.instance.appInfo.activeAppTypeStr);
+                    PlayerPrefs.SetString(tagAppTypeKey, AppSettings.instance.appInfo.activeAppTypeStr);
                     OneSignal.SendTag("appType", AppSettings.instance.appInfo.activeAppTypeStr);
                 }
                 yield return null;
