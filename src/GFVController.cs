@@ -15,9 +15,9 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
         
         // Prefab path for the current language, falling back to the default language's entry when
         // the current one is missing.
-        var objPrefab = AppSettings.instance.iap.getFullVersionUriPrefabs.SafeGetByDefKey<MageAppUILang, string>(GlobalSingletonBehaviour<AppState>.instance.currentLang, AppSettings.instance.ui.defaultLang);
+        var prefabPath = AppSettings.instance.iap.getFullVersionUriPrefabs.SafeGetByDefKey<MageAppUILang, string>(GlobalSingletonBehaviour<AppState>.instance.currentLang, AppSettings.instance.ui.defaultLang);
 
-        var prefab = Resources.Load(objPrefab) as GameObject;
+        var prefab = Resources.Load(prefabPath) as GameObject;
         
         if (prefab == null)
             return false;

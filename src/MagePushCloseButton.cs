@@ -25,12 +25,12 @@ public class MagePushCloseButton : ButtonWidget
 			return;
 		}
 		// Reports the paid app id if that app is installed, otherwise the free one.
-		string str = (!MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID)) ? PushNotificationState.appID : PushNotificationState.paidAppID;
+		string appId = (!MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID)) ? PushNotificationState.appID : PushNotificationState.paidAppID;
 		GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(OneSignalPushController.eventPushName, new Dictionary<string, object>
 		{
 			{
 				"bundleID",
-				str
+				appId
 			},
 			{
 				"state",

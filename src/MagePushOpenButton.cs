@@ -12,12 +12,12 @@ public class MagePushOpenButton : ButtonWidget
 
 	private void OpenBanner()
 	{
-		string text = (!MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID)) ? PushNotificationState.appID : PushNotificationState.paidAppID;
+		string appId = (!MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID)) ? PushNotificationState.appID : PushNotificationState.paidAppID;
 		Dictionary<string, object> data = new Dictionary<string, object>
 		{
 			{
 				"bundleID",
-				text
+				appId
 			},
 			{
 				"state",
@@ -25,7 +25,7 @@ public class MagePushOpenButton : ButtonWidget
 			}
 		};
 		GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(OneSignalPushController.eventPushName, data);
-		MgCommonUtils.GetAppInStore(text, MageAppReferalsSource.Push);
+		MgCommonUtils.GetAppInStore(appId, MageAppReferalsSource.Push);
 		GlobalSingletonBehaviour<AppState>.instance.LoadScene(0);
 	}
 

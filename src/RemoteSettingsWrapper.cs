@@ -3,9 +3,9 @@ public static class RemoteSettingsWrapper
 	public static string GetPlatformDependantKey(string key)
 	{
 		MageAppStore store = MageAppStore.std;
-		string text = MgUnityExtension.AutoDetect(store).ConvertToString();
+		string storeName = MgUnityExtension.AutoDetect(store).ConvertToString();
 		// Builds a per-platform key by suffixing the detected store name, e.g. "foo" becomes
 		// "foo_" plus that name.
-		return key + "_" + text;
+		return key + "_" + storeName;
 	}
 }

@@ -24,24 +24,24 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 	/// </summary>
 	private string SecondsToMinutes(float seconds)
 	{
-		int num = Mathf.FloorToInt(seconds / 60f);
-		if (num <= 4)
+		int minutes = Mathf.FloorToInt(seconds / 60f);
+		if (minutes <= 4)
 		{
-			return num + "-" + (num + 1) + " minutes";
+			return minutes + "-" + (minutes + 1) + " minutes";
 		}
-		if (num <= 6)
+		if (minutes <= 6)
 		{
 			return "5-7 minutes";
 		}
-		if (num <= 9)
+		if (minutes <= 9)
 		{
 			return "7-10 minutes";
 		}
-		if (num <= 14)
+		if (minutes <= 14)
 		{
 			return "10-15 minutes";
 		}
-		if (num <= 19)
+		if (minutes <= 19)
 		{
 			return "15-20 minutes";
 		}
@@ -60,8 +60,8 @@ public class UA_LangSwitchesCounter : GlobalSingletonBehaviour<UA_LangSwitchesCo
 		{
 			// Events are split into two names by the enum's numeric value: values below 10 go to
 			// "en-zh", the rest to "ko+".
-			string text = (((int)lang < 10) ? "en-zh" : "ko+");
-			string eventName = "rennovia.cp." + eventSuffix + "." + text;
+			string langGroup = (((int)lang < 10) ? "en-zh" : "ko+");
+			string eventName = "rennovia.cp." + eventSuffix + "." + langGroup;
 			Analytics.CustomEvent(eventName, new Dictionary<string, object>
 			{
 				{ lang.ToString(), eventValue }

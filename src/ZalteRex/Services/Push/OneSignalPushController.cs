@@ -293,7 +293,7 @@ namespace ZalteRex.Services.Push
                 yield return null;
                 // Sibling apps are tagged "1" if installed, "0" if not. Null entries, empty tags
                 // and repeated tags are skipped, and nothing is sent when no tag was collected.
-                Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                Dictionary<string, string> tags = new Dictionary<string, string>();
                 List<AppIdentifierInfo> appIdentifiers = GlobalSingletonBehaviour<AppsIdentifiersContoller>.instance.GetAppIdentifiers();
                 if (appIdentifiers != null)
                 {
@@ -302,15 +302,15 @@ namespace ZalteRex.Services.Push
                         if (appIdentifiers[i] != null)
                         {
                             string tag = appIdentifiers[i].tag;
-                            if (!string.IsNullOrEmpty(tag) && !dictionary.ContainsKey(tag))
+                            if (!string.IsNullOrEmpty(tag) && !tags.ContainsKey(tag))
                             {
-                                dictionary.Add(tag, (!appIdentifiers[i].IsInstalled(true)) ? "0" : "1");
+                                tags.Add(tag, (!appIdentifiers[i].IsInstalled(true)) ? "0" : "1");
                             }
                         }
                     }
-                    if (dictionary.Count > 0)
+                    if (tags.Count > 0)
                     {
-                        OneSignal.SendTags(dictionary);
+                        OneSignal.SendTags(tags);
                     }
                 }
             }
