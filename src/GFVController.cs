@@ -22,7 +22,7 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
         if (prefab == null)
             return false;
 
-        _gfvUIViewInstance = (GameObject) Instantiate(prefab);
+        _gfvUIViewInstance = Instantiate(prefab);
         _gfvUIViewMode = AppSettings.instance.iap.getFullVersionViewMode;
         // Ors the mode into the global flags. RealaseUIView removes exactly this mode, so the
         // stored value must stay unchanged while the view is open.

@@ -14,8 +14,8 @@ public class MagePushAdaptiveSize : MonoBehaviour
 	private void Awake()
 	{
 		Camera component = base.GetComponent<Camera>();
-		component.orthographicSize = ((!((double)component.aspect >= 1.0)) ? (0.75f * this.baseCamSizePortrait / component.aspect) : (1.33333337f * this.baseCamSizeLandscape / component.aspect));
-		if ((double)component.aspect > 1.8899999856948853)
+		component.orthographicSize = ((!(component.aspect >= 1f)) ? (0.75f * this.baseCamSizePortrait / component.aspect) : (1.33333337f * this.baseCamSizeLandscape / component.aspect));
+		if (component.aspect > 1.89f)
 		{
 			component.orthographicSize = 480f;
 		}
