@@ -30,7 +30,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
             { "value", userId },
         };
 
-        LogAnalycs("SetUserIdentity", data);
+        LogAnalytics("SetUserIdentity", data);
     }
 
     public void TrackScreen(string screenName)
@@ -41,7 +41,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
         };
 
         Analytics.CustomEvent("Location", data);
-        LogAnalycs("Location", data);
+        LogAnalytics("Location", data);
     }
 
     public void TrackDeeplink(string deeplink)
@@ -51,7 +51,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
             { "value", deeplink },
         };
         Analytics.CustomEvent("Deeplink", data);
-        LogAnalycs("Deeplink", data);
+        LogAnalytics("Deeplink", data);
     }
 
     public void TrackTransaction(string productId, string transactionId, decimal price, string currencyCode)
@@ -75,7 +75,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
             { "stackTrace", e.StackTrace }
         };
         Analytics.CustomEvent("Error", data);
-        LogAnalycs("Error", data);
+        LogAnalytics("Error", data);
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
     public void TrackEvent(string eventCategory, string eventSubCategory, string eventName, IDictionary<string, object> args)
     {
         Analytics.CustomEvent(eventName, args);
-        LogAnalycs(eventName, (Dictionary<string, object>)args);
+        LogAnalytics(eventName, (Dictionary<string, object>)args);
     }
 
     public void TrackEvent(string eventCategory, string eventName, IDictionary<string, object> args)
@@ -110,7 +110,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
         };
 
         Analytics.CustomEvent(eventName, data);
-        LogAnalycs(eventName, data);
+        LogAnalytics(eventName, data);
     }
 
     public void TrackEvent(string eventCategory, string eventName, string value)
@@ -131,7 +131,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
         };
 
         Analytics.CustomEvent(eventName, data);
-        LogAnalycs(eventName, data);
+        LogAnalytics(eventName, data);
     }
     public void TrackEvent(string eventCategory, string eventName, long value)
     {
@@ -143,7 +143,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService>
         TrackEvent(_defaultCategory, _defaultSubCategory, eventName, value);
     }
 
-    void LogAnalycs(string name, Dictionary<string, object> eventData)
+    void LogAnalytics(string name, Dictionary<string, object> eventData)
     {
     }
 

@@ -70,7 +70,7 @@ public class AudioBundle : MonoBehaviourSingleton<AudioBundle>
 	/// Returns an already loaded bundle of that name, since Unity cannot load the same bundle
 	/// twice.
 	/// </summary>
-	private AssetBundle isLoaded(string assetBundleName)
+	private AssetBundle GetLoadedAssetBundle(string assetBundleName)
 	{
 		AssetBundle[] allLoadedAssetBundles = AssetBundle.GetAllLoadedAssetBundles();
 		foreach (AssetBundle assetBundle in allLoadedAssetBundles)
@@ -91,7 +91,7 @@ public class AudioBundle : MonoBehaviourSingleton<AudioBundle>
 		_currentExternalAssetBundleAudio = null;
 		_newExternalAssetBundleAudio = null;
 		_newIntegralAssetBundleAudio = null;
-		_newIntegralAssetBundleAudio = isLoaded(_appState.currentLangStr);
+		_newIntegralAssetBundleAudio = GetLoadedAssetBundle(_appState.currentLangStr);
 		if (_newIntegralAssetBundleAudio == null)
 		{
 			_newIntegralAssetBundleAudio = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, _appState.currentLangStr));

@@ -8,7 +8,7 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
 
     private bool CreateUIView(GameObject parentUIView, GameObject sender)
     {
-        // Refuses to open while a view exists or its mode flag is still set. RealaseUIView clears
+        // Refuses to open while a view exists or its mode flag is still set. ReleaseUIView clears
         // both, so after a release the view can be created again.
         if (_gfvUIViewInstance != null || _gfvUIViewMode != MageAppUIViewMode.Normal)
             return false;
@@ -24,7 +24,7 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
 
         _gfvUIViewInstance = Instantiate(prefab);
         _gfvUIViewMode = AppSettings.instance.iap.getFullVersionViewMode;
-        // Ors the mode into the global flags. RealaseUIView removes exactly this mode, so the
+        // Ors the mode into the global flags. ReleaseUIView removes exactly this mode, so the
         // stored value must stay unchanged while the view is open.
         GlobalSingletonBehaviour<AppState>.instance.uiViewMode |= _gfvUIViewMode;
         
@@ -70,8 +70,8 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
                 () =>
                 {
                     // The after-close event is broadcast only if a mode was actually set, which
-                    // RealaseUIView reports by returning true.
-                    if (RealaseUIView())
+                    // ReleaseUIView reports by returning true.
+                    if (ReleaseUIView())
                         Messenger.Broadcast("mg_gfvAfterCloseUIView");
                     __isclosing = false;
                 }
@@ -79,7 +79,7 @@ public class GFVController : GlobalSingletonBehaviour<GFVController>
         );
     }
     
-    public bool RealaseUIView()
+    public bool ReleaseUIView()
     {
         _senderEvent = null;
         GlobalSingletonBehaviour<AppState>.instance.uiViewMode &= ~_gfvUIViewMode;
