@@ -89,9 +89,7 @@ namespace OVH.StorageServices
             }
 
             var primaryEndPoint = GetPrimaryEndpoint(account);
-            var client = new StorageServiceClient(primaryEndPoint, account);
-
-            return client;
+            return new StorageServiceClient(primaryEndPoint, account);
         }
 
         public StorageService GetBlobService()
@@ -114,8 +112,7 @@ namespace OVH.StorageServices
 
             if (string.IsNullOrEmpty(url)) { url = "https://storage.de1.cloud.ovh.net/v1/"; }
 
-            var result = url + "AUTH_" + account + "/U3D/";
-            return result;
+            return url + "AUTH_" + account + "/U3D/";
         }
 
         #endregion Methods

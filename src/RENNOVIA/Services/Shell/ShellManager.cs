@@ -72,13 +72,13 @@ namespace RENNOVIA.Services.Shell
                     string path = PathUtil.GetBundlePath(bundleInfoActual);
                     // Kept as a function so DownloadingProgress can build a fresh request for each
                     // retry attempt.
-                    System.Func<RESTClient.RestRequest> func = () => CreateRestRequest(path, Hash128.Parse(bundleVersion.Hash), bundleVersion.CRC);
-                    RESTClient.RestRequest request = func();
+                    System.Func<RESTClient.RestRequest> createRequest = () => CreateRestRequest(path, Hash128.Parse(bundleVersion.Hash), bundleVersion.CRC);
+                    RESTClient.RestRequest request = createRequest();
                     if (request != null)
                     {
                         Debug.Log("ShellManager: DownloadingProgress: Start loading bundle ", bundleVersion.ToDebugStr());
 
-                        var downloadingProgress = new DownloadingProgress(request, bundleVersion, func, attempts);
+                        var downloadingProgress = new DownloadingProgress(request, bundleVersion, createRequest, attempts);
                         // One shared handler instance, created once and reused for every download.
                         if (bundleDownloadedHandler == null)
                         {
