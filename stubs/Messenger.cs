@@ -1,4 +1,4 @@
-// Stands in for the "Advanced C# Messenger" (Unify community wiki): the static string-keyed event hub whose Callback delegates are in src/0.cs-5.cs.
+// Stands in for the "Advanced C# Messenger" (Unify community wiki): the static string-keyed event hub whose Callback delegates are in src/Callback.cs.
 using System;
 using System.Collections.Generic;
 

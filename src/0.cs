@@ -1,4 +1,0 @@
-/// <summary>
-/// Callback with no arguments. Generic overloads below take one to five.
-/// </summary>
-public delegate void Callback();
