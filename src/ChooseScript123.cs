@@ -33,8 +33,7 @@ public class ChooseScript123 : MonoBehaviour
 		{
 			return 0;
 		}
-		int result = Convert.ToInt32(ScenarioPlayer.global_vars[NameVar]);
-		return result;
+		return Convert.ToInt32(ScenarioPlayer.global_vars[NameVar]);
 	}
 
 	private void SetValue(string NameVar, int VarValue)
@@ -51,8 +50,8 @@ public class ChooseScript123 : MonoBehaviour
 		this.ScenROOT = GameObject.Find("ScenROOT");
 		ChooseScript123.TapDrawing = false;
 		ChooseScript123.TapDancing = false;
-		this.SetValue("[choose]", 0);
-		this.SetValue("[toplay]", 0);
+		this.SetValue(VarChoose, 0);
+		this.SetValue(VarToDance, 0);
 	}
 
 	/// <summary>
@@ -83,7 +82,7 @@ public class ChooseScript123 : MonoBehaviour
 		this.myTime += Time.deltaTime;
 		// Scenario sets [choose] to 1 to open the menu; the scenario stays disabled until a choice
 		// completes.
-		if (this.GetValue("[choose]") == 1)
+		if (this.GetValue(VarChoose) == 1)
 		{
 			this.scene_scenar = this.ScenROOT.GetComponentInChildren<ScenarioPlayer>();
 			if (this.scene_scenar)
@@ -98,14 +97,14 @@ public class ChooseScript123 : MonoBehaviour
 			// Drawing sets [toplay] to 0 and dancing to 1; the scenario reads it after resuming.
 			if (ChooseScript123.TapDrawing)
 			{
-				this.SetValue("[toplay]", 0);
-				this.SetValue("[choose]", 0);
+				this.SetValue(VarToDance, 0);
+				this.SetValue(VarChoose, 0);
 				base.StartCoroutine(this.Pause());
 			}
 			if (ChooseScript123.TapDancing)
 			{
-				this.SetValue("[toplay]", 1);
-				this.SetValue("[choose]", 0);
+				this.SetValue(VarToDance, 1);
+				this.SetValue(VarChoose, 0);
 				base.StartCoroutine(this.Pause());
 			}
 		}
