@@ -34,30 +34,30 @@ public class LocalizeHelp : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		SetMaterial();
 		yield return new WaitForEndOfFrame();
-		TextMeshPro component = GetComponent<TextMeshPro>();
-		component.UpdateFontAsset();
-		component.ForceMeshUpdate();
+		TextMeshPro textMesh = GetComponent<TextMeshPro>();
+		textMesh.UpdateFontAsset();
+		textMesh.ForceMeshUpdate();
 		SetMaterial();
 	}
 
 	private void SetMaterial()
 	{
-		MeshRenderer component = GetComponent<MeshRenderer>();
-		Debug.Log("material: " + component.sharedMaterial.name);
+		MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+		Debug.Log("material: " + meshRenderer.sharedMaterial.name);
 		// Swaps in a "_Custom" material once, so edits through .material change a per-renderer
 		// copy and not the shared font asset.
-		if (!component.sharedMaterial.name.Contains("_Custom"))
+		if (!meshRenderer.sharedMaterial.name.Contains("_Custom"))
 		{
-			if (component.sharedMaterial.name.Contains("UNIVERSAL"))
+			if (meshRenderer.sharedMaterial.name.Contains("UNIVERSAL"))
 			{
-				component.material = Resources.Load<Material>("FontAssets/UNIVERSAL_VAG_SDF_PG_Custom");
+				meshRenderer.material = Resources.Load<Material>("FontAssets/UNIVERSAL_VAG_SDF_PG_Custom");
 			}
 			else
 			{
-				component.material = Resources.Load<Material>("FontAssets/NotoSansCJKkr-Bold_SDF_Material_Custom");
+				meshRenderer.material = Resources.Load<Material>("FontAssets/NotoSansCJKkr-Bold_SDF_Material_Custom");
 			}
 		}
-		Material material = component.material;
+		Material material = meshRenderer.material;
 		material.SetFloat("_FaceDilate", 0.062f);
 		material.SetColor("_FaceColor", Color.white);
 		// The color array is indexed by fontMode, so its order must match the enum.

@@ -17,12 +17,12 @@ public class fpsFixer : MonoBehaviour
 	private void Awake()
 	{
 		Shader shader = Shader.Find("Unlit/Transparent");
-		Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>();
-		Collider[] componentsInChildren2 = base.GetComponentsInChildren<Collider>();
-		for (int i = 0; i < componentsInChildren2.Length; i++)
+		Renderer[] renderers = base.GetComponentsInChildren<Renderer>();
+		Collider[] colliders = base.GetComponentsInChildren<Collider>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			Collider obj = componentsInChildren2[i];
-			UnityEngine.Object.Destroy(obj);
+			Collider collider = colliders[i];
+			UnityEngine.Object.Destroy(collider);
 		}
 	}
 
@@ -31,8 +31,8 @@ public class fpsFixer : MonoBehaviour
 	/// </summary>
 	private IEnumerable Start()
 	{
-		AsyncOperation loadLvl = Resources.UnloadUnusedAssets();
-		while (!loadLvl.isDone)
+		AsyncOperation unloadOperation = Resources.UnloadUnusedAssets();
+		while (!unloadOperation.isDone)
 		{
 		}
 		yield break;
