@@ -3,7 +3,7 @@ using UnityEngine;
 public static class MgUnityHelper
 {
     /// <summary>
-    /// The platform the app runs on; in the editor (and this stand-in world) unityeditor.
+    /// The platform the app runs on; unityeditor in the editor and on any other platform.
     /// </summary>
     public static MageAppPlatform platform
     {
