@@ -346,8 +346,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer> {
 
         public string GetFullVersionUri(){
 
-            var fvappId = string.Empty;
-            fvappId = GetBundleIdentifier(MageAppType.paid);
+            var fvappId = GetBundleIdentifier(MageAppType.paid);
 
             return MgCommonUtils.GetAppStoreUriWithoutRef( fvappId );
         }
