@@ -426,8 +426,8 @@ public static class MgCommonUtils
 	{
 		// This counts how many times this key has opened a link. It is saved before the URL opens,
 		// because the app may lose focus straight after.
-		int needOpen = PlayerPrefs.GetInt(keyPlayerPrefs, 0) + 1;
-		PlayerPrefs.SetInt(keyPlayerPrefs, needOpen);
+		int openCount = PlayerPrefs.GetInt(keyPlayerPrefs, 0) + 1;
+		PlayerPrefs.SetInt(keyPlayerPrefs, openCount);
 		PlayerPrefs.Save();
 		Application.OpenURL(uri);
 	}
