@@ -133,8 +133,7 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c is Transform) continue;
-                Component nc = go.AddComponent(c.GetType());
-                map[c] = nc;
+                map[c] = go.AddComponent(c.GetType());
             }
             foreach (Transform child in source.transform)
             {
