@@ -45,7 +45,7 @@ static class Program
             Func<int, float> n = i => float.Parse(words[i + 1], CultureInfo.InvariantCulture);
             KeyCode key;
             int needed;
-            if (Numbers.TryGetValue(words[0], out needed) && words.Length <= needed) words = new[] { "" };
+            if (WordsNeeded.TryGetValue(words[0], out needed) && words.Length <= needed) words = new[] { "" };
             if (words[0] != "wait") Console.WriteLine("[{0:0.00}s] input: {1}", Time.time, raw.Trim());
             switch (words[0])
             {
@@ -125,7 +125,7 @@ static class Program
     }
 
     /// <summary>How many words each known input line needs after its name.</summary>
-    static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "drag2", 4 }, { "key", 1 }, { "pause", 1 } };
+    static readonly Dictionary<string, int> WordsNeeded = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "drag2", 4 }, { "key", 1 }, { "pause", 1 } };
 
     /// <summary>Fingers down at from, moved to to over the given frames, then lifted.</summary>
     static void Touch(Vector2 from, Vector2 to, int moves, int fingers = 1)
